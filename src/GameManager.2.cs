@@ -473,7 +473,7 @@ public partial class GameManager : MonoBehaviour
     /// </summary>
     /// <param name="message">The message to display.</param>
     /// <param name="points">Points associated with this notice; 240 marks an immediate fail.</param>
-    public void showGenNotice(string message, int points)
+    public void showGenNotice(string message, int points = 0)
     {
         // Ignore empty messages or if not in the correct state for notices/TTS
         if (string.IsNullOrEmpty(message) || (clutchcontrol && !correctMe) || isResetting)

@@ -14,7 +14,6 @@ using UnityEngine.InputSystem;
 using UnityEngine.Networking;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
-using static AlleyDocking;
 using static RCC_InputManager;
 using Random = UnityEngine.Random;
 public partial class GameManager : MonoBehaviour

@@ -510,11 +510,11 @@ public partial class GameManager : MonoBehaviour
 
         if (alleydock || reversestraight)
         {
-            // Any forward throttle ends the alley-dock test once it has reached
-            // ReadyToSignalRight, and ends the reverse-straight test at any point.
+            // Any forward throttle ends the alley-dock test before the car is parked at the
+            // centre spot (state 0), and ends the reverse-straight test at any point.
             if (playerVeh.throttleInput > 0 && playerVeh.direction == 1)
             {
-                if (alleyDocking.currentState == AlleyDocking.State.ReadyToSignalRight)
+                if (alleydock && alleyDocking.currentState == 0)
                 {
                     forwardDriveDetected = true;
                     testFeedback();

@@ -874,7 +874,7 @@ public partial class GameManager : MonoBehaviour
 
     public void likeChristLink()
     {
-        Application.OpenURL(likeChristReconcileURL);
+        Application.OpenURL(selnoNoReconcileURL);
     }
 
     public void openLernersLink()

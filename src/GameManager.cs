@@ -465,6 +465,7 @@ public partial class GameManager : MonoBehaviour
     [SerializeField] GameObject interioBtn;
 
     public bool isEthan, isMalfunctioning;
+    public bool isSynoro;
     [SerializeField] private int warningLightIndex;
 
     public GameObject sideViewWindows;
@@ -525,15 +526,8 @@ public partial class GameManager : MonoBehaviour
     private InputActionMap cameraActionMap;  // Kept for potential future use
     [SerializeField] private GameObject bikeCamera;
     // --- Ignition State Machine ---
-    public enum IgnitionState
-    {
-        Off,
-        Accessory,
-        On,
-    }
-
     /// <summary>
-    /// An unassigned field starts at the first enum member, Off.
+    /// An unassigned field starts at the first enum member, LockState.
     /// </summary>
     public IgnitionState ignitionState;
     private TrialManager trialManager;
@@ -564,6 +558,7 @@ public partial class GameManager : MonoBehaviour
     #endregion
     [SerializeField] public bool physicalSteeringWheel;
      [SerializeField] Transform KPMposEthan, RPMposEthan;
+    [SerializeField] Transform KPMposSynoro, RPMposSynoro, KPMposKyle, RPMposKyle;
     [SerializeField] Transform pcRPMspot, pcKPMspot;
     bool isBeltingUp = false; // Flag to prevent restarting the coroutine if it's already running
     Coroutine beltUpCoroutine; // To store a reference to the coroutine

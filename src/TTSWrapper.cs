@@ -4,6 +4,7 @@ using System.IO;
 using System.Text;
 using System.Text.RegularExpressions;
 using UnityEngine;
+using Debug = UnityEngine.Debug;
 
 /// <summary>
 /// Text-to-speech singleton that keeps one hidden PowerShell process alive and feeds it lines over

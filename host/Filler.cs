@@ -1,0 +1,73 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using UnityEngine;
+
+/// <summary>
+/// Gives a scene's scripts the references that the editor would have assigned: every unset serialized field of an
+/// engine type gets a new object named after the field, and a field of a script type points at the scene's instance.
+/// </summary>
+public static class Filler
+{
+    static readonly Dictionary<Type, Type> concrete = new()
+    {
+        [typeof(Collider)] = typeof(BoxCollider),
+        [typeof(Renderer)] = typeof(MeshRenderer),
+        [typeof(UnityEngine.UI.Graphic)] = typeof(UnityEngine.UI.Image),
+        [typeof(UnityEngine.UI.MaskableGraphic)] = typeof(UnityEngine.UI.Image),
+        [typeof(UnityEngine.UI.Selectable)] = typeof(UnityEngine.UI.Button),
+        [typeof(TMPro.TMP_Text)] = typeof(TMPro.TextMeshProUGUI),
+        [typeof(Behaviour)] = typeof(MiniMapComponent),
+        [typeof(MonoBehaviour)] = typeof(MiniMapComponent),
+        [typeof(Component)] = typeof(Transform),
+    };
+
+    /// <summary>True for the engine's and its packages' own types, which the filler makes anew.</summary>
+    static bool EngineType(Type t) => t.Namespace is { } ns && (ns.StartsWith("UnityEngine") || ns.StartsWith("TMPro"));
+
+    public static void Fill(params Component[] components)
+    {
+        foreach (var c in components) FillOne(c);
+    }
+
+    static void FillOne(object target)
+    {
+        for (var type = target.GetType(); type != null && !EngineType(type); type = type.BaseType)
+            foreach (var f in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+            {
+                if (f.IsNotSerialized || f.IsInitOnly || !(f.IsPublic || f.IsDefined(typeof(SerializeField))) || f.IsDefined(typeof(HideInInspector))) continue;
+                var ft = f.FieldType;
+                var value = f.GetValue(target);
+                if (typeof(UnityEngine.Object).IsAssignableFrom(ft))
+                {
+                    if (!(value as UnityEngine.Object)) f.SetValue(target, Make(ft, f.Name));
+                }
+                else if (value == null && ft.IsArray) f.SetValue(target, Array.CreateInstance(ft.GetElementType(), 0));
+                else if (value == null && ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>)) f.SetValue(target, Activator.CreateInstance(ft));
+            }
+    }
+
+    /// <summary>An object for a reference of the given type: new for engine types, the scene's instance for script types.</summary>
+    public static UnityEngine.Object Make(Type t, string name)
+    {
+        if (t == typeof(GameObject) || t == typeof(UnityEngine.Object)) return new GameObject(name);
+        if (typeof(Component).IsAssignableFrom(t))
+        {
+            if (!EngineType(t) && !concrete.ContainsKey(t)) return Find(t);
+            var type = concrete.TryGetValue(t, out var c) ? c : t;
+            if (type.IsAbstract) return null;
+            bool ui = type.Namespace is "UnityEngine.UI" or "TMPro" || type == typeof(RectTransform);
+            var go = ui ? new GameObject(name, typeof(RectTransform)) : new GameObject(name);
+            return go.GetComponent(type) ?? go.AddComponent(type);
+        }
+        if (typeof(ScriptableObject).IsAssignableFrom(t)) return t.IsAbstract ? null : ScriptableObject.CreateInstance(t);
+        if (t.IsAbstract) return null;
+        var o = (UnityEngine.Object)Activator.CreateInstance(t, true);
+        o.name = name;
+        return o;
+    }
+
+    static UnityEngine.Object Find(Type t) => UnityEngine.Object.FindObjectsOfType<Component>(true).FirstOrDefault(t.IsInstanceOfType);
+}

@@ -1,0 +1,18 @@
+// Stand-in for Unity Gaming Services core (Unity.Services.Core): initialisation completes at once, offline.
+using System.Threading.Tasks;
+
+namespace Unity.Services.Core
+{
+    public enum ServicesInitializationState { Uninitialized, Initializing, Initialized }
+
+    public static class UnityServices
+    {
+        public static ServicesInitializationState State { get; private set; }
+
+        public static Task InitializeAsync()
+        {
+            State = ServicesInitializationState.Initialized;
+            return Task.CompletedTask;
+        }
+    }
+}
