@@ -9,7 +9,7 @@ using UnityEngine.EventSystems;
 /// The scene builders: each makes the scripts that live in its scene, as the engine would load them, fills their
 /// references and sets what must be coherent. Build indices: 0 Menu, 1 Vehicles, 2 Drive.
 /// </summary>
-public static class Scenes
+public static partial class Scenes
 {
     public static void Register()
     {
@@ -21,6 +21,17 @@ public static class Scenes
     /// <summary>A new scene object carrying the script.</summary>
     static T Make<T>(string name = null) where T : Component => new GameObject(name ?? typeof(T).Name).AddComponent<T>();
 
+    /// <summary>
+    /// The fader: LevelChanger's Animator sits on its own object, and its FadeOut clip ends with the animation event
+    /// OnFadeComplete, which loads the scene.
+    /// </summary>
+    static void WireFader(LevelChanger levelChanger)
+    {
+        var animator = levelChanger.gameObject.AddComponent<Animator>();
+        animator.AddTriggerEvent("FadeOut", 1f, "OnFadeComplete");
+        SetField(levelChanger, "animator", animator);
+    }
+
     /// <summary>Sets a serialized field, public or private, as the editor would.</summary>
     public static void SetField(object target, string field, object value)
     {
@@ -31,27 +42,5 @@ public static class Scenes
                 return;
             }
         throw new MissingFieldException(target.GetType().Name, field);
-    }
-
-    static void BuildMenu()
-    {
-        new GameObject("EventSystem").AddComponent<EventSystem>();
-        var scripts = new Component[] { Make<LevelChanger>(), Make<LoginManager>(), Make<LicenseManager>(), Make<TrialManager>() };
-        Filler.Fill(scripts);
-    }
-
-    static void BuildVehicles()
-    {
-        new GameObject("EventSystem").AddComponent<EventSystem>();
-        var scripts = new Component[] { Make<LevelChanger>(), Make<IAPManager>() };
-        Filler.Fill(scripts);
-    }
-
-    static void BuildDrive()
-    {
-        new GameObject("EventSystem").AddComponent<EventSystem>();
-        var gm = new GameObject("GameManager");
-        var scripts = new Component[] { gm.AddComponent<GameManager>(), gm.AddComponent<LevelChanger>() };
-        Filler.Fill(scripts);
     }
 }

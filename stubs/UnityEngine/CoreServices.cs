@@ -32,7 +32,7 @@ namespace UnityEngine
         public static void LogErrorFormat(string format, params object[] args) => LogError(string.Format(format, args));
         public static void LogException(Exception e)
         {
-            var frames = (e.StackTrace ?? "").Split('\n').Select(l => l.Trim()).Where(l => l.Length > 0).Take(4);
+            var frames = (e.StackTrace ?? "").Split('\n').Select(l => l.Trim()).Where(l => l.Length > 0 && !l.StartsWith("at System.Reflection") && !l.StartsWith("at InvokeStub_")).Take(4);
             Print($"{e.GetType().Name}: {e.Message}\n  " + string.Join("\n  ", frames));
         }
         public static void LogException(Exception e, Object context) => LogException(e);
