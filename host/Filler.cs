@@ -27,9 +27,15 @@ public static class Filler
     /// <summary>True for the engine's and its packages' own types, which the filler makes anew.</summary>
     static bool EngineType(Type t) => t.Namespace is { } ns && (ns.StartsWith("UnityEngine") || ns.StartsWith("TMPro"));
 
+    /// <summary>True for the third-party assets' stand-ins, which keep their own defaults.</summary>
+    static bool AssetType(Type t) => t.Namespace != null || (t.Name.StartsWith("RCC") || t.Name.StartsWith("BCG_")) && t != typeof(RCC_InputManager);
+
+    static readonly Queue<Component> made = new();
+
     public static void Fill(params Component[] components)
     {
         foreach (var c in components) FillOne(c);
+        while (made.Count > 0) FillOne(made.Dequeue());
     }
 
     static void FillOne(object target)
@@ -44,8 +50,6 @@ public static class Filler
                 {
                     if (!(value as UnityEngine.Object)) f.SetValue(target, Make(ft, f.Name));
                 }
-                else if (value == null && ft.IsArray) f.SetValue(target, Array.CreateInstance(ft.GetElementType(), 0));
-                else if (value == null && ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>)) f.SetValue(target, Activator.CreateInstance(ft));
             }
     }
 
@@ -55,12 +59,14 @@ public static class Filler
         if (t == typeof(GameObject) || t == typeof(UnityEngine.Object)) return new GameObject(name);
         if (typeof(Component).IsAssignableFrom(t))
         {
-            if (!EngineType(t) && !concrete.ContainsKey(t)) return Find(t);
+            if (!EngineType(t) && !concrete.ContainsKey(t) && Find(t) is { } found) return found;
             var type = concrete.TryGetValue(t, out var c) ? c : t;
             if (type.IsAbstract) return null;
             bool ui = type.Namespace is "UnityEngine.UI" or "TMPro" || type == typeof(RectTransform);
             var go = ui ? new GameObject(name, typeof(RectTransform)) : new GameObject(name);
-            return go.GetComponent(type) ?? go.AddComponent(type);
+            var made = go.GetComponent(type) ?? go.AddComponent(type);
+            if (!EngineType(type) && !AssetType(type)) Filler.made.Enqueue(made);
+            return made;
         }
         if (typeof(ScriptableObject).IsAssignableFrom(t)) return t.IsAbstract ? null : ScriptableObject.CreateInstance(t);
         if (t.IsAbstract) return null;
@@ -69,5 +75,5 @@ public static class Filler
         return o;
     }
 
-    static UnityEngine.Object Find(Type t) => UnityEngine.Object.FindObjectsOfType<Component>(true).FirstOrDefault(t.IsInstanceOfType);
+    static Component Find(Type t) => UnityEngine.Object.FindObjectsOfType<Component>(true).FirstOrDefault(c => t.IsInstanceOfType(c) && !Engine.IsPrefab(c.gameObject));
 }

@@ -13,6 +13,7 @@ public static partial class Scenes
 {
     public static void Register()
     {
+        LayerMask.SetLayerName(8, "Pretrip");
         Engine.RegisterScene("Menu", 0, BuildMenu);
         Engine.RegisterScene("Vehicles", 1, BuildVehicles);
         Engine.RegisterScene("Drive", 2, BuildDrive);

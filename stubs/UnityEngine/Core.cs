@@ -133,7 +133,7 @@ namespace UnityEngine
     public sealed class GameObject : Object
     {
         internal readonly List<Component> components = new();
-        internal bool activeSelfField = true, keepOnLoad, awake;
+        internal bool activeSelfField = true, keepOnLoad, awake, asset;
         Transform transformField;
         public Transform transform => transformField;
         public GameObject gameObject => this;
@@ -167,7 +167,7 @@ namespace UnityEngine
         internal void Attach(Component c) { c.go = this; components.Add(c); }
 
         public bool activeSelf => activeSelfField;
-        public bool activeInHierarchy => !destroyed && activeSelfField && (transform.parent == null || transform.parent.gameObject.activeInHierarchy);
+        public bool activeInHierarchy => !destroyed && !asset && activeSelfField && (transform.parent == null || transform.parent.gameObject.activeInHierarchy);
 
         public void SetActive(bool value)
         {
@@ -182,6 +182,7 @@ namespace UnityEngine
         {
             if (typeof(Transform).IsAssignableFrom(type)) return transform;
             var c = (Component)Activator.CreateInstance(type, true);
+            Serialization.InitFields(c);
             Attach(c);
             foreach (RequireComponent rc in type.GetCustomAttributes(typeof(RequireComponent), true))
                 foreach (var req in new[] { rc.m_Type0, rc.m_Type1, rc.m_Type2 })
@@ -405,10 +406,35 @@ namespace UnityEngine
         public static ScriptableObject CreateInstance(Type type)
         {
             var so = (ScriptableObject)Activator.CreateInstance(type, true);
+            Serialization.InitFields(so);
             so.name = type.Name;
             Engine.CallOptional(so, "Awake");
             Engine.CallOptional(so, "OnEnable");
             return so;
+        }
+    }
+
+    /// <summary>As the engine's serialiser does for a new script: serialized lists, arrays and [Serializable] class
+    /// fields are never null.</summary>
+    static class Serialization
+    {
+        internal static void InitFields(object target)
+        {
+            for (var type = target.GetType(); type != null && type.Namespace != "UnityEngine"; type = type.BaseType)
+                foreach (var f in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                {
+                    if (f.IsNotSerialized || f.IsInitOnly || !(f.IsPublic || f.IsDefined(typeof(SerializeField), true)) || f.GetValue(target) != null) continue;
+                    var t = f.FieldType;
+                    if (t.IsArray && t.GetArrayRank() == 1) f.SetValue(target, Array.CreateInstance(t.GetElementType(), 0));
+                    else if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>)) f.SetValue(target, Activator.CreateInstance(t));
+                    else if (t.IsClass && t.IsSerializable && !t.IsAbstract && t != typeof(string) && !typeof(Object).IsAssignableFrom(t)
+                             && !typeof(Delegate).IsAssignableFrom(t) && t.GetConstructor(Type.EmptyTypes) != null)
+                    {
+                        var value = Activator.CreateInstance(t);
+                        InitFields(value);
+                        f.SetValue(target, value);
+                    }
+                }
         }
     }
 

@@ -153,6 +153,10 @@ namespace UnityEngine
             }
         }
 
+        /// <summary>Makes the object a prefab: kept out of the scene (no lifecycle, not found), copied by Instantiate.</summary>
+        public static GameObject Prefab(GameObject g) { g.asset = true; return g; }
+        public static bool IsPrefab(GameObject g) => g.transform.root.gameObject.asset;
+
         public static void RegisterScene(string name, int buildIndex, Action build) => scenes[name] = (buildIndex, build);
         internal static string SceneName(int index) => scenes.FirstOrDefault(s => s.Value.index == index).Key;
         internal static int SceneIndex(string name) => scenes.TryGetValue(name, out var s) ? s.index : -1;
