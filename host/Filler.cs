@@ -30,12 +30,9 @@ public static class Filler
     /// <summary>True for the third-party assets' stand-ins, which keep their own defaults.</summary>
     static bool AssetType(Type t) => t.Namespace != null || (t.Name.StartsWith("RCC") || t.Name.StartsWith("BCG_")) && t != typeof(RCC_InputManager);
 
-    static readonly Queue<Component> made = new();
-
     public static void Fill(params Component[] components)
     {
         foreach (var c in components) FillOne(c);
-        while (made.Count > 0) FillOne(made.Dequeue());
     }
 
     static void FillOne(object target)
@@ -53,20 +50,22 @@ public static class Filler
             }
     }
 
-    /// <summary>An object for a reference of the given type: new for engine types, the scene's instance for script types.</summary>
+    /// <summary>An object for a reference of the given type: new for engine and asset types, the scene's instance (or none) for the project's scripts.</summary>
     public static UnityEngine.Object Make(Type t, string name)
     {
         if (t == typeof(GameObject) || t == typeof(UnityEngine.Object)) return new GameObject(name);
         if (typeof(Component).IsAssignableFrom(t))
         {
-            if (!EngineType(t) && !concrete.ContainsKey(t) && Find(t) is { } found) return found;
+            if (!EngineType(t) && !concrete.ContainsKey(t))
+            {
+                var found = Find(t);
+                if (found || !AssetType(t)) return found;
+            }
             var type = concrete.TryGetValue(t, out var c) ? c : t;
             if (type.IsAbstract) return null;
             bool ui = type.Namespace is "UnityEngine.UI" or "TMPro" || type == typeof(RectTransform);
             var go = ui ? new GameObject(name, typeof(RectTransform)) : new GameObject(name);
-            var made = go.GetComponent(type) ?? go.AddComponent(type);
-            if (!EngineType(type) && !AssetType(type)) Filler.made.Enqueue(made);
-            return made;
+            return go.GetComponent(type) ?? go.AddComponent(type);
         }
         if (typeof(ScriptableObject).IsAssignableFrom(t)) return t.IsAbstract ? null : ScriptableObject.CreateInstance(t);
         if (t.IsAbstract) return null;

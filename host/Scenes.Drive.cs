@@ -29,7 +29,9 @@ public static partial class Scenes
         var gm = holder.AddComponent<GameManager>();
         var levelChanger = holder.AddComponent<LevelChanger>();
         var scripts = new List<Component> { gm, levelChanger, holder.AddComponent<TrialManager>(), holder.AddComponent<TTSWrapper>(),
-            holder.AddComponent<TrailerManager>(), holder.AddComponent<RCC_InputManager>() };
+            holder.AddComponent<TrailerManager>(), holder.AddComponent<RCC_InputManager>(),
+            Make<CarTweakerUI>(), Make<CcManager>(), Make<DraggableShifter>(), Make<InclineStart>(), Make<MiniMapComponent>(),
+            Make<SwipeDetector>(), Make<TutorialHandController>(), Make<stopIncline>(), Make<movingOffEnd>(), Make<laneCheck>() };
         WireFader(levelChanger);
 
         var cars = driveVehicles.Select((v, i) => i == 11 ? Motorbike(v.name) : Car(v.name, v.mass, v.gears)).ToList();
