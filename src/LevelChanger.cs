@@ -857,7 +857,7 @@ public class LevelChanger : MonoBehaviour
 
     void OnMenuStartHotkeyPressed(InputAction.CallbackContext context)
     {
-        if (!isMenuSceneActive || aboutUsPanel != null) return; 
+        if (!isMenuSceneActive || (aboutUsPanel != null && aboutUsPanel.activeSelf)) return; 
         if (menuStartButton != null && menuStartButton.interactable) { PlayButtonClickSound(); menuStartButton.onClick.Invoke(); }
     }
     void OnMenuQuitHotkeyPressed(InputAction.CallbackContext context)

@@ -1,0 +1,109 @@
+using System;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Xunit;
+
+/// <summary>Menu scene tests; a test may start the Menu of another build (Inspector values, as Scenes.MenuBuild).</summary>
+public abstract class MenuTest : HostTest
+{
+    protected static void Build(params (string field, object value)[] values)
+    {
+        foreach (var (field, value) in values) Scenes.MenuBuild[field] = value;
+    }
+
+    protected static LevelChanger Menu => UnityEngine.Object.FindObjectOfType<LevelChanger>();
+    protected static string Scene => SceneManager.GetActiveScene().name;
+
+    public override void Dispose()
+    {
+        Scenes.MenuBuild.Clear();
+        base.Dispose();
+    }
+}
+
+public class MenuTests : MenuTest
+{
+    [Fact]
+    public void StartHotkeyLoadsVehiclesShowingATipButNotWhileAboutIsOpen()
+    {
+        Start("Menu");
+        Assert.True(Logged("LicenseManager: No restriction flags found."));
+        Run("key f12 down", "key f12 up", "key enter down", "key enter up", "wait 1.2");
+        Assert.True(Menu.aboutUsPanel.activeSelf);
+        Assert.Equal("Menu", Scene);
+        Run("key escape down", "key escape up", "key enter down", "key enter up");
+        Assert.False(Menu.aboutUsPanel.activeSelf);
+        Assert.True(Shown("loadingTipText: "));
+        Run("wait 1");
+        Assert.Equal("Vehicles", Scene);
+    }
+
+    [Fact]
+    public void QuitHotkeyEndsTheProgram()
+    {
+        Start("Menu");
+        Assert.False(Host.Execute("key escape down"));
+        Assert.True(Application.QuitRequested);
+        Run("key escape up");
+    }
+
+    [Fact]
+    public void SchoolStatusShowsDaysLeftThenEveryFiveSecondsChecksExpiry()
+    {
+        PlayerPrefs.SetString("DSExpirationDate", DateTime.Now.AddDays(10.5).ToString());
+        Start("Menu", ("isDrivingSchool", 1));
+        Assert.True(Shown("Activated (10 days left)"));
+        PlayerPrefs.SetString("DSExpirationDate", DateTime.Now.AddDays(-1).ToString());
+        Run("wait 4.9");
+        Assert.True(Shown("Activated (10 days left)"));
+        Run("wait 0.2");
+        Assert.True(Shown("Activation Required"));
+        Run("key enter down", "key enter up", "wait 1.2");
+        Assert.True(Shown("Activation Required or Code Expired."));
+        Assert.Equal("Menu", Scene);
+    }
+
+    [Fact]
+    public void DemoTrialIsActiveAndOnceExpiredDisablesStartInAStoreBuild()
+    {
+        Build(("LevelChanger.isDemo", true));
+        Start("Menu");
+        Assert.True(Shown("Trial Active"));
+        Engine.Reset();
+        PlayerPrefs.SetString("DemoStartTime", DateTime.Now.AddHours(-2).ToString());
+        Build(("LevelChanger.isIAPEnabled", true));
+        Start("Menu");
+        Assert.True(Shown("Trial Expired"));
+        Assert.False(Menu.menuStartButton.interactable);
+    }
+
+    [Fact]
+    public void CodesAndTheFreeTrialAreRefusedByTheServer()
+    {
+        Start("Menu");
+        Run("call LevelChanger SubmitSubscriptionCode");
+        Assert.True(Shown("noiceText: Please enter a code."));
+        Run("set LevelChanger.adminInputField SCH-2024-0001", "call LevelChanger SubmitSubscriptionCode");
+        Assert.True(Shown("noiceText: Invalid or Used Code."));
+        Run("wait 3.1");
+        Assert.False(Shown("noiceText"));
+        Run("call LevelChanger ActivateFreeTrial");
+        Assert.True(Shown("noiceText: Invalid or Used Code."));
+        Assert.False(Menu.isSubscribed);
+        foreach (var key in new[] { "subd", "life", "DSExpirationDate", "DemoExpiry" }) Assert.False(PlayerPrefs.HasKey(key));
+    }
+
+    [Fact]
+    public void RestrictedBuildIsDeniedByTheLicenceServerAndQuitsFiveRealSecondsLater()
+    {
+        Build(("LevelChanger.isCafe", true));
+        Start("Menu");
+        Run("frames 1");
+        Assert.Equal(0f, Time.timeScale);
+        Assert.True(UnityEngine.Object.FindObjectOfType<LicenseManager>().accessDeniedPanel.activeSelf);
+        Run("wait 4.9");
+        Assert.False(Application.QuitRequested);
+        Run("wait 0.2");
+        Assert.True(Application.QuitRequested);
+    }
+}
