@@ -19,12 +19,19 @@ public static class Host
     public static void Main(string[] args)
     {
         Environment.SetEnvironmentVariable("PATH", AppContext.BaseDirectory + Path.PathSeparator + Environment.GetEnvironmentVariable("PATH"));
+        foreach (var arg in args.Skip(1).Where(a => a.Contains('=')))
+            Scenes.Inspector[arg[..arg.IndexOf('=')]] = InspectorValue(arg[(arg.IndexOf('=') + 1)..]);
         Start(args.Length > 0 ? args[0] : "Menu");
         string line;
         while (!Application.QuitRequested && (line = Console.ReadLine()) != null)
             if (!Execute(line)) break;
         PlayerPrefs.Save();
     }
+
+    /// <summary>An Inspector value typed on the command line: true/false, a number, or text.</summary>
+    static object InspectorValue(string text) =>
+        bool.TryParse(text, out var b) ? b : int.TryParse(text, out var i) ? i
+        : float.TryParse(text, NumberStyles.Float, CultureInfo.InvariantCulture, out var f) ? f : text;
 
     /// <summary>Registers the scenes, loads the named one and runs its first frame.</summary>
     public static void Start(string scene)

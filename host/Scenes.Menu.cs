@@ -6,12 +6,6 @@ using UnityEngine.EventSystems;
 
 public static partial class Scenes
 {
-    /// <summary>
-    /// The Menu scene's Inspector values of another build ("LevelChanger.isCafe" → true, "LoginManager.requireLogin"
-    /// → true), set before the scene loads; left empty, the scene is the shipped build with the code's own values.
-    /// </summary>
-    public static readonly Dictionary<string, object> MenuBuild = new();
-
     static void BuildMenu()
     {
         new GameObject("EventSystem").AddComponent<EventSystem>();
@@ -19,8 +13,7 @@ public static partial class Scenes
         var levelChanger = (LevelChanger)scripts[0];
         WireFader(levelChanger);
         Filler.Fill(scripts);
-        foreach (var (path, value) in MenuBuild)
-            SetField(scripts.First(s => s.GetType().Name == path.Split('.')[0]), path.Split('.')[1], value);
+        ApplyInspector(scripts);
 
         // The menu buttons call their handlers; the panels the code opens start hidden, holding their texts.
         levelChanger.menuStartButton.onClick.AddListener(levelChanger.HandleMenuStartButton);
@@ -32,15 +25,4 @@ public static partial class Scenes
         Panel(scripts[1], "registerPanel", "usernameRegisterInput", "passwordRegisterInput", "registerButton", "backToLoginButton", "registerMessageText");
         Panel(scripts[2], "accessDeniedPanel");
     }
-
-    /// <summary>Hides the panel held in the script's field and puts the objects of the other fields under it.</summary>
-    static void Panel(Component script, string panel, params string[] children)
-    {
-        var panelObject = (GameObject)Field(script, panel);
-        panelObject.SetActive(false);
-        foreach (var child in children) ((Component)Field(script, child)).transform.SetParent(panelObject.transform);
-    }
-
-    static object Field(object target, string field) =>
-        target.GetType().GetField(field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic).GetValue(target);
 }

@@ -19,6 +19,30 @@ public static partial class Scenes
         Engine.RegisterScene("Drive", 2, BuildDrive);
     }
 
+    /// <summary>
+    /// Inspector values of another build ("LevelChanger.isCafe" → true, "LoginManager.requireLogin" → true), set on the
+    /// scene's scripts before they wake; left empty, each scene is the shipped build with the code's own values.
+    /// </summary>
+    public static readonly Dictionary<string, object> Inspector = new();
+
+    static void ApplyInspector(IEnumerable<Component> scripts)
+    {
+        foreach (var (path, value) in Inspector)
+            if (scripts.FirstOrDefault(s => s.GetType().Name == path.Split('.')[0]) is { } script)
+                SetField(script, path.Split('.')[1], value);
+    }
+
+    /// <summary>Hides the panel held in the script's field and puts the objects of the other fields under it.</summary>
+    static void Panel(Component script, string panel, params string[] children)
+    {
+        var panelObject = (GameObject)Field(script, panel);
+        panelObject.SetActive(false);
+        foreach (var child in children) ((Component)Field(script, child)).transform.SetParent(panelObject.transform);
+    }
+
+    static object Field(object target, string field) =>
+        target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).GetValue(target);
+
     /// <summary>A new scene object carrying the script.</summary>
     static T Make<T>(string name = null) where T : Component => new GameObject(name ?? typeof(T).Name).AddComponent<T>();
 
@@ -39,7 +63,7 @@ public static partial class Scenes
         for (var t = target.GetType(); t != null; t = t.BaseType)
             if (t.GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly) is { } f)
             {
-                f.SetValue(target, value);
+                f.SetValue(target, value is IConvertible && f.FieldType.IsPrimitive ? Convert.ChangeType(value, f.FieldType) : value);
                 return;
             }
         throw new MissingFieldException(target.GetType().Name, field);

@@ -3,12 +3,12 @@ using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
 
-/// <summary>Menu scene tests; a test may start the Menu of another build (Inspector values, as Scenes.MenuBuild).</summary>
+/// <summary>Menu scene tests; a test may start the Menu of another build (Inspector values, as Scenes.Inspector).</summary>
 public abstract class MenuTest : HostTest
 {
     protected static void Build(params (string field, object value)[] values)
     {
-        foreach (var (field, value) in values) Scenes.MenuBuild[field] = value;
+        foreach (var (field, value) in values) Scenes.Inspector[field] = value;
     }
 
     protected static LevelChanger Menu => UnityEngine.Object.FindObjectOfType<LevelChanger>();
@@ -16,7 +16,7 @@ public abstract class MenuTest : HostTest
 
     public override void Dispose()
     {
-        Scenes.MenuBuild.Clear();
+        Scenes.Inspector.Clear();
         base.Dispose();
     }
 }
