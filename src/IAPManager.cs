@@ -152,7 +152,7 @@ public class IAPManager : MonoBehaviour
             // SUCCESS! Unlock the content here.
             if (levelChanger != null)
                 levelChanger.purchaseSuccessful();
-            else
+            else if (gameManager)
                 gameManager.purchaseSuccessful();
 
             UpdateUI();

@@ -498,6 +498,7 @@ public class LevelChanger : MonoBehaviour
                 break;
         }
 
+        if (Cars != null && inspectionIndex < Cars.Count && Cars[inspectionIndex] != null) { if (Cars[index] != null) Cars[index].SetActive(false); Cars[inspectionIndex].SetActive(true); handleHasTrailer(); }
         index = inspectionIndex;
         PlayerPrefs.SetInt("PlayerVehicleIndex", index);
         PlayerPrefs.SetInt("numgears", gears);
@@ -906,7 +907,7 @@ public class LevelChanger : MonoBehaviour
     void OnVehicleConfirmDriveHotkeyPressed(InputAction.CallbackContext context)
     {
         if (!isVehiclesSceneActive || isVehicleModePanelShowing) return; 
-        if (vehicleSceneDriveNowButton != null && vehicleSceneDriveNowButton.interactable) { PlayButtonClickSound(); vehicleSceneDriveNowButton.onClick.Invoke(); }
+        if (vehicleSceneDriveNowButton != null && vehicleSceneDriveNowButton.IsActive() && vehicleSceneDriveNowButton.interactable) { PlayButtonClickSound(); vehicleSceneDriveNowButton.onClick.Invoke(); }
     }
 
     public void HandleMenuStartButton() { PlayButtonClickSound(); driveNow(); }
@@ -1387,8 +1388,8 @@ public class LevelChanger : MonoBehaviour
 
     public void purchaseUnsuccessful()
     {
-        if (subdDiscription != null) subdDiscription.text = "Purchase unsuccessful."; 
         PurchaseFetched(); 
+        if (subdDiscription != null) subdDiscription.text = "Purchase unsuccessful."; 
     }
 
     public void PurchaseFetched() 

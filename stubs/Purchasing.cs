@@ -109,8 +109,16 @@ namespace UnityEngine.Purchasing
 
     public class StoreController
     {
-        /// <summary>False by default; only a test sets it, to have purchases paid.</summary>
-        public static bool PayForTests;
+        /// <summary>
+        /// False by default; only a test sets it, to have purchases paid. Setting it back to false takes back the
+        /// receipts of those purchases, so that no later test finds them.
+        /// </summary>
+        public static bool PayForTests
+        {
+            get => pay;
+            set { pay = value; if (!value) foreach (Product p in OfflineStore.Catalogue) { p.hasReceipt = false; p.receipt = null; } }
+        }
+        private static bool pay;
 
         private readonly List<Product> fetched = new List<Product>();
         private bool connected;
