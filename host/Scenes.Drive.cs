@@ -28,7 +28,7 @@ public static partial class Scenes
         holder.AddComponent<AudioSource>();
         var gm = holder.AddComponent<GameManager>();
         var levelChanger = holder.AddComponent<LevelChanger>();
-        var scripts = new List<Component> { gm, levelChanger, holder.AddComponent<TrialManager>(), holder.AddComponent<TTSWrapper>(),
+        var scripts = new List<Component> { gm, levelChanger, holder.AddComponent<TrialManager>(), Make<TTSWrapper>(),
             holder.AddComponent<TrailerManager>(), holder.AddComponent<RCC_InputManager>(),
             Make<CarTweakerUI>(), Make<CcManager>(), Make<DraggableShifter>(), Make<InclineStart>(), Make<MiniMapComponent>(),
             Make<SwipeDetector>(), Make<TutorialHandController>(), Make<stopIncline>(), Make<movingOffEnd>(), Make<laneCheck>() };

@@ -65,7 +65,6 @@ public class VehiclesTests : HostTest
             ("call LevelChanger HandleVehicleModePanelBackButton", "Menu", 2, 99),
         })
         {
-            PlayerPrefs.DeleteAll();
             Start("Vehicles");
             Run(commands.Split('|').Append("wait 2").ToArray());
             Assert.Equal((scene, mode, test), (SceneManager.GetActiveScene().name, Pref("mode"), Pref("test")));
