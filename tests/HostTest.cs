@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Linq;
 using UnityEngine;
+using UnityEngine.InputSystem;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -13,6 +14,7 @@ public abstract class HostTest : IDisposable
 
     protected HostTest()
     {
+        foreach (var key in Keyboard.current.allKeys.Where(k => k.isPressed).ToList()) InputSystem.SetKey(key.name, false);
         Engine.Reset();
         Engine.Quiet = true;
         PlayerPrefs.FilePath = prefs;

@@ -77,11 +77,7 @@ namespace UnityEngine.InputSystem
         internal static void Invoke(Delegate handlers, Action<Delegate> call)
         {
             if (handlers == null) return;
-            foreach (var h in handlers.GetInvocationList())
-            {
-                try { call(h); }
-                catch (Exception e) { Debug.LogException(e); }
-            }
+            foreach (var h in handlers.GetInvocationList()) Engine.Safe(() => call(h));
         }
     }
 
