@@ -44,6 +44,7 @@ public static partial class Scenes
         RCC_SceneManager.Instance.activePlayerVehicle = player.GetComponent<RCC_CarControllerV3>();
         SetField(gm, "bikeController", cars[11].GetComponent<MotorcycleController>());
         SetField(gm, "bike1", cars[11]);
+        BikeScene(gm, cars[11].GetComponent<MotorcycleController>(), player);
 
         SetField(gm, "testSPspot", Spot("Test Start", 0, 0));
         SetField(gm, "startposi", new List<Transform> { Spot("Start 1", 0, 0), Spot("Start 2", 40, 0), Spot("Start 3", 80, 0) });
@@ -121,6 +122,7 @@ public static partial class Scenes
         bike.WheelConfig.WheelFront = Child(bike.WheelConfig.AxleFront.gameObject, "WheelFront", Vector3.zero);
         bike.WheelConfig.WheelBack = Child(bike.WheelConfig.AxleBack.gameObject, "WheelBack", Vector3.zero);
         bike.Settings.CenterOfMassTarget = Child(go, "CenterOfMass", new Vector3(0, 0.4f, 0));
+        BikeParts(bike, body);
         return go;
     }
 

@@ -185,7 +185,7 @@ public class MotorbikeCamera : MonoBehaviour
         // Pitch stays within verticalLookMinMax, which is -20 to 80 degrees by default.
         lookY = Mathf.Clamp(lookY, verticalLookMinMax.x, verticalLookMinMax.y);
 
-        var rotation = Quaternion.Euler(lookY, lookX, 0);
+        var rotation = Quaternion.Euler(lookY, target.eulerAngles.y + lookX, 0);
         // With pitch 15, distance 5 and height 2, this is 5 m back along the view direction plus 2
         // m straight up.
         Vector3 desiredPosition = target.position - rotation * Vector3.forward * distance + Vector3.up * height;
@@ -273,7 +273,7 @@ public class MotorbikeCamera : MonoBehaviour
     public void ResetCameraLook()
     {
         if (target == null) return;
-        lookX = target.eulerAngles.y;
+        lookX = 0f;
         // A fixed 15-degree pitch starts the follow view slightly above the bike.
         lookY = 15f;
         Debug.Log("Camera look has been reset by event (Bike Reset or 'X' key).");

@@ -285,9 +285,9 @@ public class MotorcycleController : MonoBehaviour
         if (currentIndicatorState != IndicatorState.Off)
         {
             indicatorTimer += Time.deltaTime;
-            // Wraps every 0.5 s while any indicator is on, giving readers a repeating blink phase.
+            // Wraps every 1 s while any indicator is on, giving readers a repeating blink phase.
             // It is held at 0 when off.
-            if (indicatorTimer >= 0.5f)
+            if (indicatorTimer >= 1f)
             {
                 indicatorTimer = 0f;
             }

@@ -183,7 +183,7 @@ public class PolishedBikeControll : MonoBehaviour
         float stabilityFactor = Mathf.Lerp(1f, 0.2f, speedFactor);
         // The righting torque is scaled by mass; the lean torque above is not.
         float normalizedRighting = bikeSetting.selfRightingFactor * myRigidbody.mass;
-        myRigidbody.AddRelativeTorque(Vector3.forward * -errorToUpright * normalizedRighting * stabilityFactor * Time.fixedDeltaTime);
+        myRigidbody.AddRelativeTorque(Vector3.forward * errorToUpright * normalizedRighting * stabilityFactor * Time.fixedDeltaTime);
     }
 
     public void ResetVehicle()
@@ -263,9 +263,9 @@ public class PolishedBikeControll : MonoBehaviour
         tableIndex = Mathf.Clamp(tableIndex, 0, efficiencyTable.Length - 1);
         // The gear ratio sets the sign, so torque is negative in reverse.
         float torque = bikeSetting.bikePower * bikeSetting.gears[currentGear] * efficiencyTable[tableIndex];
-        // Brakes act only in forward gears. In gear 0, brake input goes to the else branch and
-        // drives the bike backwards.
-        if (brakeInput && currentGear > 0)
+        // In forward gears brake input brakes; in gear 0 throttle brakes, and brake input goes to the
+        // else branch and drives the bike backwards.
+        if (currentGear > 0 ? brakeInput : accelInput > 0 && !brakeInput)
         {
             ApplyBrakeTorque(bikeSetting.brakePower);
             bikeWheels.wheelBack.motorTorque = 0;
@@ -324,8 +324,6 @@ public class PolishedBikeControll : MonoBehaviour
         // RPM times 6 gives degrees per second.
         wheelSpinAngle = Mathf.Repeat(wheelSpinAngle + wheelCollider.rpm * 6f * Time.deltaTime, 360f);
         wheelTransform.rotation = wheelRotation;
-        // Spin is added around the local x axis after the collider pose is copied.
-        wheelTransform.Rotate(wheelSpinAngle, 0, 0, Space.Self);
     }
 
     private void UpdateEffects()

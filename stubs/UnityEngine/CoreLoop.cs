@@ -122,6 +122,8 @@ namespace UnityEngine
         public const float FrameTime = 0.02f;
         public static event Action FixedStep;
         public static event Action FrameStart;
+        /// <summary>The animation update: after Update, coroutines and invokes, before LateUpdate.</summary>
+        public static event Action AnimationStep;
         public static bool Loading { get; private set; }
         public static bool InFrame { get; private set; }
         /// <summary>Exceptions thrown by scripts and caught by the loop, as the engine's console would show them.</summary>
@@ -237,6 +239,7 @@ namespace UnityEngine
                 CallAll("Update");
                 Resume(Ready);
                 RunInvokes();
+                Safe(() => AnimationStep?.Invoke());
                 CallAll("LateUpdate");
                 Resume(c => c.wait is WaitForEndOfFrame);
                 foreach (var d in doomed.ToArray())

@@ -309,8 +309,8 @@ namespace UnityEngine
 
     // ---- animation ----------------------------------------------------------------------------------------
 
-    /// <summary>Holds parameters and IK goals. Each frame (at Engine.FrameStart) every active, enabled
-    /// Animator sends OnAnimatorIK(0) to its GameObject's scripts (the IK pass), and runs the trigger events
+    /// <summary>Holds parameters and IK goals. Each frame every active, enabled Animator sends OnAnimatorIK(0) to
+    /// its GameObject's scripts after Update (the IK pass), and at Engine.FrameStart runs the trigger events
     /// registered with AddTriggerEvent (the stand-in for a clip's animation event).</summary>
     public class Animator : Behaviour
     {
@@ -319,7 +319,7 @@ namespace UnityEngine
         Dictionary<string, (float delay, string function)> triggerEvents = new();
         List<(float left, string function)> pending = new();
 
-        static Animator() => Engine.FrameStart += Tick;
+        static Animator() { Engine.FrameStart += Tick; Engine.AnimationStep += IKPass; }
 
         protected internal override void OnCloned(Object source)
         {
@@ -365,13 +365,18 @@ namespace UnityEngine
         public void SetLookAtPosition(Vector3 lookAtPosition) => this.lookAtPosition = lookAtPosition;
         public void SetLookAtWeight(float weight) => lookAtWeight = Math.Clamp(weight, 0f, 1f);
 
+        static void IKPass()
+        {
+            foreach (Animator a in Object.FindObjectsOfType<Animator>())
+                if (a.isActiveAndEnabled) Engine.Safe(() => a.gameObject.SendMessage("OnAnimatorIK", 0, SendMessageOptions.DontRequireReceiver));
+        }
+
         static void Tick()
         {
             foreach (Animator a in Object.FindObjectsOfType<Animator>())
             {
                 if (!a.isActiveAndEnabled) continue;
                 var me = a;
-                Engine.Safe(() => me.gameObject.SendMessage("OnAnimatorIK", 0, SendMessageOptions.DontRequireReceiver));
                 if (a.pending.Count == 0) continue;
                 float dt = Time.deltaTime * a.speed;
                 var due = new List<string>();

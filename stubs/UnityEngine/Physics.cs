@@ -73,8 +73,8 @@ namespace UnityEngine
         public float mass { get; set; } = 20f;
         public float suspensionDistance { get; set; } = 0.3f;
         public JointSpring suspensionSpring { get; set; }
-        public WheelFrictionCurve forwardFriction { get; set; }
-        public WheelFrictionCurve sidewaysFriction { get; set; }
+        public WheelFrictionCurve forwardFriction { get; set; } = new() { extremumSlip = 0.4f, extremumValue = 1f, asymptoteSlip = 0.8f, asymptoteValue = 0.5f, stiffness = 1f };
+        public WheelFrictionCurve sidewaysFriction { get; set; } = new() { extremumSlip = 0.2f, extremumValue = 1f, asymptoteSlip = 0.5f, asymptoteValue = 0.75f, stiffness = 1f };
         public float forceAppPointDistance { get; set; }
         public float wheelDampingRate { get; set; } = 0.25f;
         public Vector3 center { get; set; }
@@ -110,7 +110,9 @@ namespace UnityEngine
         protected internal override void OnCloned(Object source) { if (((WheelCollider)source).Driven) driven.Add(this); }
         bool Driven => driven.Contains(this);
 
-        /// <summary>Bicycle model for script-driven wheels: drive and brake along the body's forward, no side slip, yaw from steering.</summary>
+        /// <summary>Bicycle model for script-driven wheels: drive and brake along the body's forward, each wheel's force held
+        /// within its grip (forward friction extremum times stiffness on its share of the weight), no side slip, yaw from
+        /// steering within the sideways grip.</summary>
         internal static void Drive(float dt)
         {
             driven.RemoveWhere(w => !w);
@@ -120,24 +122,28 @@ namespace UnityEngine
                 if (rb == null || rb.isKinematic || !rb.gameObject.activeInHierarchy) continue;
                 var wheels = rb.GetComponentsInChildren<WheelCollider>().Where(w => w.Live).ToArray();
                 Transform t = rb.transform; Vector3 fwd = t.forward, up = t.up, v = rb.linearVelocity;
-                float vf = Vector3.Dot(v, fwd), force = 0, brakeForce = 0, steerSum = 0, lo = float.MaxValue, hi = float.MinValue;
+                float vf = Vector3.Dot(v, fwd), force = 0, brakeForce = 0, steerSum = 0, sideGrip = 0, lo = float.MaxValue, hi = float.MinValue;
                 int steered = 0;
+                float m = Mathf.Max(rb.mass, 0.001f), load = m * Physics.gravity.magnitude / wheels.Length;
                 foreach (var w in wheels)
                 {
-                    float r = Mathf.Max(w.radius, 0.01f);
-                    force += w.motor / r; brakeForce += Mathf.Abs(w.brake) / r;
+                    float r = Mathf.Max(w.radius, 0.01f), grip = w.forwardFriction.extremumValue * w.forwardFriction.stiffness * load;
+                    force += Mathf.Clamp(w.motor / r, -grip, grip); brakeForce += Mathf.Min(Mathf.Abs(w.brake) / r, grip);
                     if (w.steer != 0) { steerSum += w.steer; steered++; }
+                    sideGrip += w.sidewaysFriction.extremumValue * w.sidewaysFriction.stiffness / wheels.Length;
                     float along = Vector3.Dot(w.transform.position - t.position, fwd);
                     lo = Mathf.Min(lo, along); hi = Mathf.Max(hi, along);
                 }
-                float m = Mathf.Max(rb.mass, 0.001f);
                 vf += force / m * dt;
                 vf = Mathf.MoveTowards(vf, 0, brakeForce / m * dt);
                 rb.linearVelocity = fwd * vf + up * Vector3.Dot(v, up);
                 float wheelbase = hi - lo;
-                if (steered > 0 && wheelbase > 0.1f)
+                if (wheelbase > 0.1f)
                 {
-                    float yaw = vf * Mathf.Tan(steerSum / steered * Mathf.Deg2Rad) / wheelbase;
+                    // Straight wheels hold the heading; the turn's side acceleration (speed times yaw rate) stays within the tyres' grip.
+                    float yaw = vf * Mathf.Tan((steered > 0 ? steerSum / steered : 0) * Mathf.Deg2Rad) / wheelbase;
+                    float yawGrip = sideGrip * Physics.gravity.magnitude / Mathf.Max(Mathf.Abs(vf), 0.1f);
+                    yaw = Mathf.Clamp(yaw, -yawGrip, yawGrip);
                     var w0 = rb.angularVelocity;
                     rb.angularVelocity = w0 - up * Vector3.Dot(w0, up) + up * yaw;
                 }
