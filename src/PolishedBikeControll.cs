@@ -263,9 +263,9 @@ public class PolishedBikeControll : MonoBehaviour
         tableIndex = Mathf.Clamp(tableIndex, 0, efficiencyTable.Length - 1);
         // The gear ratio sets the sign, so torque is negative in reverse.
         float torque = bikeSetting.bikePower * bikeSetting.gears[currentGear] * efficiencyTable[tableIndex];
-        // In forward gears brake input brakes; in gear 0 throttle brakes, and brake input goes to the
-        // else branch and drives the bike backwards.
-        if (currentGear > 0 ? brakeInput : accelInput > 0 && !brakeInput)
+        // Brakes act only in forward gears. In gear 0, brake input goes to the else branch and
+        // drives the bike backwards.
+        if (brakeInput && currentGear > 0)
         {
             ApplyBrakeTorque(bikeSetting.brakePower);
             bikeWheels.wheelBack.motorTorque = 0;
