@@ -23,6 +23,7 @@ public static class Host
         string line;
         while (!Application.QuitRequested && (line = Console.ReadLine()) != null)
             if (!Execute(line)) break;
+        Engine.Reset(); // quitting disables and destroys the scene's objects, as the engine does (their OnDisable saves)
         PlayerPrefs.Save();
     }
 

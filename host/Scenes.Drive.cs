@@ -28,10 +28,24 @@ public static partial class Scenes
         holder.AddComponent<AudioSource>();
         var gm = holder.AddComponent<GameManager>();
         var levelChanger = holder.AddComponent<LevelChanger>();
-        var scripts = new List<Component> { gm, levelChanger, holder.AddComponent<TrialManager>(), holder.AddComponent<TTSWrapper>(),
+        var scripts = new List<Component> { gm, levelChanger, Make<TrialManager>(), Make<TTSWrapper>(),
             holder.AddComponent<TrailerManager>(), holder.AddComponent<RCC_InputManager>(),
             Make<CarTweakerUI>(), Make<CcManager>(), Make<DraggableShifter>(), Make<InclineStart>(), Make<MiniMapComponent>(),
             Make<SwipeDetector>(), Make<TutorialHandController>(), Make<stopIncline>(), Make<movingOffEnd>(), Make<laneCheck>() };
+        var store = Make<IAPManager>();
+        scripts.AddRange(new Component[] { store, Make<LicenseManager>() });
+        var lockedSign = new GameObject("lockedSign"); // the inactive sign GameManager copies over each road sign for free users
+        lockedSign.SetActive(false);
+        lockedSign.AddComponent<BoxCollider>().isTrigger = true;
+        scripts.Add(lockedSign.AddComponent<lockedSign>());
+        SetField(gm, "lockedSign", lockedSign);
+        SetField(gm, "signObjs", new List<GameObject> { new GameObject("Road Sign") });
+        foreach (var name in new[] { "highWayBlock1", "highWayBlock2", "tempTurnRightNo", "canceSubPanel" }) // shown only once premium is locked
+        {
+            var hidden = new GameObject(name);
+            hidden.SetActive(false);
+            SetField(gm, name, hidden);
+        }
         WireFader(levelChanger);
 
         var cars = driveVehicles.Select((v, i) => i == 11 ? Motorbike(v.name) : Car(v.name, v.mass, v.gears)).ToList();
@@ -56,6 +70,7 @@ public static partial class Scenes
         SetField(gm, "pedestrianPrefabs", new List<GameObject> { Pedestrian() });
 
         Filler.Fill(scripts.ToArray());
+        SetField(store, "levelChanger", null); // in Drive the store reports to GameManager, whose store panel this is
     }
 
     /// <summary>The vehicle GameManager switches on: PlayerVehicleIndex, or by licence code in yard mode.</summary>

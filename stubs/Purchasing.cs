@@ -105,6 +105,14 @@ namespace UnityEngine.Purchasing
             new Product(new ProductDefinition(id, type), new ProductMetadata(price));
 
         internal static Product Find(string id) => Catalogue.FirstOrDefault(p => p.definition.id == id);
+
+        /// <summary>A fresh device for a new test: no receipts, no paying, a new store connection.</summary>
+        internal static void Forget()
+        {
+            foreach (Product p in Catalogue) { p.hasReceipt = false; p.receipt = null; }
+            StoreController.PayForTests = false;
+            UnityIAPServices.Forget();
+        }
     }
 
     public class StoreController
@@ -170,6 +178,7 @@ namespace UnityEngine.Purchasing
     {
         private static StoreController shared;
         public static StoreController StoreController() => shared ??= new StoreController();
+        internal static void Forget() => shared = null;
     }
 
     // Legacy (codeless) API, used by LevelChanger: the same offline store's products.

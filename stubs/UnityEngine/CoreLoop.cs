@@ -203,6 +203,7 @@ namespace UnityEngine
             Time.timeScale = 1f; Time.fixedDeltaTime = 0.02f;
             Application.QuitRequested = false;
             activeScene = new Scene("", -1);
+            Purchasing.OfflineStore.Forget();
         }
 
         public static void Frames(int n) { for (int i = 0; i < n && !Application.QuitRequested; i++) Frame(); }
