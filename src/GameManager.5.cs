@@ -857,7 +857,7 @@ public partial class GameManager : MonoBehaviour
             if (!PCcontrols && interioBtn != null) interioBtn.SetActive(true);
 
 
-            subd = true;
+            subscribed = true;
 
             // Hide all purchase buttons
             if (subBtn != null) subBtn.SetActive(false);
@@ -869,7 +869,7 @@ public partial class GameManager : MonoBehaviour
         {
             // Case 3: Free User OR Expired Local Trial (neither IAP nor local trial active)
 
-            subd = false;
+            subscribed = false;
             LockPremiumFeatures();
 
 

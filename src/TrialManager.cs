@@ -82,7 +82,7 @@ public class TrialManager : MonoBehaviour
 
             // An active trial flag with tempsubtime at 0 or missing means the trial has run out,
             // but the button stays disabled.
-            if (PlayerPrefs.GetInt("tempsubtime") > 0)
+            if (PlayerPrefs.GetInt("tempsub") == 0 && PlayerPrefs.GetFloat("tempsubtime") > 0)
             {
                 if (statusText != null) statusText.text = "Trial is active.";
             }
@@ -237,7 +237,7 @@ public class TrialManager : MonoBehaviour
         PlayerPrefs.SetInt("tempsub", 1);
 
         GameManager gm = FindObjectOfType<GameManager>();
-        if (gm != null) { gm.CheckSubscriptionStatus(); gm.LockPremiumFeatures(); }
+        if (gm != null) gm.CheckSubscriptionStatus();
 
         LevelChanger lc = FindObjectOfType<LevelChanger>();
         if (lc != null) lc.UpdateVehicleUIState();
