@@ -118,6 +118,7 @@ public static class Host
     static void Set(string path, string value)
     {
         var current = Member(path, out var setter);
+        if (current is UnityEngine.UI.Selectable { interactable: false } locked && locked) throw new HostException("cannot set " + path + ": not interactable");
         switch (current)
         {
             case UnityEngine.UI.Toggle t: t.isOn = (bool)Convert(value, typeof(bool)); break;
@@ -139,6 +140,9 @@ public static class Host
         UnityEngine.UI.Text x => $"Text {x.name}: {x.text}",
         TMPro.TMP_Text x => $"Text {x.name}: {x.text}",
         GameObject g => $"GameObject {g.name}: active {g.activeInHierarchy}",
+        Transform t => $"Transform {t.name}: position {t.position}",
+        UnityEngine.UI.Dropdown d => $"Dropdown {d.name}: {d.value}",
+        Behaviour b when b => $"{b.GetType().Name} {b.name}: enabled {b.isActiveAndEnabled}",
         UnityEngine.Object o when !o => "null",
         System.Collections.IEnumerable e and not string => "[" + string.Join(", ", e.Cast<object>().Select(Describe)) + "]",
         _ => v.ToString(),

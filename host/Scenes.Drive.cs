@@ -4,6 +4,7 @@ using System.Linq;
 using TrafficSimulation;
 using UnityEngine;
 using UnityEngine.EventSystems;
+using UnityEngine.UI;
 
 public static partial class Scenes
 {
@@ -28,7 +29,7 @@ public static partial class Scenes
         holder.AddComponent<AudioSource>();
         var gm = holder.AddComponent<GameManager>();
         var levelChanger = holder.AddComponent<LevelChanger>();
-        var scripts = new List<Component> { gm, levelChanger, holder.AddComponent<TrialManager>(), holder.AddComponent<TTSWrapper>(),
+        var scripts = new List<Component> { gm, levelChanger, holder.AddComponent<TrialManager>(), Make<TTSWrapper>(),
             holder.AddComponent<TrailerManager>(), holder.AddComponent<RCC_InputManager>(),
             Make<CarTweakerUI>(), Make<CcManager>(), Make<DraggableShifter>(), Make<InclineStart>(), Make<MiniMapComponent>(),
             Make<SwipeDetector>(), Make<TutorialHandController>(), Make<stopIncline>(), Make<movingOffEnd>(), Make<laneCheck>() };
@@ -56,6 +57,70 @@ public static partial class Scenes
         SetField(gm, "pedestrianPrefabs", new List<GameObject> { Pedestrian() });
 
         Filler.Fill(scripts.ToArray());
+        DriveHud(gm, levelChanger);
+    }
+
+    /// <summary>
+    /// The driving HUD as the scene file holds it: the panels the code opens start hidden (the pause menu with its
+    /// buttons), the dropdowns have their options and the sliders their ranges, the settings controls call their
+    /// handlers, the gear-knob spots lie on an H pattern, notices are not held back by a reset, and the dashboard shows
+    /// the active car's speed, rpm and gear.
+    /// </summary>
+    static void DriveHud(GameManager gm, LevelChanger levelChanger)
+    {
+        foreach (var panel in new[] { "StartPanel", "optionsPanel", "ignitionPanel", "gameOverPanel", "arrivedPanel", "arrivedYardPanel",
+            "arrivedPanelClutchC", "PCcontrolsPanel" })
+            Panel(gm, panel);
+        Panel(gm, "PauseMenuPanel");
+        var pause = ((GameObject)Field(gm, "PauseMenuPanel")).transform;
+        Button(pause, "Resume", gm.togglePause);
+        Button(pause, "Restart", levelChanger.Restart);
+        Button(pause, "Main Menu", levelChanger.FadeToNextLevelDDD);
+        ((Button)Field(gm, "retestGameOverBtn")).onClick.AddListener(gm.resetAfterGameOver);
+        ((Button)Field(gm, "retestGameOverBtn")).transform.SetParent(((GameObject)Field(gm, "gameOverPanel")).transform);
+        Button(((GameObject)Field(gm, "arrivedPanel")).transform, "Drive Again", levelChanger.Restart);
+
+        ((Dropdown)Field(gm, "Difficulty")).AddOptions(new List<string> { "Beginner", "Intermediate", "Advanced" });
+        foreach (var dropdown in new[] { "mddown", "controller" })
+            ((Dropdown)Field(gm, dropdown)).AddOptions(new List<string> { "Buttons", "Steering wheel", "Slider" });
+        var aiCars = (Slider)Field(gm, "numberOfAIcarsSlider");
+        aiCars.wholeNumbers = true;
+        aiCars.maxValue = 20;
+        var speed = (Slider)Field(gm, "wholeGameTimeScaleSlider");
+        speed.minValue = 0.25f;
+        speed.maxValue = 2f;
+        speed.value = 1f;
+        ((Slider)Field(gm, "beltSlider")).maxValue = 50f; // the belt slides in from 43.4 (retractValue)
+
+        ((Dropdown)Field(gm, "Difficulty")).onValueChanged.AddListener(_ => gm.DifficultyChange());
+        aiCars.onValueChanged.AddListener(_ => gm.adjustNumberOfAIcars());
+        speed.onValueChanged.AddListener(_ => gm.WholeGameTimeScale());
+        foreach (var (toggle, handler) in new (string, Action)[] { ("trafficToggle", gm.toggleTraffic), ("pedToggle", gm.togglePedestrians),
+            ("mirrorsToggler", gm.mirrorsToggle), ("carMirrorsToggle", gm.toogleRenderMirrors), ("observationCheckToggle", gm.ToggleObservationCheck),
+            ("useWarningToggle", gm.toggleAccCount), ("enableTTSToggle", gm.ToggleTTS), ("AutomaticClutchToggle", gm.toggleClutchType),
+            ("StallToggle", gm.toggleEngineStall), ("StartInCarToggle", gm.startInCarToggle) })
+            ((Toggle)Field(gm, toggle)).onValueChanged.AddListener(_ => handler());
+
+        string[] gears = { "gNSprite", "g1Sprite", "g2Sprite", "g3Sprite", "g4Sprite", "g5Sprite", "g6Sprite", "gRSprite" };
+        for (int i = 0; i < gears.Length; i++)
+            ((Image)Field(gm, gears[i])).transform.position = i == 0 ? Vector3.zero : new Vector3(((i - 1) / 2 - 1) * 40, i % 2 == 1 ? 60 : -60, 0);
+        SetField(gm, "isResetting", false);
+        SetField(gm, "laneTrans", null); // the lane the car is in: set by the lane triggers
+
+        var dashboard = new GameObject("Dashboard").AddComponent<RCC_UIDashboardDisplay>();
+        dashboard.KMHLabel = Make<Text>("KMHLabel");
+        dashboard.RPMLabel = Make<Text>("RPMLabel");
+        dashboard.GearLabel = Make<Text>("GearLabel");
+        dashboard.leftIndicator = Make<Image>("leftIndicator");
+        dashboard.rightIndicator = Make<Image>("rightIndicator");
+        dashboard.Headlights = Make<Image>("Headlights");
+    }
+
+    static void Button(Transform parent, string name, UnityEngine.Events.UnityAction click)
+    {
+        var button = new GameObject(name, typeof(RectTransform)).AddComponent<Button>();
+        button.transform.SetParent(parent);
+        button.onClick.AddListener(click);
     }
 
     /// <summary>The vehicle GameManager switches on: PlayerVehicleIndex, or by licence code in yard mode.</summary>
@@ -89,10 +154,13 @@ public static partial class Scenes
         go.AddComponent<Rigidbody>().mass = mass;
         var body = go.AddComponent<BoxCollider>();
         body.size = mass > 5000 ? new Vector3(2.5f, 3.2f, 9f) : new Vector3(1.8f, 1.5f, 4.2f);
-        go.AddComponent<RCC_CarControllerV3>().totalGears = gears;
+        var controller = go.AddComponent<RCC_CarControllerV3>();
+        controller.totalGears = gears;
+        controller.runEngineAtAwake = false; // the learner starts the engine (key or start button)
         go.AddComponent<BCG_EnterExitVehicle>();
         var data = go.AddComponent<forTheCar>();
         data.carMainCollider = body;
+        SetField(data, "canBlindSpot", mass < 5000); // heavy vehicles are observed through their mirrors
         data.getInPos = Child(go, "GetInPos", new Vector3(-1.2f, 0, 0));
         data.carFrontTip = Child(go, "FrontTip", new Vector3(0, 0, body.size.z / 2));
         data.mirrors = Cameras(go, "Mirrors", "Left", "Right", "Rear");

@@ -133,7 +133,7 @@ public partial class GameManager : MonoBehaviour
         // spot.
         uTurnObj.transform.position = playerTransform.position;
         carTweakerUI.targetCarController = playerVeh;
-        if (!physicalSteeringWheel && playerVeh.AutomaticGear)
+        if (!physicalSteeringWheel && autoTranny.isOn)
         {
             ParkGear();
         }

@@ -237,7 +237,7 @@ public class TrialManager : MonoBehaviour
         PlayerPrefs.SetInt("tempsub", 1);
 
         GameManager gm = FindObjectOfType<GameManager>();
-        if (gm != null) { gm.CheckSubscriptionStatus(); gm.LockPremiumFeatures(); }
+        if (gm != null) { gm.CheckSubscriptionStatus(); }
 
         LevelChanger lc = FindObjectOfType<LevelChanger>();
         if (lc != null) lc.UpdateVehicleUIState();

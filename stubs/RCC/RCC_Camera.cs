@@ -20,6 +20,7 @@ public class RCC_Camera : MonoBehaviour
         RCC_InputManager.OnChangeCamera += ChangeCamera;
         RCC_InputManager.OnLookBack += RCC_InputManager_OnLookBack;
         RCC_InputManager.OnLookBehind += RCC_InputManager_OnLookBehind;
+        RCC_InputManager.OnResetCamera += ResetCameraVariables;
     }
 
     void OnDisable()
@@ -27,6 +28,7 @@ public class RCC_Camera : MonoBehaviour
         RCC_InputManager.OnChangeCamera -= ChangeCamera;
         RCC_InputManager.OnLookBack -= RCC_InputManager_OnLookBack;
         RCC_InputManager.OnLookBehind -= RCC_InputManager_OnLookBehind;
+        RCC_InputManager.OnResetCamera -= ResetCameraVariables;
     }
 
     public void ChangeCamera() => cameraMode = cameraMode == CameraMode.TPS ? CameraMode.FPS : CameraMode.TPS;

@@ -16,8 +16,12 @@ public class RCC_CarControllerV3 : MonoBehaviour
     /// <summary>When set (or when this is not the scene's active player vehicle) the inputs are not read from RCC_InputManager.</summary>
     public bool externalController;
     public bool runEngineAtAwake = true, engineRunning, isStalled;
-    /// <summary>The engine stalls when the clutch is up in gear and the wheels turn the engine too slowly (manual clutch only).</summary>
-    public bool canStall = true;
+    /// <summary>
+    /// The engine stalls when the clutch is up in gear and the wheels turn the engine too slowly (manual clutch only), if
+    /// the game's stall setting (GameManager.canStall) allows it: the scripts keep that setting and never pass it to the car.
+    /// </summary>
+    bool CanStall => game && game.canStall;
+    GameManager game;
     public float throttleInput, brakeInput, steerInput, handbrakeInput;
     /// <summary>Clutch pedal: 0 = released (engaged), 1 = pressed (disengaged). Driven by the car when the clutch is automatic.</summary>
     public float clutchInput;
@@ -41,6 +45,7 @@ public class RCC_CarControllerV3 : MonoBehaviour
     public float keyboardThrottleSmoothing = 0.3f, keyboardBrakeSmoothing = 0.3f;
     public float fuelTankCapacity = 62f, fuelTank = 62f, fuelConsumptionRate = 0.0015f;
     public IndicatorsOn indicatorsOn;
+    public bool lowBeamHeadLightsOn, highBeamHeadLightsOn;
     public RCC_TruckTrailer attachedTrailer;
 
     float stallTimer;
@@ -49,6 +54,7 @@ public class RCC_CarControllerV3 : MonoBehaviour
 
     void Awake()
     {
+        game = FindObjectOfType<GameManager>();
         if (Rigid.mass <= 1f) rigid.mass = 1350f;
         if (gears == null || gears.Length == 0) InitGears();
         totalGears = gears.Length;
@@ -76,6 +82,8 @@ public class RCC_CarControllerV3 : MonoBehaviour
         RCC_InputManager.OnGearShiftDown += InputGearDown;
         RCC_InputManager.OnHandbrake += InputHandbrake;
         RCC_InputManager.OnTrailerDetach += InputDetach;
+        RCC_InputManager.OnLowBeamHeadlights += InputLowBeam;
+        RCC_InputManager.OnHighBeamHeadlights += InputHighBeam;
     }
 
     void OnDisable()
@@ -88,6 +96,8 @@ public class RCC_CarControllerV3 : MonoBehaviour
         RCC_InputManager.OnGearShiftDown -= InputGearDown;
         RCC_InputManager.OnHandbrake -= InputHandbrake;
         RCC_InputManager.OnTrailerDetach -= InputDetach;
+        RCC_InputManager.OnLowBeamHeadlights -= InputLowBeam;
+        RCC_InputManager.OnHighBeamHeadlights -= InputHighBeam;
     }
 
     bool IsPlayer => !externalController && RCC_SceneManager.Instance.activePlayerVehicle == this;
@@ -99,6 +109,8 @@ public class RCC_CarControllerV3 : MonoBehaviour
     void InputGearDown() { if (IsPlayer && !automaticGear && !NGear && direction > 0 && currentGear > 0) RequestManualGear(currentGear - 1); }
     void InputHandbrake() { if (!IsPlayer) return; pbrakeon = !pbrakeon; handbrakeInput = pbrakeon ? 1f : 0f; }
     void InputDetach() { if (IsPlayer) DetachTrailer(); }
+    void InputLowBeam() { if (IsPlayer) lowBeamHeadLightsOn = !lowBeamHeadLightsOn; }
+    void InputHighBeam() { if (IsPlayer) highBeamHeadLightsOn = !highBeamHeadLightsOn; }
 
     public void StartEngine()
     {
@@ -203,7 +215,7 @@ public class RCC_CarControllerV3 : MonoBehaviour
         tractionRPM = spin > 0f ? Mathf.Max(drivelineRPM, engineRPM) : drivelineRPM;
 
         // Stall: clutch mostly up in gear while the wheels turn the engine far below idle for too long.
-        if (engineRunning && canStall && !autoClutch && inGear && c > 0.8f && drivelineRPM < minEngineRPM * 0.4f)
+        if (engineRunning && CanStall && !autoClutch && inGear && c > 0.8f && drivelineRPM < minEngineRPM * 0.4f)
         {
             stallTimer += dt;
             if (stallTimer > 0.25f + throttleInput * 0.75f) { KillEngine(); isStalled = true; }
