@@ -106,6 +106,7 @@ public static partial class Scenes
             ((Image)Field(gm, gears[i])).transform.position = i == 0 ? Vector3.zero : new Vector3(((i - 1) / 2 - 1) * 40, i % 2 == 1 ? 60 : -60, 0);
         SetField(gm, "isResetting", false);
         SetField(gm, "laneTrans", null); // the lane the car is in: set by the lane triggers
+        gm.lookSpeed = 50; // a side glance slows by 5°/s²: from 50°/s it reaches lookMax (100°) in about 2 s
 
         var dashboard = new GameObject("Dashboard").AddComponent<RCC_UIDashboardDisplay>();
         dashboard.KMHLabel = Make<Text>("KMHLabel");

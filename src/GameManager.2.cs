@@ -534,7 +534,7 @@ public partial class GameManager : MonoBehaviour
         // --- Queue and Process ---
         if (!isDisplayingNotice)
         {
-            StartCoroutine(ProcessNoticeQueue());
+            StartCoroutine("ProcessNoticeQueue");
         }
 
     }
@@ -547,7 +547,7 @@ public partial class GameManager : MonoBehaviour
 
         if (!isDisplayingNotice)
         {
-            StartCoroutine(ProcessNoticeQueue());
+            StartCoroutine("ProcessNoticeQueue");
         }
     }
 

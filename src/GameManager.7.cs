@@ -293,12 +293,11 @@ public partial class GameManager : MonoBehaviour
     public void TriggerLookBack(bool isPressed)
     {
         RCC_InputManager.InvokeLookBack(isPressed);
-        // The message reports the right blind spot while setting leftBlindSpotChecked.
-        // HandleTurningSequence reads rightBlindSpotChecked for steering right, so this pairing
-        // decides which turn passes.
-        if (isPressed && !leftBlindSpotChecked)  // if pressed and not already clicked
+        // Look back is the right shoulder glance; HandleTurningSequence reads
+        // rightBlindSpotChecked for steering right.
+        if (isPressed && !rightBlindSpotChecked)  // if pressed and not already clicked
         {
-            leftBlindSpotChecked = true;
+            rightBlindSpotChecked = true;
         showGenNoticeFree("Right Blind Spot Checked!");
             
         }
@@ -307,11 +306,10 @@ public partial class GameManager : MonoBehaviour
     public void TriggerLookBehind(bool isPressed)
     {
         RCC_InputManager.InvokeLookBehind(isPressed);
-        // This sets rightBlindSpotChecked, which HandleTurningSequence requires for steering right
-        // (steerInput > 0).
-        if (isPressed && !rightBlindSpotChecked) // if pressed and not already clicked
+        // Look behind is the left shoulder glance, for steering left.
+        if (isPressed && !leftBlindSpotChecked) // if pressed and not already clicked
         {
-            rightBlindSpotChecked = true;
+            leftBlindSpotChecked = true;
         showGenNoticeFree("Left Blind Spot Checked!");
 
         }

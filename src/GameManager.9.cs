@@ -1133,9 +1133,9 @@ public partial class GameManager : MonoBehaviour
                 failedToAutoCancelIndicator = false;
             }
         }
-        // Stopping by name affects only a coroutine started with the same name string. The queue
-        // is cleared after the stop so no pending notice appears after the reset, and
-        // isDisplayingNotice is cleared so the next notice can start.
+        // The notice loop is stopped by the name it is started with. The queue is cleared after
+        // the stop so no pending notice appears after the reset, and isDisplayingNotice is
+        // cleared so the next notice can start.
         StopCoroutine("ProcessNoticeQueue");
         noticeQueue.Clear();
         StopAllSpeech();

@@ -777,7 +777,7 @@ public partial class GameManager
 
     public void WholeGameTimeScale()
     {
-        Time.timeScale = wholeGameTimeScaleSlider.value;
+        Time.timeScale = isPaused ? 0f : wholeGameTimeScaleSlider.value;
     }
 
     public void ToggleFuelConsumption()

@@ -28,6 +28,10 @@ public class DriveTests : HostTest
     [Fact]
     public void EachSessionStartsWithTheCarAtItsStartSpot()
     {
+        Start("Vehicles");
+        Run("key 1 down", "key 1 up", "key enter down", "key enter up", "wait 3");
+        Assert.True(SceneManager.GetActiveScene().name == "Drive" && Game.mode == 1 && Car.gameObject.activeSelf);
+
         Start("Drive", ("mode", 1), ("dif", 0));
         Run("wait 1.5");
         Assert.True(Active("StartPanel"));
@@ -70,6 +74,23 @@ public class DriveTests : HostTest
         Press("n");
         Assert.True(Car.NGear && Shown("GearLabel: N"));
         Assert.Empty(Engine.Errors);
+    }
+
+    [Fact]
+    public void TheKeyStartGoesThroughTheIgnitionPanel()
+    {
+        Start("Drive", ("mode", 1), ("dif", 0), ("k53start", 1));
+        Run("wait 1.5", "call GameManager CloseStartPanelAndStartGame");
+        Press("2");
+        Assert.Equal(GameManager.IgnitionState.LockState, Game.ignitionState);
+        Run("call GameManager startEngine");
+        Press("2");
+        Assert.Equal(GameManager.IgnitionState.ACState, Game.ignitionState);
+        Press("3");
+        Press("4");
+        Assert.True(Car.engineRunning && Game.ignitionState == GameManager.IgnitionState.OnState);
+        Run("wait 2.5");
+        Assert.False(Active("ignitionPanel"));
     }
 
     [Fact]
@@ -126,6 +147,9 @@ public class DriveTests : HostTest
         Assert.False(Field<bool>(Game, "isAutoObserving"));
         Press("v");
         Assert.Equal(RCC_Camera.CameraMode.FPS, Object.FindObjectOfType<RCC_Camera>().cameraMode);
+        Run("call GameManager lookBothSides", "wait 6", "call GameManager TriggerLookBack true");
+        Assert.True(Field<bool>(Game, "checkedLeft") && Field<bool>(Game, "checkedRight"));
+        Assert.True(Field<bool>(Game, "rightBlindSpotChecked") && !Field<bool>(Game, "leftBlindSpotChecked") && Shown("Right Blind Spot Checked!"));
 
         Run("wait 10", "enter laneCheck");
         Press("h");
@@ -142,11 +166,12 @@ public class DriveTests : HostTest
         Run("wait 16");
         Assert.True(Shown("accCountText: 6/7") && !Active("gameOverPanel"));
         Press("h");
-        Run("wait 3");
+        Run("wait 2.3");
         Assert.True(Active("gameOverPanel") && Shown("You have exceeded the warnings threshhold of 7"));
         Press("enter");
-        Run("wait 2");
+        Run("wait 3.5");
         Assert.True(!Active("gameOverPanel") && !Game.gameEnded && Shown("accCountText: 0/7"));
+        Assert.True(Shown("genNotices: Task: Defensively drive")); // not blanked by the notice loop the retest stopped
         Assert.Empty(Engine.Errors);
     }
 
@@ -178,7 +203,9 @@ public class DriveTests : HostTest
             "set GameManager.pedToggle true", "set GameManager.mirrorsToggler true", "set GameManager.carMirrorsToggle true",
             "set GameManager.observationCheckToggle false", "set GameManager.useWarningToggle true", "set GameManager.enableTTSToggle false",
             "set GameManager.AutomaticClutchToggle false", "set GameManager.StallToggle true", "set GameManager.StartInCarToggle false",
-            "set GameManager.wholeGameTimeScaleSlider 1.5", "key escape down", "key escape up");
+            "set GameManager.wholeGameTimeScaleSlider 1.5");
+        Assert.Equal(0, Time.timeScale);
+        Run("key escape down", "key escape up");
         Assert.Equal(1.5f, Time.timeScale);
         Run("call LevelChanger Restart", "wait 2");
         Assert.True(Game.Difficulty.value == 2 && Game.trafficToggle.isOn && Game.pedToggle.isOn && Game.minNumberOfAICars == 4);
