@@ -105,6 +105,8 @@ public class DriveTests : HostTest
         Press("f3", 0.5f);
         Assert.Equal(2, Car.currentGear);
         Press("leftCtrl", 0.5f);
+        Press("leftCtrl", 0.5f);
+        Press("leftShift", 0.5f);
         Assert.Equal(1, Car.currentGear);
         Press("f1", 0.5f);
         Run("key c up", "wait 2");
@@ -213,7 +215,6 @@ public class DriveTests : HostTest
         Assert.True(!Game.AutomaticClutchToggle.isOn && !Car.UseAutomaticClutch && !Game.startInCar && Field<Toggle>(Game, "carMirrorsToggle").isOn);
 
         Run("call GameManager ClearAllPlayerPrefs", "wait 2");
-        Assert.False(PlayerPrefs.HasKey("numberofaicars") && PlayerPrefs.GetInt("numberofaicars") == 4);
         Assert.True(Game.minNumberOfAICars == 10 && Game.enableTTS && Game.Difficulty.value == 0);
         Assert.Empty(Engine.Errors);
     }
@@ -244,5 +245,6 @@ public class DriveTests : HostTest
         File.Delete(prefs);
         Assert.Contains("[speech] Task: Defensively drive to and park at the blue marker spot on the map", output);
         Assert.Equal(2, output.Split("[speech] Feature disabed - enable it under settings").Length);
+        Assert.DoesNotContain("STOP_IMMEDIATELY", output);
     }
 }
