@@ -8,15 +8,6 @@ using UnityEngine.UI;
 
 public static partial class Scenes
 {
-    /// <summary>The player's vehicles by index, as LevelChanger and GameManager number them: 6 is the Code 10 truck,
-    /// 10 the Code 14 truck with its trailer, 11 the motorbike.</summary>
-    static readonly (string name, float mass, int gears)[] driveVehicles =
-    {
-        ("Hatchback", 1100, 5), ("Sedan", 1300, 5), ("Hatchback Sport", 1200, 6), ("Bakkie", 1600, 5), ("SUV", 1900, 6),
-        ("Minibus", 2200, 5), ("Truck", 7500, 6), ("Bus", 11000, 6), ("Tipper", 12000, 6), ("Rigid Truck", 14000, 6),
-        ("Articulated Truck", 16000, 6), ("Motorbike", 200, 6),
-    };
-
     static void BuildDrive()
     {
         new GameObject("EventSystem").AddComponent<EventSystem>();
@@ -49,7 +40,7 @@ public static partial class Scenes
         }
         WireFader(levelChanger);
 
-        var cars = driveVehicles.Select((v, i) => i == 11 ? Motorbike(v.name) : Car(v.name, v.mass, v.gears)).ToList();
+        var cars = vehicles.Select((v, i) => i == 11 ? Motorbike(v.name) : Car(v.name, v.weight, v.gears)).ToList(); // as in Vehicles
         scripts.AddRange(cars.Select(c => c.GetComponent<forTheCar>()).Where(c => c));
         SetField(gm, "Cars", cars);
         var player = cars[PlayerIndex()];
