@@ -14,6 +14,7 @@ using UnityEngine.InputSystem;
 public static class Host
 {
     static readonly List<(GameObject zone, Collider other)> contacts = new();
+    static readonly List<Component> spawned = new();
     static readonly Assembly game = typeof(GameManager).Assembly;
 
     public static void Main(string[] args)
@@ -31,6 +32,7 @@ public static class Host
     {
         Scenes.Register();
         contacts.Clear();
+        spawned.Clear();
         Engine.FixedStep -= Stay;
         Engine.FixedStep += Stay;
         Engine.LoadScene(scene);
@@ -55,9 +57,10 @@ public static class Host
                 case "spawn": Spawn(w[1], w.Length > 2 ? w[2] : w[1]); Engine.Frame(); break;
                 case "enter": Trigger(w[1], w.Length > 2 ? w[2] : null, true); Engine.Frame(); break;
                 case "exit": Trigger(w[1], w.Length > 2 ? w[2] : null, false); Engine.Frame(); break;
+                case "hit": Hit(w[1], w.Length > 2 ? w[2] : null); Engine.Frame(); break;
                 case "show": foreach (var s in Show()) Console.WriteLine(s); break;
                 case "quit": return false;
-                default: Console.WriteLine("commands: frames N | wait SECONDS | key KEY down|up | call TYPE METHOD [ARGS] | set TYPE.FIELD VALUE | get TYPE.FIELD | spawn TYPE [NAME] | enter OBJECT [TAG] | exit OBJECT [TAG] | show | quit"); break;
+                default: Console.WriteLine("commands: frames N | wait SECONDS | key KEY down|up | call TYPE METHOD [ARGS] | set TYPE.FIELD VALUE | get TYPE.FIELD | spawn TYPE [NAME] | enter OBJECT [TAG] | exit OBJECT [TAG] | hit OBJECT [TAG] | show | quit"); break;
             }
         }
         catch (Exception e) when (e is HostException or IndexOutOfRangeException or FormatException)
@@ -98,12 +101,12 @@ public static class Host
         return System.Convert.ChangeType(text, t, CultureInfo.InvariantCulture);
     }
 
-    /// <summary>Resolves TYPE.FIELD (a field or property, public or not) to its owner and member.</summary>
+    /// <summary>Resolves TYPE.FIELD (a field or property, public or not; TYPE may be a spawned zone's name) to its owner and member.</summary>
     static object Member(string path, out Action<object> setter)
     {
         int dot = path.IndexOf('.');
         if (dot < 0) throw new HostException("expected TYPE.FIELD");
-        var target = Find(path[..dot]);
+        var target = spawned.FirstOrDefault(c => c && c.name == path[..dot]) ?? Find(path[..dot]);
         var name = path[(dot + 1)..];
         const BindingFlags all = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.FlattenHierarchy;
         for (var t = target.GetType(); t != null; t = t.BaseType)
@@ -144,7 +147,8 @@ public static class Host
         _ => v.ToString(),
     };
 
-    /// <summary>Places a new object carrying the script, with a trigger collider, at the player's position.</summary>
+    /// <summary>Places a new object carrying the script, with a trigger collider, at the player's position; the placed
+    /// scripts' unset references to each other are then filled, as the scene links neighbouring zones.</summary>
     public static Component Spawn(string typeName, string name)
     {
         var type = TypeNamed(typeName);
@@ -154,7 +158,8 @@ public static class Host
         var player = GameObject.FindWithTag("Player");
         if (player) go.transform.position = player.transform.position;
         var c = go.AddComponent(type);
-        Filler.Fill(c);
+        spawned.Add(c);
+        Filler.Fill(spawned.ToArray());
         go.SetActive(true);
         return c;
     }
@@ -170,6 +175,16 @@ public static class Host
         var message = enter ? "OnTriggerEnter" : "OnTriggerExit";
         zone.SendMessage(message, other, SendMessageOptions.DontRequireReceiver);
         if (zoneCollider) other.gameObject.SendMessage(message, zoneCollider, SendMessageOptions.DontRequireReceiver);
+    }
+
+    /// <summary>The player's collider (or one tagged so) collides with OBJECT, as physics would report it to both.</summary>
+    static void Hit(string objectName, string tag)
+    {
+        var target = GameObject.Find(objectName) ?? throw new HostException("no object " + objectName);
+        var other = Other(tag);
+        var velocity = other.attachedRigidbody ? other.attachedRigidbody.linearVelocity : Vector3.zero;
+        target.SendMessage("OnCollisionEnter", new Collision(other, velocity), SendMessageOptions.DontRequireReceiver);
+        if (target.GetComponent<Collider>() is { } c && c) other.gameObject.SendMessage("OnCollisionEnter", new Collision(c, -velocity), SendMessageOptions.DontRequireReceiver);
     }
 
     static Collider Other(string tag)

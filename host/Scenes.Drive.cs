@@ -56,6 +56,8 @@ public static partial class Scenes
         SetField(gm, "pedestrianPrefabs", new List<GameObject> { Pedestrian() });
 
         Filler.Fill(scripts.ToArray());
+        gm.Difficulty.options = new List<UnityEngine.UI.Dropdown.OptionData> { new("Beginner"), new("Intermediate"), new("Advanced") };
+        gm.laneTrans = null; // the lane the player is on: none until a lane trigger sets it
     }
 
     /// <summary>The vehicle GameManager switches on: PlayerVehicleIndex, or by licence code in yard mode.</summary>
