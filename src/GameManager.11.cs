@@ -102,7 +102,7 @@ public partial class GameManager : MonoBehaviour
     int lastStateValue = 1;
     float maxLaboringTime = 1.5f;
     [SerializeField]
-    bool isResetting = true;
+    bool isResetting;
 
 
     [Tooltip("Check this to test Trial limitations inside the Unity Editor")]
@@ -160,7 +160,7 @@ public partial class GameManager : MonoBehaviour
     public bool canCheckObserve = true;
 
     public float nextBreakTime = 5;
-    public bool stopped = true;
+    public bool stopped;
     public bool startInCar = true;
     public int speedLimit = 30;
     public int score = 200;

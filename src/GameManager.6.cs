@@ -495,7 +495,7 @@ public partial class GameManager : MonoBehaviour
     public void testFeedback()
     {
 
-        if (alleydock)
+        if (alleydock || forwardDriveDetected)
         {
             if (forwardDriveDetected)
             {

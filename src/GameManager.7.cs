@@ -1206,10 +1206,10 @@ public partial class GameManager : MonoBehaviour
 
     void accuseWaitTurnFourWays(int index)
     {
-        // Index 0 means it was the player's turn. Any higher index is the player's queue position.
+        // Index 0 means it was the player's turn. The index is 0-based, so the queue place shown is one higher.
         if (index > 0)
         {
-            showGenNotice("You please need to wait your turn in a four ways stop intersection - you were number " + index.ToString());
+            showGenNotice("You please need to wait your turn in a four ways stop intersection - you were number " + (index + 1).ToString());
         }
     }
     public void resetSBelt()
