@@ -1133,7 +1133,7 @@ public partial class GameManager : MonoBehaviour
     {
         if (!indicated)
             showGenNotice("You did not indicate your intention to turn", 5);
-        else if ((currentSpot = sideParkSpot1) != null)
+        else if (currentSpot == sideParkSpot1)
             showGenNotice("You did not indicate the kerb's side!", 3);
     }
 

@@ -232,4 +232,15 @@ public class RulesTests : HostTest
         Assert.Equal(1, Faults("You hit a pole"));
         Assert.Empty(Engine.Errors);
     }
+
+    [Fact]
+    public void SideParkingJudgesTheIndicatorWithoutBlamingTheKerbSideOfADriverWhoIndicated()
+    {
+        Drive("", ("mode", 2), ("test", 1));
+        Run("key r down", "key w down", "wait 1", "key w up");
+        Assert.Equal(1, Faults("You did not indicate your intention to turn"));
+        Drive("", ("mode", 2), ("test", 1));
+        Run("call GameManager leftIndicate", "key r down", "key w down", "wait 1", "key w up");
+        Assert.Equal(0, Faults("kerb"));
+    }
 }
