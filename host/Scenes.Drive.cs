@@ -70,7 +70,7 @@ public static partial class Scenes
     /// <summary>
     /// The driving HUD as the scene file holds it: the panels the code opens start hidden (the pause menu with its
     /// buttons), the dropdowns have their options and the sliders their ranges, the settings controls call their
-    /// handlers, the gear-knob spots lie on an H pattern, notices are not held back by a reset, and the dashboard shows
+    /// handlers, the gear-knob spots lie on an H pattern, and the dashboard shows
     /// the active car's speed, rpm and gear.
     /// </summary>
     static void DriveHud(GameManager gm, LevelChanger levelChanger)
@@ -111,7 +111,6 @@ public static partial class Scenes
         string[] gears = { "gNSprite", "g1Sprite", "g2Sprite", "g3Sprite", "g4Sprite", "g5Sprite", "g6Sprite", "gRSprite" };
         for (int i = 0; i < gears.Length; i++)
             ((Image)Field(gm, gears[i])).transform.position = i == 0 ? Vector3.zero : new Vector3(((i - 1) / 2 - 1) * 40, i % 2 == 1 ? 60 : -60, 0);
-        SetField(gm, "isResetting", false);
         SetField(gm, "laneTrans", null); // the lane the car is in: set by the lane triggers
         gm.lookSpeed = 50; // a side glance slows by 5°/s²: from 50°/s it reaches lookMax (100°) in about 2 s
 
