@@ -56,6 +56,7 @@ public static class Filler
         if (t == typeof(GameObject) || t == typeof(UnityEngine.Object)) return new GameObject(name);
         if (typeof(Component).IsAssignableFrom(t))
         {
+            if (t == typeof(TrafficSimulation.VehicleAI)) return null; // AI cars come only from the traffic pools
             if (!EngineType(t) && !concrete.ContainsKey(t))
             {
                 var found = Find(t);

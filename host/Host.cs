@@ -159,12 +159,13 @@ public static class Host
         return c;
     }
 
-    /// <summary>The player's collider, or one tagged so, enters or leaves the trigger, as physics would report it.</summary>
+    /// <summary>The player's collider, or the nearest one tagged so (on leaving, the one inside), enters or leaves the trigger, as physics would report it.</summary>
     public static void Trigger(string objectName, string tag, bool enter)
     {
         var zone = GameObject.Find(objectName) ?? UnityEngine.Object.FindObjectsOfType<Transform>(true).FirstOrDefault(t => t.name == objectName)?.gameObject
             ?? throw new HostException("no object " + objectName);
-        var other = Other(tag);
+        var inside = enter ? null : contacts.Where(c => c.zone == zone && c.other.CompareTag(tag ?? "Player")).Select(c => c.other).FirstOrDefault();
+        var other = inside ?? Other(tag, zone.transform.position);
         var zoneCollider = zone.GetComponent<Collider>();
         if (enter) contacts.Add((zone, other)); else contacts.Remove((zone, other));
         var message = enter ? "OnTriggerEnter" : "OnTriggerExit";
@@ -172,9 +173,11 @@ public static class Host
         if (zoneCollider) other.gameObject.SendMessage(message, zoneCollider, SendMessageOptions.DontRequireReceiver);
     }
 
-    static Collider Other(string tag)
+    /// <summary>The collider of the object with that tag (the player's by default) nearest to the zone.</summary>
+    static Collider Other(string tag, Vector3 zone)
     {
-        var holder = GameObject.FindGameObjectsWithTag(tag ?? "Player").FirstOrDefault(g => g.GetComponentInChildren<Collider>());
+        var holder = GameObject.FindGameObjectsWithTag(tag ?? "Player").Where(g => g.GetComponentInChildren<Collider>())
+            .OrderBy(g => (g.transform.position - zone).sqrMagnitude).FirstOrDefault();
         if (holder) return holder.GetComponentInChildren<Collider>();
         if (tag == null) throw new HostException("no player collider in the scene");
         var dummy = new GameObject(tag) { tag = tag };

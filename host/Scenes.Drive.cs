@@ -53,9 +53,11 @@ public static partial class Scenes
 
         SetField(gm, "prefabCars", new List<GameObject> { TrafficCar("AI Car", 1200), TrafficCar("AI Van", 1800) });
         SetField(gm, "prefabsHeavyMotor", new List<GameObject> { TrafficCar("AI Truck", 9000) });
-        SetField(gm, "pedestrianPrefabs", new List<GameObject> { Pedestrian() });
+        SetField(gm, "pedestrianPrefabs", new List<GameObject> { Pedestrian(player.transform) });
+        scripts.AddRange(BuildTraffic(gm));
 
         Filler.Fill(scripts.ToArray());
+        gm.laneTrans = null; // the lane the player is on: none until a lane trigger sets it
     }
 
     /// <summary>The vehicle GameManager switches on: PlayerVehicleIndex, or by licence code in yard mode.</summary>
@@ -128,20 +130,34 @@ public static partial class Scenes
     static GameObject TrafficCar(string name, float mass)
     {
         var go = Engine.Prefab(new GameObject(name) { tag = "AutonomousVehicle" });
+        go.SetActive(false);
         go.AddComponent<Rigidbody>().mass = mass;
         go.AddComponent<BoxCollider>().size = mass > 5000 ? new Vector3(2.5f, 3.2f, 9f) : new Vector3(1.8f, 1.5f, 4.2f);
         go.AddComponent<WheelDrive>();
-        go.AddComponent<VehicleAI>();
+        var hazardLights = Child(go, "Hazard Lights", Vector3.zero).gameObject;
+        hazardLights.SetActive(false);
+        go.AddComponent<VehicleAI>().sfx = hazardLights;
         return go;
     }
 
-    static GameObject Pedestrian()
+    /// <summary>A pooled pedestrian: the body (tagged Animal, with its trigger and pedScript), under it the AI mount and
+    /// the AI walking the body toward its target.</summary>
+    static GameObject Pedestrian(Transform player)
     {
-        var go = Engine.Prefab(new GameObject("Pedestrian") { tag = "Pedestrian" });
-        go.AddComponent<Rigidbody>().mass = 70;
-        go.AddComponent<BoxCollider>().size = new Vector3(0.5f, 1.8f, 0.5f);
-        go.AddComponent<MalbersAnimations.Controller.AI.MAnimalAIControl>();
+        var go = Engine.Prefab(new GameObject("Pedestrian") { tag = "Animal" });
+        go.SetActive(false);
+        var body = go.AddComponent<Rigidbody>();
+        body.mass = 70;
+        var zone = go.AddComponent<BoxCollider>();
+        zone.isTrigger = true;
+        zone.size = new Vector3(3, 1.8f, 3);
+        var ai = Child(Child(go, "AI Mount", Vector3.zero).gameObject, "AI", Vector3.zero).gameObject;
         var ped = go.AddComponent<pedScript>();
+        ped.AIobj = ai;
+        ped.canHide = true;
+        ped.playerPos = player;
+        SetField(ped, "meRB", body);
+        SetField(ped, "pedSC", ai.AddComponent<MalbersAnimations.Controller.AI.MAnimalAIControl>());
         Filler.Fill(ped);
         return go;
     }

@@ -36,11 +36,10 @@ public class AISpawner : MonoBehaviour
             {
                 for (int i = 0; i < mySPs.Count; i++)
                 {
-                    // The pool index is drawn from the count of spawn points, not of AIcars, so
-                    // only the first mySPs.Count cars can ever be picked, and two points may pick
-                    // the same car.
-                    int random = Random.Range(0, mySPs.Count);
+                    if (gameManager.AIcars.Count == 0) break;
+                    int random = Random.Range(0, gameManager.AIcars.Count);
                     GameObject temp = gameManager.AIcars[random];
+                    gameManager.AIcars.Remove(temp);
                     temp.transform.position = mySPs[i].position;
                     temp.transform.rotation = mySPs[i].rotation;
                     gameManager.spawnedAICars.Add(temp);

@@ -35,6 +35,7 @@ public class AIlevelCross : MonoBehaviour
         if (col.gameObject.CompareTag("train"))
         {
             isTrainPresent = false;
+            if (currentVehicleInCrossing != null) currentVehicleInCrossing.ClearExternalStatusOverride();
             ReleaseNextVehicle();
         }
     }

@@ -102,7 +102,7 @@ public partial class GameManager : MonoBehaviour
     int lastStateValue = 1;
     float maxLaboringTime = 1.5f;
     [SerializeField]
-    bool isResetting = true;
+    bool isResetting;
 
 
     [Tooltip("Check this to test Trial limitations inside the Unity Editor")]

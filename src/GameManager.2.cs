@@ -733,11 +733,11 @@ public partial class GameManager : MonoBehaviour
         squaredIndicateMaxThreshold = indicateMax * indicateMax;
         squaredMinDistToDestThreshold = minDistToDest * minDistToDest;
         
-        LoadPlayerPrefs();
-
         instantiateLightAICars();
         instantiateHeavyAICars();
         instantiatePeds();
+
+        LoadPlayerPrefs();
 
         if (RCC_Singleton<RCC_InputManager>.Instance != null)
         {

@@ -915,8 +915,8 @@ public partial class GameManager : MonoBehaviour
         {
             lastPedSpawnCheckTime = Time.time;
 
-            // Clean up the list (remove nulls just in case, but NEVER remove by index from the element list)
-            activePeds.RemoveAll(item => item == null);
+            // Clean up the list (remove nulls and pedestrians pedScript has hidden, but NEVER remove by index from the element list)
+            activePeds.RemoveAll(item => item == null || !item.activeSelf);
 
 
 

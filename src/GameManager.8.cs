@@ -991,10 +991,9 @@ public partial class GameManager : MonoBehaviour
         {
             firstSpawnDone = true;
 
-            // Always takes AIcars[i] while also removing from AIcars, so indices move each pass.
             for (int i = 0; i < initialNumberOfAICars; i++)
             {
-                if (AIcars.Count <= i || AIspawnSpots.Count == 0) break;
+                if (AIcars.Count == 0 || AIspawnSpots.Count == 0) break;
 
                 int randomIndex = UnityEngine.Random.Range(0, AIspawnSpots.Count);
                 Transform chosenSpawnSpot = AIspawnSpots[randomIndex];
@@ -1002,7 +1001,7 @@ public partial class GameManager : MonoBehaviour
 
                 aiRespawnPoints.Add(chosenSpawnSpot);
 
-                GameObject carToActivate = AIcars[i];
+                GameObject carToActivate = AIcars[0];
 
                 // Keeps the car's own height, so it does not drop to the spawn marker's y.
                 carToActivate.transform.position = new Vector3(chosenSpawnSpot.position.x, carToActivate.transform.position.y, chosenSpawnSpot.position.z);

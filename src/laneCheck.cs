@@ -261,6 +261,7 @@ public class laneCheck : MonoBehaviour
                 vehCanBreak.broken = true;
                 vehCanBreak.SetExternalStatusOverride(Status.STOP, "laneCheck_RandomBreakdown");
                 gameManager.AIbroken = true;
+                gameManager.AIToBreak = vehCanBreak;
                 if (vehCanBreak.sfx != null) vehCanBreak.sfx.SetActive(true);
             }
         }

@@ -6,7 +6,7 @@ using UnityEngine;
 
 namespace MalbersAnimations.Controller.AI
 {
-    /// <summary>Walks its own object (horizontally, keeping its height) toward Target and faces the way it walks.</summary>
+    /// <summary>Walks the animal it drives, its root object (horizontally, keeping its height), toward Target and faces the way it walks.</summary>
     public class MAnimalAIControl : MonoBehaviour
     {
         public float walkSpeed = 1.4f;
@@ -17,13 +17,14 @@ namespace MalbersAnimations.Controller.AI
         void Update()
         {
             if (Target == null) return;
-            Vector3 to = Target.position - transform.position;
+            Transform animal = transform.root;
+            Vector3 to = Target.position - animal.position;
             to.y = 0f;
             float distance = to.magnitude;
             if (distance <= stoppingDistance) return;
             Vector3 dir = to / distance;
-            transform.position = transform.position + dir * Mathf.Min(walkSpeed * Time.deltaTime, distance - stoppingDistance);
-            transform.rotation = Quaternion.LookRotation(dir);
+            animal.position = animal.position + dir * Mathf.Min(walkSpeed * Time.deltaTime, distance - stoppingDistance);
+            animal.rotation = Quaternion.LookRotation(dir);
         }
     }
 }

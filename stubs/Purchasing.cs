@@ -169,6 +169,7 @@ namespace UnityEngine.Purchasing
     public static class UnityIAPServices
     {
         private static StoreController shared;
+        static UnityIAPServices() { Engine.Resetting += () => shared = null; } // a fresh start connects a fresh store
         public static StoreController StoreController() => shared ??= new StoreController();
     }
 

@@ -122,6 +122,8 @@ namespace UnityEngine
         public const float FrameTime = 0.02f;
         public static event Action FixedStep;
         public static event Action FrameStart;
+        /// <summary>Raised by Reset, for stand-ins that keep state outside the objects (such as the store).</summary>
+        public static event Action Resetting;
         public static bool Loading { get; private set; }
         public static bool InFrame { get; private set; }
         /// <summary>Exceptions thrown by scripts and caught by the loop, as the engine's console would show them.</summary>
@@ -203,6 +205,7 @@ namespace UnityEngine
             Time.timeScale = 1f; Time.fixedDeltaTime = 0.02f;
             Application.QuitRequested = false;
             activeScene = new Scene("", -1);
+            Resetting?.Invoke();
         }
 
         public static void Frames(int n) { for (int i = 0; i < n && !Application.QuitRequested; i++) Frame(); }
