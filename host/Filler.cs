@@ -69,6 +69,7 @@ public static class Filler
         }
         if (typeof(ScriptableObject).IsAssignableFrom(t)) return t.IsAbstract ? null : ScriptableObject.CreateInstance(t);
         if (t.IsAbstract) return null;
+        if (t == typeof(RenderTexture)) return new RenderTexture(256, 256, 24) { name = name };
         var o = (UnityEngine.Object)Activator.CreateInstance(t, true);
         o.name = name;
         return o;

@@ -58,13 +58,14 @@ public static class Host
                 case "key": InputSystem.SetKey(w[1], w[2] == "down"); Engine.Frame(); break;
                 case "call": Call(w[1], w[2], w.Skip(3).ToArray()); Engine.Frame(); break;
                 case "set": Set(w[1], string.Join(' ', w.Skip(2))); Engine.Frame(); break;
+                case "click": Click(w[1]); Engine.Frame(); break;
                 case "get": Console.WriteLine(Describe(Member(w[1], out _))); break;
                 case "spawn": Spawn(w[1], w.Length > 2 ? w[2] : w[1]); Engine.Frame(); break;
                 case "enter": Trigger(w[1], w.Length > 2 ? w[2] : null, true); Engine.Frame(); break;
                 case "exit": Trigger(w[1], w.Length > 2 ? w[2] : null, false); Engine.Frame(); break;
                 case "show": foreach (var s in Show()) Console.WriteLine(s); break;
                 case "quit": return false;
-                default: Console.WriteLine("commands: frames N | wait SECONDS | key KEY down|up | call TYPE METHOD [ARGS] | set TYPE.FIELD VALUE | get TYPE.FIELD | spawn TYPE [NAME] | enter OBJECT [TAG] | exit OBJECT [TAG] | show | quit"); break;
+                default: Console.WriteLine("commands: frames N | wait SECONDS | key KEY down|up | call TYPE METHOD [ARGS] | set TYPE.FIELD VALUE | click TYPE.FIELD | get TYPE.FIELD | spawn TYPE [NAME] | enter OBJECT [TAG] | exit OBJECT [TAG] | show | quit"); break;
             }
         }
         catch (Exception e) when (e is HostException or IndexOutOfRangeException or FormatException)
@@ -136,6 +137,12 @@ public static class Host
             case UnityEngine.Object o when o: throw new HostException("cannot set " + path);
             default: setter(value); break;
         }
+    }
+
+    static void Click(string path)
+    {
+        if (Member(path, out _) is not UnityEngine.UI.Button button || !button) throw new HostException("no button " + path);
+        Engine.Safe(button.onClick.Invoke);
     }
 
     static string Describe(object v) => v switch

@@ -31,7 +31,7 @@ public static partial class Scenes
         var scripts = new List<Component> { gm, levelChanger, holder.AddComponent<TrialManager>(), Make<TTSWrapper>(),
             holder.AddComponent<TrailerManager>(), holder.AddComponent<RCC_InputManager>(),
             Make<CarTweakerUI>(), Make<CcManager>(), Make<DraggableShifter>(), Make<InclineStart>(), Make<MiniMapComponent>(),
-            Make<SwipeDetector>(), Make<TutorialHandController>(), Make<stopIncline>(), Make<movingOffEnd>(), Make<laneCheck>() };
+            Make<SwipeDetector>(), Make<TutorialHandController>(ui: true), Make<stopIncline>(), Make<movingOffEnd>(), Make<laneCheck>() };
         WireFader(levelChanger);
 
         var cars = driveVehicles.Select((v, i) => i == 11 ? Motorbike(v.name) : Car(v.name, v.mass, v.gears)).ToList();
@@ -56,6 +56,8 @@ public static partial class Scenes
         SetField(gm, "pedestrianPrefabs", new List<GameObject> { Pedestrian() });
 
         Filler.Fill(scripts.ToArray());
+        BuildDriveParts(gm, cars);
+        ApplyInspector(scripts);
     }
 
     /// <summary>The vehicle GameManager switches on: PlayerVehicleIndex, or by licence code in yard mode.</summary>

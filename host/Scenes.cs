@@ -43,8 +43,9 @@ public static partial class Scenes
     static object Field(object target, string field) =>
         target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).GetValue(target);
 
-    /// <summary>A new scene object carrying the script.</summary>
-    static T Make<T>(string name = null) where T : Component => new GameObject(name ?? typeof(T).Name).AddComponent<T>();
+    /// <summary>A new scene object carrying the script (a UI object, with a RectTransform, if asked).</summary>
+    static T Make<T>(string name = null, bool ui = false) where T : Component =>
+        (ui ? new GameObject(name ?? typeof(T).Name, typeof(RectTransform)) : new GameObject(name ?? typeof(T).Name)).AddComponent<T>();
 
     /// <summary>
     /// The fader: LevelChanger's Animator sits on its own object, and its FadeOut clip ends with the animation event

@@ -62,8 +62,8 @@ public class CarTweakerUI : MonoBehaviour
 
     /// <summary>
     /// The defaults are read in Awake, before Start ties the sliders to the car. This way they hold
-    /// the car's own values and not values a slider has already changed. If no car is assigned,
-    /// nothing is stored and the defaults stay at zero.
+    /// the car's own values and not values a slider has already changed. Start stores them again
+    /// for the car GameManager assigned in its Start.
     /// </summary>
     void Awake()
     {
@@ -80,6 +80,7 @@ public class CarTweakerUI : MonoBehaviour
     {
         if (targetCarController != null)
         {
+            StoreDefaultValues();
             InitializeUI();
 
             // After the UI is set up with the player's values, trigger the first calculation.

@@ -69,7 +69,7 @@ public class CompleteRemapControls : MonoBehaviour
     [Tooltip("Maps to Vehicle/Indicator Hazard")]
     public Button hazardLightsButton;
     public Text hazardLightsBindingText;
-    [Tooltip("Maps to Valvovik/ActionMenu (formerly Vehicle/NOS)")]
+    [Tooltip("Maps to Valvovik/OpenVehicleActionsMenu (formerly Vehicle/NOS)")]
     public Button contextualActionButton;
     public Text contextualActionBindingText;
 
@@ -295,9 +295,9 @@ public class CompleteRemapControls : MonoBehaviour
         SetupButtonForScheme(vehicleMap.FindAction("Indicator Hazard"), null, hazardLightsButton, hazardLightsBindingText, "Button");
         SetupButtonForScheme(vehicleMap.FindAction("Hooter"), null, hornButton, hornBindingText, "Button");
 
-        // The false argument makes a missing ActionMenu action come back as null, which is logged,
+        // The false argument makes a missing menu action come back as null, which is logged,
         // instead of throwing.
-        SetupButtonForScheme(valvovikMap.FindAction("ActionMenu", false), null, contextualActionButton, contextualActionBindingText, "Button");
+        SetupButtonForScheme(valvovikMap.FindAction("OpenVehicleActionsMenu", false), null, contextualActionButton, contextualActionBindingText, "Button");
 
         // --- Manual Gear Controls (Vehicle Map) ---
         SetupButtonForScheme(vehicleMap.FindAction("RGear"), null, gearRButton, gearRBindingText, "Button");

@@ -407,7 +407,7 @@ namespace UnityEngine
         public float depth { get; set; }
         public Rect rect { get; set; } = new Rect(0f, 0f, 1f, 1f);
         public RenderTexture targetTexture { get; set; }
-        /// <summary>How many times Render() was called (nothing is drawn).</summary>
+        /// <summary>How many times Render() was called (nothing is drawn; the camera's scripts get OnPreRender first).</summary>
         public int renderCount { get; private set; }
 
         public int pixelWidth => (int)Math.Round(pixelRect.width);
@@ -440,7 +440,7 @@ namespace UnityEngine
         }
         public void ResetProjectionMatrix() => projSet = false;
         public void ResetWorldToCameraMatrix() => viewSet = false;
-        public void Render() => renderCount++;
+        public void Render() { gameObject.SendMessage("OnPreRender", SendMessageOptions.DontRequireReceiver); renderCount++; }
 
 
         /// <summary>First enabled camera tagged "MainCamera"; if none is tagged, the first enabled camera.</summary>
