@@ -4,18 +4,10 @@ using System.Linq;
 using TrafficSimulation;
 using UnityEngine;
 using UnityEngine.EventSystems;
+using UnityEngine.UI;
 
 public static partial class Scenes
 {
-    /// <summary>The player's vehicles by index, as LevelChanger and GameManager number them: 6 is the Code 10 truck,
-    /// 10 the Code 14 truck with its trailer, 11 the motorbike.</summary>
-    static readonly (string name, float mass, int gears)[] driveVehicles =
-    {
-        ("Hatchback", 1100, 5), ("Sedan", 1300, 5), ("Hatchback Sport", 1200, 6), ("Bakkie", 1600, 5), ("SUV", 1900, 6),
-        ("Minibus", 2200, 5), ("Truck", 7500, 6), ("Bus", 11000, 6), ("Tipper", 12000, 6), ("Rigid Truck", 14000, 6),
-        ("Articulated Truck", 16000, 6), ("Motorbike", 200, 6),
-    };
-
     static void BuildDrive()
     {
         new GameObject("EventSystem").AddComponent<EventSystem>();
@@ -28,13 +20,27 @@ public static partial class Scenes
         holder.AddComponent<AudioSource>();
         var gm = holder.AddComponent<GameManager>();
         var levelChanger = holder.AddComponent<LevelChanger>();
-        var scripts = new List<Component> { gm, levelChanger, holder.AddComponent<TrialManager>(), Make<TTSWrapper>(),
+        var scripts = new List<Component> { gm, levelChanger, Make<TrialManager>(), Make<TTSWrapper>(),
             holder.AddComponent<TrailerManager>(), holder.AddComponent<RCC_InputManager>(),
             Make<CarTweakerUI>(), Make<CcManager>(), Make<DraggableShifter>(), Make<InclineStart>(), Make<MiniMapComponent>(),
             Make<SwipeDetector>(), Make<TutorialHandController>(ui: true), Make<stopIncline>(), Make<movingOffEnd>(), Make<laneCheck>() };
+        var store = Make<IAPManager>();
+        scripts.AddRange(new Component[] { store, Make<LicenseManager>() });
+        var lockedSign = new GameObject("lockedSign"); // the inactive sign GameManager copies over each road sign for free users
+        lockedSign.SetActive(false);
+        lockedSign.AddComponent<BoxCollider>().isTrigger = true;
+        scripts.Add(lockedSign.AddComponent<lockedSign>());
+        SetField(gm, "lockedSign", lockedSign);
+        SetField(gm, "signObjs", new List<GameObject> { new GameObject("Road Sign") });
+        foreach (var name in new[] { "highWayBlock1", "highWayBlock2", "tempTurnRightNo", "canceSubPanel" }) // shown only once premium is locked
+        {
+            var hidden = new GameObject(name);
+            hidden.SetActive(false);
+            SetField(gm, name, hidden);
+        }
         WireFader(levelChanger);
 
-        var cars = driveVehicles.Select((v, i) => i == 11 ? Motorbike(v.name) : Car(v.name, v.mass, v.gears)).ToList();
+        var cars = vehicles.Select((v, i) => i == 11 ? Motorbike(v.name) : Car(v.name, v.weight, v.gears)).ToList(); // as in Vehicles
         scripts.AddRange(cars.Select(c => c.GetComponent<forTheCar>()).Where(c => c));
         SetField(gm, "Cars", cars);
         var player = cars[PlayerIndex()];
@@ -44,6 +50,7 @@ public static partial class Scenes
         RCC_SceneManager.Instance.activePlayerVehicle = player.GetComponent<RCC_CarControllerV3>();
         SetField(gm, "bikeController", cars[11].GetComponent<MotorcycleController>());
         SetField(gm, "bike1", cars[11]);
+        BikeScene(gm, cars[11].GetComponent<MotorcycleController>(), player);
 
         SetField(gm, "testSPspot", Spot("Test Start", 0, 0));
         SetField(gm, "startposi", new List<Transform> { Spot("Start 1", 0, 0), Spot("Start 2", 40, 0), Spot("Start 3", 80, 0) });
@@ -56,8 +63,74 @@ public static partial class Scenes
         SetField(gm, "pedestrianPrefabs", new List<GameObject> { Pedestrian() });
 
         Filler.Fill(scripts.ToArray());
+        SetField(store, "levelChanger", null); // in Drive the store reports to GameManager, whose store panel this is
+        DriveHud(gm, levelChanger);
         BuildDriveParts(gm, cars);
         ApplyInspector(scripts);
+    }
+
+    /// <summary>
+    /// The driving HUD as the scene file holds it: the panels the code opens start hidden (the pause menu with its
+    /// buttons), the dropdowns have their options and the sliders their ranges, the settings controls call their
+    /// handlers, the gear-knob spots lie on an H pattern, notices are not held back by a reset, and the dashboard shows
+    /// the active car's speed, rpm and gear.
+    /// </summary>
+    static void DriveHud(GameManager gm, LevelChanger levelChanger)
+    {
+        foreach (var panel in new[] { "StartPanel", "optionsPanel", "ignitionPanel", "gameOverPanel", "arrivedPanel", "arrivedYardPanel",
+            "arrivedPanelClutchC", "PCcontrolsPanel" })
+            Panel(gm, panel);
+        Panel(gm, "PauseMenuPanel");
+        var pause = ((GameObject)Field(gm, "PauseMenuPanel")).transform;
+        Button(pause, "Resume", gm.togglePause);
+        Button(pause, "Restart", levelChanger.Restart);
+        Button(pause, "Main Menu", levelChanger.FadeToNextLevelDDD);
+        ((Button)Field(gm, "retestGameOverBtn")).onClick.AddListener(gm.resetAfterGameOver);
+        ((Button)Field(gm, "retestGameOverBtn")).transform.SetParent(((GameObject)Field(gm, "gameOverPanel")).transform);
+        Button(((GameObject)Field(gm, "arrivedPanel")).transform, "Drive Again", levelChanger.Restart);
+
+        ((Dropdown)Field(gm, "Difficulty")).AddOptions(new List<string> { "Beginner", "Intermediate", "Advanced" });
+        foreach (var dropdown in new[] { "mddown", "controller" })
+            ((Dropdown)Field(gm, dropdown)).AddOptions(new List<string> { "Buttons", "Steering wheel", "Slider" });
+        var aiCars = (Slider)Field(gm, "numberOfAIcarsSlider");
+        aiCars.wholeNumbers = true;
+        aiCars.maxValue = 20;
+        var speed = (Slider)Field(gm, "wholeGameTimeScaleSlider");
+        speed.minValue = 0.25f;
+        speed.maxValue = 2f;
+        speed.value = 1f;
+        ((Slider)Field(gm, "beltSlider")).maxValue = 50f; // the belt slides in from 43.4 (retractValue)
+
+        ((Dropdown)Field(gm, "Difficulty")).onValueChanged.AddListener(_ => gm.DifficultyChange());
+        aiCars.onValueChanged.AddListener(_ => gm.adjustNumberOfAIcars());
+        speed.onValueChanged.AddListener(_ => gm.WholeGameTimeScale());
+        foreach (var (toggle, handler) in new (string, Action)[] { ("trafficToggle", gm.toggleTraffic), ("pedToggle", gm.togglePedestrians),
+            ("mirrorsToggler", gm.mirrorsToggle), ("carMirrorsToggle", gm.toogleRenderMirrors), ("observationCheckToggle", gm.ToggleObservationCheck),
+            ("useWarningToggle", gm.toggleAccCount), ("enableTTSToggle", gm.ToggleTTS), ("AutomaticClutchToggle", gm.toggleClutchType),
+            ("StallToggle", gm.toggleEngineStall), ("StartInCarToggle", gm.startInCarToggle) })
+            ((Toggle)Field(gm, toggle)).onValueChanged.AddListener(_ => handler());
+
+        string[] gears = { "gNSprite", "g1Sprite", "g2Sprite", "g3Sprite", "g4Sprite", "g5Sprite", "g6Sprite", "gRSprite" };
+        for (int i = 0; i < gears.Length; i++)
+            ((Image)Field(gm, gears[i])).transform.position = i == 0 ? Vector3.zero : new Vector3(((i - 1) / 2 - 1) * 40, i % 2 == 1 ? 60 : -60, 0);
+        SetField(gm, "isResetting", false);
+        SetField(gm, "laneTrans", null); // the lane the car is in: set by the lane triggers
+        gm.lookSpeed = 50; // a side glance slows by 5°/s²: from 50°/s it reaches lookMax (100°) in about 2 s
+
+        var dashboard = new GameObject("Dashboard").AddComponent<RCC_UIDashboardDisplay>();
+        dashboard.KMHLabel = Make<Text>("KMHLabel");
+        dashboard.RPMLabel = Make<Text>("RPMLabel");
+        dashboard.GearLabel = Make<Text>("GearLabel");
+        dashboard.leftIndicator = Make<Image>("leftIndicator");
+        dashboard.rightIndicator = Make<Image>("rightIndicator");
+        dashboard.Headlights = Make<Image>("Headlights");
+    }
+
+    static void Button(Transform parent, string name, UnityEngine.Events.UnityAction click)
+    {
+        var button = new GameObject(name, typeof(RectTransform)).AddComponent<Button>();
+        button.transform.SetParent(parent);
+        button.onClick.AddListener(click);
     }
 
     /// <summary>The vehicle GameManager switches on: PlayerVehicleIndex, or by licence code in yard mode.</summary>
@@ -91,10 +164,13 @@ public static partial class Scenes
         go.AddComponent<Rigidbody>().mass = mass;
         var body = go.AddComponent<BoxCollider>();
         body.size = mass > 5000 ? new Vector3(2.5f, 3.2f, 9f) : new Vector3(1.8f, 1.5f, 4.2f);
-        go.AddComponent<RCC_CarControllerV3>().totalGears = gears;
+        var controller = go.AddComponent<RCC_CarControllerV3>();
+        controller.totalGears = gears;
+        controller.runEngineAtAwake = false; // the learner starts the engine (key or start button)
         go.AddComponent<BCG_EnterExitVehicle>();
         var data = go.AddComponent<forTheCar>();
         data.carMainCollider = body;
+        SetField(data, "canBlindSpot", mass < 5000); // heavy vehicles are observed through their mirrors
         data.getInPos = Child(go, "GetInPos", new Vector3(-1.2f, 0, 0));
         data.carFrontTip = Child(go, "FrontTip", new Vector3(0, 0, body.size.z / 2));
         data.mirrors = Cameras(go, "Mirrors", "Left", "Right", "Rear");
@@ -123,6 +199,7 @@ public static partial class Scenes
         bike.WheelConfig.WheelFront = Child(bike.WheelConfig.AxleFront.gameObject, "WheelFront", Vector3.zero);
         bike.WheelConfig.WheelBack = Child(bike.WheelConfig.AxleBack.gameObject, "WheelBack", Vector3.zero);
         bike.Settings.CenterOfMassTarget = Child(go, "CenterOfMass", new Vector3(0, 0.4f, 0));
+        BikeParts(bike, body);
         return go;
     }
 

@@ -5,7 +5,7 @@ public static partial class Scenes
 {
     /// <summary>
     /// The Drive scene's settings screen for key remapping, the tutorial hand, the player marker's tag, the clutch
-    /// lesson's zone and result panel, and the Code 14 truck's trailer.
+    /// lesson's zone and hint, and the Code 14 truck's trailer.
     /// </summary>
     static void BuildDriveParts(GameManager gm, List<GameObject> cars)
     {
@@ -20,12 +20,10 @@ public static partial class Scenes
         // The player's map marker, which the scenery's mesh monitors find by its tag.
         ((Transform)Field(gm, "playerMarker")).gameObject.tag = "playerMarker";
 
-        // The clutch lesson: leaving its area (the trigger on CcManager) puts the car back; its "no lap" hint and its result
-        // panel start hidden.
+        // The clutch lesson: leaving its area (the trigger on CcManager) puts the car back; its "no lap" hint starts hidden.
         var lesson = Object.FindObjectOfType<CcManager>(true);
         lesson.gameObject.AddComponent<BoxCollider>().isTrigger = true;
         ((GameObject)Field(lesson, "subText2")).SetActive(false);
-        ((GameObject)Field(gm, "arrivedPanelClutchC")).SetActive(false);
 
         // The Code 14 truck's semi-trailer waits hidden until GameManager places it at the spot behind the truck.
         var trailer = new GameObject("Semi-Trailer") { tag = "trailer" };
@@ -34,6 +32,6 @@ public static partial class Scenes
         trailer.AddComponent<BoxCollider>().size = new Vector3(2.5f, 3.5f, 12f);
         trailer.AddComponent<RCC_TruckTrailer>();
         SetField(cars[10].GetComponent<forTheCar>(), "myTrailer", trailer);
-        SetField(cars[10].GetComponent<forTheCar>(), "myTrailerSpot", Child(cars[10], "TrailerSpot", new Vector3(0, 0, -7f)));
+        SetField(cars[10].GetComponent<forTheCar>(), "myTrailerSpot", Child(cars[10], "TrailerSpot", new Vector3(0, 0, -5f)));
     }
 }

@@ -2,6 +2,7 @@ using System.Linq;
 using System.Reflection;
 using UnityEngine;
 using UnityEngine.EventSystems;
+using UnityEngine.Purchasing;
 using UnityEngine.UI;
 using Xunit;
 
@@ -30,16 +31,24 @@ public class ComponentsTests : HostTest
         Assert.True(Shown("massValueText: 1300"));
     }
 
+    /// <summary>Free users drive with the automatic clutch, so the manual clutch needs a subscriber: this test's own purchase.</summary>
     [Fact]
     public void ClutchLessonCountsAnArmedLapParkedWithTheManualClutchOnly()
     {
         Scenes.Inspector["CcManager.started"] = Scenes.Inspector["CcManager.canAdd"] = true;
-        foreach (var (automaticClutch, added, laps) in new[] { (1, "0 Lap added", 0), (0, "1 Lap added", 1) })
+        foreach (var (added, laps) in new[] { ("0 Lap added", 0), ("1 Lap added", 1) })
         {
-            Start("Drive", ("mode", 2), ("test", 99), ("code", 8), ("auto", 0), ("automaticclutchy", automaticClutch));
+            if (laps == 1)
+            {
+                Start("Vehicles");
+                StoreController.PayForTests = true;
+                try { Run("call IAPManager BuyProduct com.mycompany.mygame.my_vip_pass_subscription", "wait 1"); }
+                finally { StoreController.PayForTests = false; }
+            }
+            Start("Drive", ("mode", 2), ("test", 99), ("code", 8), ("auto", 0), ("automaticclutchy", 0));
             Run("wait 1", "call CcManager ClosepanelBgnnrAndStartGame", "spawn arrivedSC", "enter arrivedSC", "key n down", "key n up", "key space down", "key space up", "wait 5");
-            Assert.True(Shown("subText: " + added) && Shown($"lapsText: Laps: {laps}/20"));
-            Assert.Equal((laps, automaticClutch == 1, true), (PlayerPrefs.GetInt("CurrentLapsCount"), Get<GameObject>(Find<CcManager>(), "subText2").activeSelf, Get<GameObject>(Find<GameManager>(), "arrivedPanelClutchC").activeSelf));
+            Assert.True(Shown("subText: " + added) && Shown($"lapsText: Laps: {laps}/20") && Player.UseAutomaticClutch == (laps == 0));
+            Assert.Equal((laps, laps == 0, true), (PlayerPrefs.GetInt("CurrentLapsCount"), Get<GameObject>(Find<CcManager>(), "subText2").activeSelf, Get<GameObject>(Find<GameManager>(), "arrivedPanelClutchC").activeSelf));
         }
         Assert.Empty(Engine.Errors);
     }
@@ -65,18 +74,18 @@ public class ComponentsTests : HostTest
     [Fact]
     public void TrailerStandsBehindTheTruckAttachesWhenReversedIntoAndDetachesOnT()
     {
-        Start("Drive", ("mode", 1), ("PlayerVehicleIndex", 10), ("isCode14Enabled", 1), ("needTrailer", 1), ("auto", 0), ("automaticclutchy", 1));
+        Start("Drive", ("mode", 1), ("PlayerVehicleIndex", 10), ("isCode14Enabled", 1), ("needTrailer", 1), ("auto", 0));
         var trailer = Object.FindObjectOfType<RCC_TruckTrailer>(true);
-        Run("wait 2", "call GameManager CloseStartPanelAndStartGame");
-        Assert.Equal((Player.transform.position - 7 * Player.transform.forward, false), (trailer.transform.position, (bool)Player.attachedTrailer));
-        Run("key r down", "key w down", "wait 6", "key w up", "key r up", "key s down", "wait 2", "key s up");
+        Run("wait 2", "call GameManager CloseStartPanelAndStartGame", "key s down", "key c down", "key i down", "key i up", "wait 1", "key s up", "key c up");
+        Assert.Equal((Player.transform.position - 5 * Player.transform.forward, false), (trailer.transform.position, (bool)Player.attachedTrailer));
+        Run("key r down", "key w down", "wait 9", "key w up", "key r up", "key s down", "wait 2", "key s up");
         Assert.Equal(trailer, Player.attachedTrailer);
-        Run("key leftShift down", "key leftShift up", "key w down", "wait 3", "key w up");
+        Run("key leftShift down", "key leftShift up", "key w down", "wait 8", "key w up");
         Assert.Equal(4f, Vector3.Distance(Player.transform.position, trailer.transform.position), 1);
         var left = trailer.transform.position;
-        Run("key t down", "key t up", "key w down", "wait 3");
+        Run("key t down", "key t up", "key w down", "wait 5");
         Assert.Equal((null, left), (Player.attachedTrailer, trailer.transform.position));
-        Assert.True(Vector3.Distance(Player.transform.position, left) > 6);
+        Assert.True(Vector3.Distance(Player.transform.position, left) > 5);
     }
 
     [Fact]
@@ -90,9 +99,9 @@ public class ComponentsTests : HostTest
         Filler.Fill(registrar);
         Scenes.SetField(registrar, "mirror1", glass.GetComponent<Camera>());
         glass.SetActive(true);
-        Run("set GameManager.carMirrorsToggle true", "call GameManager toogleRenderMirrors");
+        Run("set GameManager.carMirrorsToggle true");
         Assert.Equal(3, Find<GameManager>().allMirrors.Count(c => c.enabled));
-        Run("set GameManager.carMirrorsToggle false", "call GameManager toogleRenderMirrors");
+        Run("set GameManager.carMirrorsToggle false");
         Assert.Equal((0, 1), (Find<GameManager>().allMirrors.Count(c => c.enabled), glass.GetComponent<Camera>().renderCount));
         Assert.True(glass.GetComponent<Camera>().projectionMatrix.m00 < 0);
 

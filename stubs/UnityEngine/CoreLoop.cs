@@ -122,6 +122,8 @@ namespace UnityEngine
         public const float FrameTime = 0.02f;
         public static event Action FixedStep;
         public static event Action FrameStart;
+        /// <summary>The animation update: after Update, coroutines and invokes, before LateUpdate.</summary>
+        public static event Action AnimationStep;
         public static bool Loading { get; private set; }
         public static bool InFrame { get; private set; }
         /// <summary>Exceptions thrown by scripts and caught by the loop, as the engine's console would show them.</summary>
@@ -203,6 +205,7 @@ namespace UnityEngine
             Time.timeScale = 1f; Time.fixedDeltaTime = 0.02f;
             Application.QuitRequested = false;
             activeScene = new Scene("", -1);
+            Purchasing.OfflineStore.Forget();
         }
 
         public static void Frames(int n) { for (int i = 0; i < n && !Application.QuitRequested; i++) Frame(); }
@@ -237,6 +240,7 @@ namespace UnityEngine
                 CallAll("Update");
                 Resume(Ready);
                 RunInvokes();
+                Safe(() => AnimationStep?.Invoke());
                 CallAll("LateUpdate");
                 Resume(c => c.wait is WaitForEndOfFrame);
                 foreach (var d in doomed.ToArray())
