@@ -94,7 +94,7 @@ public class ComponentsTests : HostTest
         Start("Drive", ("mode", 2), ("test", 6));
         var glass = new GameObject("LeftMirror");
         glass.SetActive(false);
-        var flipped = glass.AddComponent<URP_MirrorCamera>();
+        glass.AddComponent<URP_MirrorCamera>();
         var registrar = glass.AddComponent<disableMirror>();
         Filler.Fill(registrar);
         Scenes.SetField(registrar, "mirror1", glass.GetComponent<Camera>());
