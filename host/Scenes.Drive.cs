@@ -23,7 +23,7 @@ public static partial class Scenes
         var scripts = new List<Component> { gm, levelChanger, Make<TrialManager>(), Make<TTSWrapper>(),
             holder.AddComponent<TrailerManager>(), holder.AddComponent<RCC_InputManager>(),
             Make<CarTweakerUI>(), Make<CcManager>(), Make<DraggableShifter>(), Make<InclineStart>(), Make<MiniMapComponent>(),
-            Make<SwipeDetector>(), Make<TutorialHandController>(), Make<stopIncline>(), Make<movingOffEnd>(), Make<laneCheck>() };
+            Make<SwipeDetector>(), Make<TutorialHandController>(ui: true), Make<stopIncline>(), Make<movingOffEnd>(), Make<laneCheck>() };
         var store = Make<IAPManager>();
         scripts.AddRange(new Component[] { store, Make<LicenseManager>() });
         var lockedSign = new GameObject("lockedSign"); // the inactive sign GameManager copies over each road sign for free users
@@ -66,6 +66,8 @@ public static partial class Scenes
         Filler.Fill(scripts.ToArray());
         SetField(store, "levelChanger", null); // in Drive the store reports to GameManager, whose store panel this is
         DriveHud(gm, levelChanger);
+        BuildDriveParts(gm, cars);
+        ApplyInspector(scripts);
     }
 
     /// <summary>
