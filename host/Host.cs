@@ -55,9 +55,10 @@ public static class Host
                 case "spawn": Spawn(w[1], w.Length > 2 ? w[2] : w[1]); Engine.Frame(); break;
                 case "enter": Trigger(w[1], w.Length > 2 ? w[2] : null, true); Engine.Frame(); break;
                 case "exit": Trigger(w[1], w.Length > 2 ? w[2] : null, false); Engine.Frame(); break;
+                case "hit": Hit(w[1], w.Length > 2 ? w[2] : null); Engine.Frame(); break;
                 case "show": foreach (var s in Show()) Console.WriteLine(s); break;
                 case "quit": return false;
-                default: Console.WriteLine("commands: frames N | wait SECONDS | key KEY down|up | call TYPE METHOD [ARGS] | set TYPE.FIELD VALUE | get TYPE.FIELD | spawn TYPE [NAME] | enter OBJECT [TAG] | exit OBJECT [TAG] | show | quit"); break;
+                default: Console.WriteLine("commands: frames N | wait SECONDS | key KEY down|up | call TYPE METHOD [ARGS] | set TYPE.FIELD VALUE | get TYPE.FIELD | spawn TYPE [NAME] | enter OBJECT [TAG] | exit OBJECT [TAG] | hit OBJECT [TAG] | show | quit"); break;
             }
         }
         catch (Exception e) when (e is HostException or IndexOutOfRangeException or FormatException)
@@ -170,6 +171,16 @@ public static class Host
         var message = enter ? "OnTriggerEnter" : "OnTriggerExit";
         zone.SendMessage(message, other, SendMessageOptions.DontRequireReceiver);
         if (zoneCollider) other.gameObject.SendMessage(message, zoneCollider, SendMessageOptions.DontRequireReceiver);
+    }
+
+    /// <summary>The player's collider (or one tagged so) runs into the solid collider on OBJECT, as physics would report it.</summary>
+    public static void Hit(string objectName, string tag)
+    {
+        var solid = GameObject.Find(objectName) ?? throw new HostException("no object " + objectName);
+        var other = Other(tag);
+        solid.SendMessage("OnCollisionEnter", new Collision(other, Vector3.zero), SendMessageOptions.DontRequireReceiver);
+        if (solid.GetComponent<Collider>() is { } collider && collider)
+            other.gameObject.SendMessage("OnCollisionEnter", new Collision(collider, Vector3.zero), SendMessageOptions.DontRequireReceiver);
     }
 
     static Collider Other(string tag)

@@ -56,6 +56,7 @@ public static partial class Scenes
         SetField(gm, "pedestrianPrefabs", new List<GameObject> { Pedestrian() });
 
         Filler.Fill(scripts.ToArray());
+        Yard(gm);
     }
 
     /// <summary>The vehicle GameManager switches on: PlayerVehicleIndex, or by licence code in yard mode.</summary>

@@ -547,8 +547,8 @@ public partial class GameManager : MonoBehaviour
             UpdateYardTestTimer();
         }
 
-        // Arrival counts down from arriveCD seconds on the display. Only Drivers Licence mode then
-        // checks the end conditions.
+        // Arrival counts down from arriveCD seconds on the display. Drivers Licence mode, the yard
+        // side-park and clutch control then check the end conditions.
         if (atTheSpot && arriveCD > 0)
         {
             arriveCD -= Time.deltaTime;
@@ -560,7 +560,7 @@ public partial class GameManager : MonoBehaviour
         }
         else if (atTheSpot && arriveCD <= 0)
         {
-            if (mode == 1)
+            if (mode == 1 || sidepark == true || clutchcontrol)
             {
                 CheckArrivalConditions();
             }

@@ -894,6 +894,7 @@ public partial class GameManager : MonoBehaviour
         isResetting = true;
 
         threePointCounter = 0;
+        parallelParkMovements = 0;
 
         YardTestName.text = "Turning In Road";
 

@@ -1476,7 +1476,7 @@ public partial class GameManager : MonoBehaviour
 
                 // In mode 2 with an incline start, rolling fails the test at once. Elsewhere a
                 // long notice is shown and rollAccused stops any repeat.
-                if (mode == 2 && inclineStart != null)
+                if (mode == 2 && inclinestart)
                 {
                     subTextPanel.text = msg;
                     testFailed();
