@@ -173,14 +173,14 @@ public static class Host
         if (zoneCollider) other.gameObject.SendMessage(message, zoneCollider, SendMessageOptions.DontRequireReceiver);
     }
 
-    /// <summary>The player's collider (or one tagged so) runs into the solid collider on OBJECT, as physics would report it.</summary>
-    public static void Hit(string objectName, string tag)
+    /// <summary>The player's collider (or one tagged so) collides with OBJECT, as physics would report it to both.</summary>
+    static void Hit(string objectName, string tag)
     {
-        var solid = GameObject.Find(objectName) ?? throw new HostException("no object " + objectName);
+        var target = GameObject.Find(objectName) ?? throw new HostException("no object " + objectName);
         var other = Other(tag);
-        solid.SendMessage("OnCollisionEnter", new Collision(other, Vector3.zero), SendMessageOptions.DontRequireReceiver);
-        if (solid.GetComponent<Collider>() is { } collider && collider)
-            other.gameObject.SendMessage("OnCollisionEnter", new Collision(collider, Vector3.zero), SendMessageOptions.DontRequireReceiver);
+        var velocity = other.attachedRigidbody ? other.attachedRigidbody.linearVelocity : Vector3.zero;
+        target.SendMessage("OnCollisionEnter", new Collision(other, velocity), SendMessageOptions.DontRequireReceiver);
+        if (target.GetComponent<Collider>() is { } c && c) other.gameObject.SendMessage("OnCollisionEnter", new Collision(c, -velocity), SendMessageOptions.DontRequireReceiver);
     }
 
     static Collider Other(string tag)
