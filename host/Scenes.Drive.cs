@@ -66,6 +66,7 @@ public static partial class Scenes
         Filler.Fill(scripts.ToArray());
         SetField(store, "levelChanger", null); // in Drive the store reports to GameManager, whose store panel this is
         DriveHud(gm, levelChanger);
+        Yard(gm);
         BuildDriveParts(gm, cars);
         ApplyInspector(scripts);
     }
