@@ -11,8 +11,8 @@ public class RulesTests : HostTest
     string seen;
     GameManager gm;
 
-    /// <summary>Starts the game anew in the Drive scene (the road test unless a mode is given), closes the start panel and places the
-    /// zones at the car; from then on every fault notice shown ("[x] ...") is recorded.</summary>
+    /// <summary>Starts the game anew in the Drive scene (the road test unless a mode is given), closes the start panel, releases the parking brake
+    /// (automatics start parked) and places the zones at the car; from then on every fault notice shown ("[x] ...") is recorded.</summary>
     void Drive(string zones, params (string, int)[] prefs)
     {
         Release();
@@ -22,7 +22,7 @@ public class RulesTests : HostTest
         gm = (GameManager)Host.Find("GameManager");
         Engine.FixedStep -= Record;
         Engine.FixedStep += Record;
-        Run("wait 2", "call GameManager CloseStartPanelAndStartGame");
+        Run("wait 2", "call GameManager CloseStartPanelAndStartGame", "key space down", "key space up");
         Run(zones.Split(',', System.StringSplitOptions.RemoveEmptyEntries).Select(z => "spawn " + z.Trim()).ToArray());
     }
 
@@ -46,7 +46,7 @@ public class RulesTests : HostTest
         foreach (var key in new[] { "w", "s", "a", "d", "c", "f1", "r", "b" }) UnityEngine.InputSystem.InputSystem.SetKey(key, false);
     }
 
-    static void MoveOff() => Run("key c down", "key f1 down", "wait 0.5", "key w down", "key c up", "wait 1", "key w up");
+    static void MoveOff() => Run("key i down", "key i up", "key c down", "key f1 down", "wait 0.5", "key w down", "key c up", "wait 1", "key w up");
     static void Halt() => Run("key s down", "key c down", "wait 2", "key s up");
     static void Go() => Run("key w down", "key c up", "wait 1", "key w up");
 
@@ -132,7 +132,7 @@ public class RulesTests : HostTest
         Assert.Equal(0, Faults("mini circle"));
 
         Drive("", ("mode", 2), ("test", 6));
-        Run("key b down", "wait 1", "call GameManager ShiftManualGear 0", "key w down", "wait 1.5", "call GameManager ShiftManualGear 1", "wait 1",
+        Run("key b down", "wait 5", "call GameManager ShiftManualGear 0", "key w down", "wait 1.5", "call GameManager ShiftManualGear 1", "wait 1",
             "key w up", "enter movingOffEnd");
         Assert.Equal("Moving off steps completed successfully!", gm.subTextPanel.text);
         Drive("", ("mode", 2), ("test", 6));
@@ -147,7 +147,7 @@ public class RulesTests : HostTest
         Drive("startScript Start, inCheck In, indiCheckStart Side, checkBelt Belt, laneCheck Road");
         Run("set Start.isStart true", "set Road.speedLimit 60", "enter In", "enter Start", "enter Side", "call GameManager TriggerLookBothSides");
         MoveOff();
-        Run("exit Start", "exit Side", "enter Belt", "exit Belt", "key b down", "wait 1", "enter Belt", "exit Belt", "wait 10", "enter Road",
+        Run("exit Start", "exit Side", "enter Belt", "exit Belt", "key b down", "wait 5", "enter Belt", "exit Belt", "wait 10", "enter Road",
             "key w down", "wait 2", "key w up");
         Assert.InRange(gm.playerVeh.speed, 30, 60);
         Assert.Equal(1, Faults("You did not indicate your intention to enter the public road!"));
