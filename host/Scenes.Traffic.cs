@@ -2,17 +2,16 @@ using System.Collections.Generic;
 using System.Linq;
 using TrafficSimulation;
 using UnityEngine;
-using UnityEngine.UI;
 
 public static partial class Scenes
 {
     /// <summary>
     /// The Drive scene's road network, as plain as the traffic scripts need it: a one-way loop of four segments
     /// (north along x = 0 from the start, east along z = 500, south along x = 200, west along z = -100); the spawn
-    /// spots GameManager reads; the traffic and pedestrian toggles and the AI-car count slider wired to GameManager;
-    /// the spawn zones, a lane and a pedestrian crossing near the start (pedestrians further than 200 m from the player
-    /// are hidden); the train on a railway along x = 100 with its level crossing on the west road; and a car driven by
-    /// the keyboard through the traffic asset. Returns the scripts to fill.
+    /// spots GameManager reads (its traffic toggles and AI-car count slider are the HUD's); the spawn zones, a lane and
+    /// a pedestrian crossing near the start (pedestrians further than 200 m from the player are hidden); the train on
+    /// a railway along x = 100 with its level crossing on the west road; and a car driven by the keyboard through the
+    /// traffic asset. Returns the scripts to fill.
     /// </summary>
     static List<Component> BuildTraffic(GameManager gm)
     {
@@ -32,15 +31,6 @@ public static partial class Scenes
         gm.nearestSPlist = new List<Transform> { RoadSpot("Top-up Spot", 0, 250, 0), heavySpot.transform };
         gm.nearestSpawnSpot = gm.nearestSPlist[0];
         SetField(gm, "pedsSpawnPoints", Enumerable.Range(0, 10).Select(i => RoadSpot("Kerb " + (i + 1), -5, 20 + 50 * i, 90)).ToList());
-        gm.trafficToggle = (Toggle)Filler.Make(typeof(Toggle), "trafficToggle");
-        gm.trafficToggle.onValueChanged.AddListener(_ => gm.toggleTraffic());
-        gm.pedToggle = (Toggle)Filler.Make(typeof(Toggle), "pedToggle");
-        gm.pedToggle.onValueChanged.AddListener(_ => gm.togglePedestrians());
-        var carCount = (Slider)Filler.Make(typeof(Slider), "numberOfAIcarsSlider");
-        carCount.wholeNumbers = true;
-        carCount.maxValue = 15;
-        carCount.onValueChanged.AddListener(_ => gm.adjustNumberOfAIcars());
-        SetField(gm, "numberOfAIcarsSlider", carCount);
 
         var hide = Zone<hideAI>("HideZone", 0, -20, 0);
         SetField(hide, "spotRot", RoadSpot("Hide Return Spot", 200, 450, 180));

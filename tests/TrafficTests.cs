@@ -22,13 +22,15 @@ public class TrafficTests : HostTest
         Run("wait 2", "call GameManager CloseStartPanelAndStartGame");
     }
 
-    static void DriveOn(float seconds) => Run("key c down", "key f1 down", "wait 1", "key c up", "key w down", $"wait {seconds}", "key w up", "key f1 up");
+    /// <summary>Starts the engine, releases the parking brake and drives north.</summary>
+    static void DriveOn(float seconds) => Run("key i down", "key i up", "key space down", "key space up",
+        "key c down", "key f1 down", "wait 1", "key c up", "key w down", $"wait {seconds}", "key w up", "key f1 up");
 
     [Fact]
     public void TrafficComesFromThePoolsAndFollowsTheSettings()
     {
         StartDrive();
-        Assert.Equal(15, Gm.AIcars.Count);
+        Assert.Equal(20, Gm.AIcars.Count);
         Assert.Equal(10, Gm.HeavyAIcarsList.Count);
         Run("set GameManager.trafficToggle true");
         Assert.True(Gm.spawnedAICars.Distinct().Count() >= 10);
