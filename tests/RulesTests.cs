@@ -20,6 +20,7 @@ public class RulesTests : HostTest
         faults.Clear();
         Start("Drive", prefs.Length > 0 ? prefs : new[] { ("mode", 1) });
         gm = (GameManager)Host.Find("GameManager");
+        gm.AIcars[0].SetActive(true); // one car out of the (hidden) traffic pool, for the zones that judge other road users
         Engine.FixedStep -= Record;
         Engine.FixedStep += Record;
         Run("wait 2", "call GameManager CloseStartPanelAndStartGame", "key space down", "key space up");
