@@ -29,7 +29,7 @@ namespace TrafficSimulation
     }
 
     /// <summary>
-    /// Lists the cars inside it (AI cars through its trigger; the game adds the player itself).
+    /// Lists the cars inside it (AI cars through its trigger; the game adds the player, handed on by the trigger).
     /// STOP: each AI car stands still for stopTime, then waits until it is first in vehiclesInIntersection.
     /// TRAFFIC_LIGHT: groups 1 and 2 (segments in lightsNbr1 / lightsNbr2) take turns at red every
     /// lightsDuration seconds; a car arriving on a red segment waits for green.
@@ -62,16 +62,30 @@ namespace TrafficSimulation
             }
         }
 
+        /// <summary>Project addition: the player's car is handed to the game, which lists it itself (gotInIntersection).</summary>
         void OnTriggerEnter(Collider col)
         {
             VehicleAI car = col.GetComponentInParent<VehicleAI>();
             if (car != null) Enter(car);
+            else if (col.CompareTag("Player") && FindObjectOfType<GameManager>() is GameManager game)
+            {
+                game.intersectionSC = this;
+                game.gotInIntersection();
+            }
         }
 
+        /// <summary>Project addition: on the player's leaving, the game unlists it, and the junction state
+        /// gotInIntersection set (which nothing in the game clears) ends.</summary>
         void OnTriggerExit(Collider col)
         {
             VehicleAI car = col.GetComponentInParent<VehicleAI>();
             if (car != null) Exit(car);
+            else if (col.CompareTag("Player") && FindObjectOfType<GameManager>() is GameManager game)
+            {
+                game.leavingPriorityInstersection();
+                game.inIntersection = false;
+                game.intersectionIndi.enabled = false;
+            }
         }
 
         public void Enter(VehicleAI car)

@@ -91,9 +91,10 @@ public class RulesTests : HostTest
         Assert.Equal(1, Faults("You do not have to stop at yield signs if there are no other road users"));
 
         Run("set GameManager.playerInFourWaysStop true", "wait 10", "spawn laneCheck Road", "enter Road", "enter intersectionSC AutonomousVehicle",
-            "call GameManager gotInIntersection", "enter FourWay", "exit FourWay", "exit intersectionSC AutonomousVehicle", "enter FourWay", "exit FourWay");
+            "enter intersectionSC", "enter FourWay", "exit FourWay", "exit intersectionSC AutonomousVehicle", "enter FourWay", "exit FourWay", "exit intersectionSC");
         Assert.Equal(1, Faults("wait your turn in a four ways stop intersection - you were number 2"));
         Assert.Equal(1, Faults("four ways stop"));
+        Assert.False(gm.inIntersection || gm.intersectionSC);
         Assert.Empty(Engine.Errors);
     }
 
@@ -231,6 +232,23 @@ public class RulesTests : HostTest
         Assert.True(gm.gameEnded);
         Assert.Equal("You hit a pole", gm.subTextPanel.text);
         Assert.Equal(1, Faults("You hit a pole"));
+        Assert.Empty(Engine.Errors);
+    }
+
+    [Fact]
+    public void ConesAndCarsTheDriverRunsIntoFailTheTest()
+    {
+        Drive("colDetectSc Front");
+        Run("set Front.isFront true", "wait 20", "enter Front AutonomousVehicle", "hit Hatchback AutonomousVehicle", "wait 3");
+        Assert.False(gm.gameEnded);
+        MoveOff();
+        Run("key w down", "hit Hatchback AutonomousVehicle", "key w up", "wait 3");
+        Assert.True(gm.gameEnded);
+        Assert.Equal(1, Faults("You have collided with another vehicle!"));
+        Drive("");
+        Run("wait 20", "hit Hatchback cone", "wait 2");
+        Assert.True(gm.gameEnded);
+        Assert.Equal("You have hit a cone", gm.subTextPanel.text);
         Assert.Empty(Engine.Errors);
     }
 

@@ -112,6 +112,16 @@ public class RCC_CarControllerV3 : MonoBehaviour
     void InputLowBeam() { if (IsPlayer) lowBeamHeadLightsOn = !lowBeamHeadLightsOn; }
     void InputHighBeam() { if (IsPlayer) highBeamHeadLightsOn = !highBeamHeadLightsOn; }
 
+    /// <summary>Project addition: the player's car hands what it hits to the game's judges, the vehicle judge first (its
+    /// cool-off then mutes collided's general notice, so a car hit gives one notice). A pole carrying poleHit judges
+    /// the hit itself.</summary>
+    void OnCollisionEnter(Collision collision)
+    {
+        if (!IsPlayer || !game || collision.gameObject.GetComponent<poleHit>()) return;
+        game.collidedPoleCheck(collision.gameObject);
+        game.collided(collision.gameObject);
+    }
+
     public void StartEngine()
     {
         if (useFuelConsumption && fuelTank <= 0f) return;
