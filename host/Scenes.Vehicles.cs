@@ -38,7 +38,7 @@ public static partial class Scenes
         WireFader(levelChanger);
         Filler.Fill(scripts);
         SetField(levelChanger, "canShowModes", true);
-        T Get<T>(string field) => (T)typeof(LevelChanger).GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).GetValue(levelChanger);
+        T Get<T>(string field) => Field<T>(levelChanger, field);
         SetField(levelChanger, "DriveBtn", levelChanger.vehicleSceneDriveNowButton.gameObject);
         Get<Dropdown>("ddown").AddOptions(yardTests.ToList());
 

@@ -86,8 +86,7 @@ public static partial class Scenes
         return zone.AddComponent<T>();
     }
 
-    static T YardObject<T>(GameManager gm, string field) where T : Object =>
-        (T)typeof(GameManager).GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).GetValue(gm);
+    static T YardObject<T>(GameManager gm, string field) where T : Object => Field<T>(gm, field);
 }
 
 /// <summary>

@@ -40,8 +40,10 @@ public static partial class Scenes
         foreach (var child in children) ((Component)Field(script, child)).transform.SetParent(panelObject.transform);
     }
 
-    static object Field(object target, string field) =>
+    /// <summary>A serialized field's value, public or private, as the editor shows it.</summary>
+    public static object Field(object target, string field) =>
         target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).GetValue(target);
+    public static T Field<T>(object target, string field) => (T)Field(target, field);
 
     /// <summary>A new scene object carrying the script (a UI object, with a RectTransform, if asked).</summary>
     static T Make<T>(string name = null, bool ui = false) where T : Component =>

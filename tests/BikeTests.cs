@@ -15,7 +15,7 @@ public class BikeTests : HostTest
     }
 
     static T Field<T>(object target, string name) =>
-        (T)target.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).GetValue(target);
+        Scenes.Field<T>(target, name);
 
     static float Intensity(string lamp) => GameObject.Find(lamp).GetComponent<Light>().intensity;
 

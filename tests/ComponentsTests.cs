@@ -9,7 +9,7 @@ using Xunit;
 /// <summary>Drive-scene components: car tweaker, clutch lesson, key remapping, trailer, mirrors and the small parts.</summary>
 public class ComponentsTests : HostTest
 {
-    static T Get<T>(object o, string field) => (T)o.GetType().GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).GetValue(o);
+    static T Get<T>(object o, string field) => Scenes.Field<T>(o, field);
     static T Find<T>() where T : Component => (T)Host.Find(typeof(T).Name);
     static RCC_CarControllerV3 Player => Find<GameManager>().playerVeh;
 

@@ -10,8 +10,7 @@ public class DriveTests : HostTest
 {
     static GameManager Game => Object.FindObjectOfType<GameManager>();
     static RCC_CarControllerV3 Car => Game.playerVeh;
-    static T Field<T>(object owner, string name) =>
-        (T)owner.GetType().GetField(name, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic).GetValue(owner);
+    static T Field<T>(object owner, string name) => Scenes.Field<T>(owner, name);
     static bool Active(string panel) => Field<GameObject>(Game, panel).activeSelf;
     static void Press(string key, float hold = 0) => Run($"key {key} down", "wait " + hold.ToString(System.Globalization.CultureInfo.InvariantCulture), $"key {key} up");
 

@@ -11,8 +11,7 @@ public class SubscriptionTests : HostTest
     const string SubscriptionId = "com.mycompany.mygame.my_vip_pass_subscription";
     static readonly string[] premiumControls = { "trafficToggle", "pedToggle", "Difficulty", "autoTranny", "controller" };
 
-    static T Get<T>(string field) => (T)typeof(GameManager).GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)
-        .GetValue(Object.FindObjectOfType<GameManager>());
+    static T Get<T>(string field) => Scenes.Field<T>(Object.FindObjectOfType<GameManager>(), field);
 
     static void AssertLocked()
     {

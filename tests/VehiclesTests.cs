@@ -12,7 +12,7 @@ public class VehiclesTests : HostTest
     static int Pref(string key) => PlayerPrefs.GetInt(key, -1);
     static bool Line(string line) => Host.Show().Contains(line);
     static string Active => Assert.Single(UnityEngine.Object.FindObjectsOfType<nameScript>()).name;
-    static Toggle ToggleNamed(string field) => (Toggle)typeof(LevelChanger).GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).GetValue(Host.Find("LevelChanger"));
+    static Toggle ToggleNamed(string field) => Scenes.Field<Toggle>(Host.Find("LevelChanger"), field);
 
     [Fact]
     public void BrowsingShowsOneVehicleAtATimeAndPremiumOnesAreBoughtWithPoints()

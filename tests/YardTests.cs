@@ -17,8 +17,7 @@ public class YardTests : HostTest
     /// <summary>Parking brake on, neutral.</summary>
     static string[] Park => Keys("space", "n").Append("wait 0.5").ToArray();
 
-    static bool Panel(string field) => ((GameObject)typeof(GameManager).GetField(field, System.Reflection.BindingFlags.Instance
-        | System.Reflection.BindingFlags.NonPublic).GetValue(Object.FindObjectOfType<GameManager>())).activeSelf;
+    static bool Panel(string field) => Scenes.Field<GameObject>(Object.FindObjectOfType<GameManager>(), field).activeSelf;
 
     static string Timer() => Host.Show().FirstOrDefault(l => l.StartsWith("timerText: "));
 
