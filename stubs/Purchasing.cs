@@ -14,7 +14,7 @@ namespace UnityEngine.Purchasing
     public enum PurchaseFailureReason
     {
         PurchasingUnavailable, ExistingPurchasePending, ProductUnavailable, SignatureInvalid,
-        UserCancelled, PaymentDeclined, DuplicateTransaction, Unknown
+        UserCancelled, PaymentDeclined
     }
 
     public class ProductDefinition
@@ -80,14 +80,12 @@ namespace UnityEngine.Purchasing
 
     public class ProductFetchFailed
     {
-        public ProductFetchFailed(List<ProductDefinition> failed, string reason) { FailedFetchProducts = failed; FailureReason = reason; }
         public List<ProductDefinition> FailedFetchProducts { get; }
         public string FailureReason { get; }
     }
 
     public class StoreConnectionFailureDescription
     {
-        public StoreConnectionFailureDescription(string message) { this.message = message; }
         public string message { get; }
     }
 

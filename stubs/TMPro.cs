@@ -20,21 +20,16 @@ namespace TMPro
     {
         public enum ContentType { Standard, Autocorrected, IntegerNumber, DecimalNumber, Alphanumeric, Name, EmailAddress, Password, Pin, Custom }
         [Serializable] public class OnChangeEvent : UnityEvent<string> { }
-        [Serializable] public class SubmitEvent : UnityEvent<string> { }
 
         string textField = "";
         ContentType type;
         OnChangeEvent changed = new();
-        SubmitEvent endEdit = new();
 
-        public OnChangeEvent onValueChanged { get => changed; set => changed = value; }
-        public SubmitEvent onEndEdit { get => endEdit; set => endEdit = value; }
         /// <summary>The label that shows the text (asterisks for Password and Pin).</summary>
         public TMP_Text textComponent { get; set; }
 
         /// <summary>Setting a different text updates the label and fires onValueChanged.</summary>
         public string text { get => textField; set => SetText(value, true); }
-        public void SetTextWithoutNotify(string input) => SetText(input, false);
         void SetText(string input, bool notify)
         {
             input ??= "";
@@ -62,43 +57,26 @@ namespace TMPro
         {
             public OptionData() { }
             public OptionData(string text) => this.text = text;
-            public OptionData(Sprite image) => this.image = image;
-            public OptionData(string text, Sprite image) { this.text = text; this.image = image; }
             public string text { get; set; }
-            public Sprite image { get; set; }
         }
 
         List<OptionData> opts = new();
         int val;
         DropdownEvent changed = new();
 
-        public List<OptionData> options { get => opts; set { opts = value ?? new List<OptionData>(); RefreshShownValue(); } }
+        public List<OptionData> options { get => opts; set => opts = value ?? new List<OptionData>(); }
         public DropdownEvent onValueChanged { get => changed; set => changed = value; }
-        /// <summary>Shows the selected option's text (set by RefreshShownValue).</summary>
-        public TMP_Text captionText { get; set; }
-        /// <summary>With a placeholder, value may be -1 (nothing chosen) and the placeholder shows then.</summary>
-        public Graphic placeholder { get; set; }
 
-        /// <summary>Clamped to the options (-1 allowed with a placeholder); a change fires onValueChanged.
-        /// Ignored while there are no options.</summary>
+        /// <summary>Clamped to the options; a change fires onValueChanged. Ignored while there are no options.</summary>
         public int value { get => val; set => Set(value, true); }
-        public void SetValueWithoutNotify(int input) => Set(input, false);
         void Set(int input, bool notify)
         {
             if (input == val || opts.Count == 0) return;
-            val = Math.Clamp(input, placeholder != null ? -1 : 0, opts.Count - 1);
-            RefreshShownValue();
+            val = Math.Clamp(input, 0, opts.Count - 1);
             if (notify) changed.Invoke(val);
         }
 
-        public void RefreshShownValue()
-        {
-            bool chosen = opts.Count > 0 && val >= 0 && val < opts.Count;
-            if (captionText != null) captionText.text = chosen ? opts[val].text ?? "" : "";
-            if (placeholder != null) placeholder.enabled = opts.Count == 0 || val == -1;
-        }
-        public void AddOptions(List<OptionData> options) { opts.AddRange(options); RefreshShownValue(); }
-        public void AddOptions(List<string> options) { foreach (var o in options) opts.Add(new OptionData(o)); RefreshShownValue(); }
-        public void ClearOptions() { opts.Clear(); val = placeholder != null ? -1 : 0; RefreshShownValue(); }
+        public void AddOptions(List<string> options) { foreach (var o in options) opts.Add(new OptionData(o)); }
+        public void ClearOptions() { opts.Clear(); val = 0; }
     }
 }

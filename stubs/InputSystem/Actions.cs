@@ -87,7 +87,6 @@ namespace UnityEngine.InputSystem
         public struct DeviceRequirement
         {
             public string controlPath { get; set; }
-            public bool isOptional { get; set; }
         }
     }
 
@@ -155,7 +154,6 @@ namespace UnityEngine.InputSystem
         public InputActionPhase phase { get; private set; } = InputActionPhase.Disabled;
         public InputControl activeControl { get; private set; }
         public bool inProgress => phase == InputActionPhase.Started || phase == InputActionPhase.Performed;
-        public bool triggered => m_Performed.value;
 
         public event Action<CallbackContext> started;
         public event Action<CallbackContext> performed;
@@ -189,12 +187,7 @@ namespace UnityEngine.InputSystem
 
         public TValue ReadValue<TValue>() where TValue : struct
             => enabled ? Evaluate(out _, out _).As<TValue>(this) : default;
-        public object ReadValueAsObject() => enabled ? Evaluate(out _, out _).Boxed : null;
         public bool IsPressed() => enabled && Evaluate(out _, out _).magnitude >= PressPoint;
-        public bool IsInProgress() => inProgress;
-        public bool WasPressedThisFrame() => m_Pressed.value;
-        public bool WasReleasedThisFrame() => m_Released.value;
-        public bool WasPerformedThisFrame() => m_Performed.value;
 
         public override string ToString() => actionMap != null ? $"{actionMap.name}/{name}" : name ?? "<Unnamed>";
 
@@ -426,18 +419,12 @@ namespace UnityEngine.InputSystem
             }
 
             public InputAction action => m_Action;
-            public InputActionPhase phase => m_Phase;
             public bool started => m_Phase == InputActionPhase.Started;
             public bool performed => m_Phase == InputActionPhase.Performed;
-            public bool canceled => m_Phase == InputActionPhase.Canceled;
             public IInputInteraction interaction => m_Interaction;
             public InputControl control => m_Control;
             public double time => m_Time;
-            public double startTime => m_StartTime;
-            public double duration => m_Time - m_StartTime;
             public TValue ReadValue<TValue>() where TValue : struct => m_Value.As<TValue>(m_Action);
-            public object ReadValueAsObject() => m_Value.Boxed;
-            public bool ReadValueAsButton() => m_Value.magnitude >= PressPoint;
             public override string ToString() => $"{{ action={m_Action} phase={m_Phase} time={m_Time} control={m_Control} value={m_Value.Boxed} interaction={m_Interaction} }}";
         }
     }
@@ -495,7 +482,6 @@ namespace UnityEngine.InputSystem
         internal readonly List<InputActionMap> m_Maps = new();
         internal readonly List<InputControlScheme> m_Schemes = new();
 
-        public IReadOnlyList<InputActionMap> actionMaps => m_Maps;
         public IReadOnlyList<InputControlScheme> controlSchemes => m_Schemes;
         public IEnumerable<InputBinding> bindings => m_Maps.SelectMany(m => m.bindings);
         public bool enabled => m_Maps.Any(m => m.enabled);
@@ -527,7 +513,6 @@ namespace UnityEngine.InputSystem
         }
 
         public int FindControlSchemeIndex(string name) => m_Schemes.FindIndex(s => string.Equals(s.name, name, StringComparison.OrdinalIgnoreCase));
-        public InputControlScheme? FindControlScheme(string name) { int i = FindControlSchemeIndex(name); return i < 0 ? null : m_Schemes[i]; }
 
         public int FindBinding(InputBinding mask, out InputAction action)
         {
@@ -601,14 +586,6 @@ namespace UnityEngine.InputSystem
             readonly InputAction m_Action;
             internal BindingSyntax(InputAction action, int index) { m_Action = action; bindingIndex = index; }
             public int bindingIndex { get; }
-            public BindingSyntax WithName(string name) { var b = m_Action.m_Bindings[bindingIndex]; b.name = name; m_Action.m_Bindings[bindingIndex] = b; return this; }
-            public BindingSyntax WithGroup(string group)
-            {
-                var b = m_Action.m_Bindings[bindingIndex];
-                b.groups = string.IsNullOrEmpty(b.groups) ? group : b.groups + ";" + group;
-                m_Action.m_Bindings[bindingIndex] = b;
-                return this;
-            }
         }
 
         public struct CompositeSyntax
@@ -616,7 +593,6 @@ namespace UnityEngine.InputSystem
             readonly InputAction m_Action;
             readonly int m_Index;
             internal CompositeSyntax(InputAction action, int index) { m_Action = action; m_Index = index; }
-            public int bindingIndex => m_Index;
             /// <summary>Adds a part ("negative", "positive", "up", "down", "left", "right", ...) to the composite.</summary>
             public CompositeSyntax With(string name, string binding, string groups = null, string processors = null)
             {
@@ -644,7 +620,6 @@ namespace UnityEngine.InputSystem
                 m_Asset.m_Schemes[m_Index] = s;
                 return this;
             }
-            public InputControlScheme Done() => m_Asset.m_Schemes[m_Index];
         }
     }
 }

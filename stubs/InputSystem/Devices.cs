@@ -8,7 +8,7 @@ using UnityEngine.InputSystem.Controls;
 
 namespace UnityEngine.InputSystem
 {
-    public enum InputDeviceChange { Added, Removed, Disconnected, Reconnected, Enabled, Disabled, UsageChanged, ConfigurationChanged, SoftReset, HardReset }
+    public enum InputDeviceChange { Added, Removed, Disconnected, Reconnected }
 
     public static class InputSystem
     {
@@ -33,8 +33,6 @@ namespace UnityEngine.InputSystem
 
         /// <summary>Never raised: devices are neither added nor removed in the stand-in.</summary>
         public static event Action<InputDevice, InputDeviceChange> onDeviceChange;
-
-        public static IReadOnlyList<InputDevice> devices => s_Devices;
 
         /// <summary>
         /// Host hook: presses or releases a keyboard key by its control name ("w", "space", "leftShift", "1", ...).
@@ -141,15 +139,6 @@ namespace UnityEngine.InputSystem
         public ButtonControl anyKey { get; }
 
         public KeyControl tabKey => this["tab"];
-        public KeyControl escapeKey => this["escape"];
-        public KeyControl spaceKey => this["space"];
-        public KeyControl enterKey => this["enter"];
-        public KeyControl leftShiftKey => this["leftShift"];
-        public KeyControl leftCtrlKey => this["leftCtrl"];
-        public KeyControl upArrowKey => this["upArrow"];
-        public KeyControl downArrowKey => this["downArrow"];
-        public KeyControl leftArrowKey => this["leftArrow"];
-        public KeyControl rightArrowKey => this["rightArrow"];
 
         internal override InputControl FindChild(string controlName)
             => string.Equals(controlName, "anyKey", StringComparison.OrdinalIgnoreCase) ? anyKey : this[controlName];
@@ -197,7 +186,6 @@ namespace UnityEngine.InputSystem
         public static Gamepad current => null;
         public static IReadOnlyList<Gamepad> all => Array.Empty<Gamepad>();
         public void SetMotorSpeeds(float lowFrequency, float highFrequency) { }
-        public void ResetHaptics() { }
     }
 
     /// <summary>No joystick is attached in the stand-in.</summary>
@@ -209,7 +197,7 @@ namespace UnityEngine.InputSystem
 
     public static class InputControlPath
     {
-        [Flags] public enum HumanReadableStringOptions { None = 0, OmitDevice = 2, UseShortNames = 4 }
+        [Flags] public enum HumanReadableStringOptions { None = 0, OmitDevice = 2 }
 
         /// <summary>"&lt;Keyboard&gt;/w" gives "W [Keyboard]", or "W" with OmitDevice; "&lt;Keyboard&gt;/leftShift" gives "Left Shift".</summary>
         public static string ToHumanReadableString(string path, HumanReadableStringOptions options = HumanReadableStringOptions.None, InputControl control = null)
@@ -319,7 +307,6 @@ namespace UnityEngine.InputSystem.Controls
         internal virtual bool pressedState => m_Pressed;
         public bool isPressed => pressedState;
         public bool wasPressedThisFrame => m_Down.value;
-        public bool wasReleasedThisFrame => m_Up.value;
         public float ReadValue() => isPressed ? 1f : 0f;
         public override object ReadValueAsObject() => ReadValue();
         internal override float magnitude => ReadValue();

@@ -37,18 +37,11 @@ namespace UnityEngine.InputSystem
 
         /// <summary>{"bindings":[{"action":"Map/Action","id":"...","path":"&lt;Keyboard&gt;/t","interactions":"","processors":""}]}</summary>
         public static string SaveBindingOverridesAsJson(this IInputActionCollection2 actions) => SaveOverrides(actions);
-        public static string SaveBindingOverridesAsJson(this InputAction action) => SaveOverrides(new[] { action });
 
         public static void LoadBindingOverridesFromJson(this IInputActionCollection2 actions, string json, bool removeExisting = true)
         {
             if (removeExisting) actions.RemoveAllBindingOverrides();
             LoadOverrides(actions, json);
-        }
-
-        public static void LoadBindingOverridesFromJson(this InputAction action, string json, bool removeExisting = true)
-        {
-            if (removeExisting) action.RemoveAllBindingOverrides();
-            LoadOverrides(new[] { action }, json);
         }
 
         static string SaveOverrides(IEnumerable<InputAction> actions)
@@ -108,15 +101,12 @@ namespace UnityEngine.InputSystem
             InputControl m_Candidate;
 
             public InputAction action => m_Action;
-            public InputControl selectedControl => m_Candidate;
-            public string expectedControlType => m_ExpectedType;
             public bool started { get; private set; }
             public bool completed { get; private set; }
             public bool canceled { get; private set; }
 
             public RebindingOperation WithAction(InputAction action) { m_Action = action; return this; }
             public RebindingOperation WithTargetBinding(int bindingIndex) { m_BindingIndex = bindingIndex; return this; }
-            public RebindingOperation WithBindingGroup(string group) { m_BindingGroup = group; return this; }
             public RebindingOperation WithControlsExcluding(string path) { m_Excluded.Add(path); return this; }
             public RebindingOperation WithCancelingThrough(string binding) { m_Canceling.Add(binding); return this; }
             public RebindingOperation OnMatchWaitForAnother(float seconds) { m_WaitForAnother = seconds; return this; }

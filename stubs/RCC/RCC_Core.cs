@@ -26,7 +26,7 @@ public class RCC_Singleton<T> : MonoBehaviour where T : MonoBehaviour
 
 public class RCC_Settings : ScriptableObject
 {
-    public enum MobileController { TouchScreen, Gyro, SteeringWheel, Joystick }
+    public enum MobileController { TouchScreen, Gyro, SteeringWheel }
     static RCC_Settings instance;
     public static RCC_Settings Instance => instance ? instance : (instance = CreateInstance<RCC_Settings>());
     public bool lockAndUnlockCursor = true, mobileControllerEnabled;

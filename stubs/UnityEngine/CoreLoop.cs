@@ -15,9 +15,6 @@ namespace UnityEngine
         internal bool awoken, started, enableCalled;
         internal List<Coroutine> coroutines = new();
 
-        public bool useGUILayout { get; set; } = true;
-        public static void print(object message) => Debug.Log(message);
-
         public Coroutine StartCoroutine(IEnumerator routine) => Engine.StartRoutine(this, routine, null);
         public Coroutine StartCoroutine(string methodName) => StartCoroutine(methodName, null);
         public Coroutine StartCoroutine(string methodName, object value)
@@ -28,16 +25,9 @@ namespace UnityEngine
             return Engine.StartRoutine(this, (IEnumerator)m.Invoke(this, args), methodName);
         }
         public void StopCoroutine(Coroutine routine) { if (routine != null) routine.done = true; }
-        public void StopCoroutine(IEnumerator routine) { foreach (var c in coroutines) if (c.root == routine) c.done = true; }
         public void StopCoroutine(string methodName) { foreach (var c in coroutines) if (c.method == methodName) c.done = true; }
-        public void StopAllCoroutines() { foreach (var c in coroutines) c.done = true; }
 
         public void Invoke(string methodName, float time) => Engine.AddInvoke(this, methodName, time, -1f);
-        public void InvokeRepeating(string methodName, float time, float repeatRate) => Engine.AddInvoke(this, methodName, time, repeatRate);
-        public void CancelInvoke() => Engine.CancelInvokes(this, null);
-        public void CancelInvoke(string methodName) => Engine.CancelInvokes(this, methodName);
-        public bool IsInvoking() => Engine.IsInvoking(this, null);
-        public bool IsInvoking(string methodName) => Engine.IsInvoking(this, methodName);
     }
 
     public class YieldInstruction { }
@@ -69,24 +59,10 @@ namespace UnityEngine
         public WaitForSecondsRealtime(float time) { waitTime = time; until = Time.realtimeSinceStartup + time; }
         public override bool keepWaiting => Time.realtimeSinceStartup < until;
     }
-    public sealed class WaitUntil : CustomYieldInstruction
-    {
-        readonly Func<bool> predicate;
-        public WaitUntil(Func<bool> predicate) => this.predicate = predicate;
-        public override bool keepWaiting => !predicate();
-    }
-    public sealed class WaitWhile : CustomYieldInstruction
-    {
-        readonly Func<bool> predicate;
-        public WaitWhile(Func<bool> predicate) => this.predicate = predicate;
-        public override bool keepWaiting => predicate();
-    }
     public class AsyncOperation : YieldInstruction
     {
         bool doneField;
         public virtual bool isDone => doneField;
-        public virtual float progress => isDone ? 1f : 0f;
-        public bool allowSceneActivation { get; set; } = true;
         public int priority { get; set; }
         public event Action<AsyncOperation> completed;
         /// <summary>Marks the operation done and tells its listeners (stand-in internal).</summary>
@@ -100,17 +76,10 @@ namespace UnityEngine
         internal static int frames;
         static float scale = 1f;
         public static float deltaTime => inFixed ? fixedDeltaTime : frameDelta;
-        public static float unscaledDeltaTime => unscaledFrameDelta;
-        public static float smoothDeltaTime => deltaTime;
         public static float fixedDeltaTime { get; set; } = 0.02f;
-        public static float fixedUnscaledDeltaTime => fixedDeltaTime;
-        public static float maximumDeltaTime { get; set; } = 0.3333333f;
         public static float time => inFixed ? fixedField : timeField;
-        public static float fixedTime => fixedField;
         public static float unscaledTime => unscaledField;
         public static float realtimeSinceStartup => unscaledField;
-        public static double realtimeSinceStartupAsDouble => unscaledField;
-        public static float timeSinceLevelLoad => timeField - levelStart;
         public static float timeScale { get => scale; set => scale = Math.Max(0f, value); }
         public static int frameCount => frames;
     }
@@ -161,7 +130,6 @@ namespace UnityEngine
 
         public static void RegisterScene(string name, int buildIndex, Action build) => scenes[name] = (buildIndex, build);
         internal static string SceneName(int index) => scenes.FirstOrDefault(s => s.Value.index == index).Key;
-        internal static int SceneIndex(string name) => scenes.TryGetValue(name, out var s) ? s.index : -1;
 
         /// <summary>Asks for a scene; it is loaded at the end of the current (or next) frame, as the engine does.</summary>
         internal static void RequestScene(string name)
@@ -509,8 +477,6 @@ namespace UnityEngine
             }
             invokes.Add((mb, method, Time.timeField + Math.Max(0f, time), rate));
         }
-        internal static void CancelInvokes(MonoBehaviour mb, string method) => invokes.RemoveAll(i => i.mb == mb && (method == null || i.method == method));
-        internal static bool IsInvoking(MonoBehaviour mb, string method) => invokes.Any(i => i.mb == mb && (method == null || i.method == method));
 
         static void RunInvokes()
         {

@@ -14,7 +14,6 @@ namespace UnityEngine
 {
     public static class Debug
     {
-        public static bool isDebugBuild => true;
         static void Print(string line)
         {
             Engine.Log.Add(line);
@@ -22,29 +21,17 @@ namespace UnityEngine
         }
         static string Text(object message) => message?.ToString() ?? "Null";
         public static void Log(object message) => Print(Text(message));
-        public static void Log(object message, Object context) => Log(message);
-        public static void LogFormat(string format, params object[] args) => Log(string.Format(format, args));
         public static void LogWarning(object message) => Print("Warning: " + Text(message));
         public static void LogWarning(object message, Object context) => LogWarning(message);
-        public static void LogWarningFormat(string format, params object[] args) => LogWarning(string.Format(format, args));
         public static void LogError(object message) => Print("Error: " + Text(message));
         public static void LogError(object message, Object context) => LogError(message);
-        public static void LogErrorFormat(string format, params object[] args) => LogError(string.Format(format, args));
         public static void LogException(Exception e)
         {
             var frames = (e.StackTrace ?? "").Split('\n').Select(l => l.Trim()).Where(l => l.Length > 0 && !l.StartsWith("at System.Reflection") && !l.StartsWith("at InvokeStub_")).Take(4);
             Print($"{e.GetType().Name}: {e.Message}\n  " + string.Join("\n  ", frames));
         }
-        public static void LogException(Exception e, Object context) => LogException(e);
-        public static void Assert(bool condition) { if (!condition) LogError("Assertion failed"); }
-        public static void Assert(bool condition, object message) { if (!condition) LogError("Assertion failed: " + message); }
-        public static void DrawRay(Vector3 start, Vector3 dir) { }
         public static void DrawRay(Vector3 start, Vector3 dir, Color color) { }
         public static void DrawRay(Vector3 start, Vector3 dir, Color color, float duration) { }
-        public static void DrawLine(Vector3 start, Vector3 end) { }
-        public static void DrawLine(Vector3 start, Vector3 end, Color color) { }
-        public static void DrawLine(Vector3 start, Vector3 end, Color color, float duration) { }
-        public static void Break() { }
     }
 
     /// <summary>Preferences kept in one JSON file, so they survive a restart. The file is PLAYERPREFS_PATH if set.</summary>
@@ -250,20 +237,8 @@ namespace UnityEngine
         public static event Action quitting;
         public static RuntimePlatform platform => RuntimePlatform.LinuxPlayer;
         public static bool isMobilePlatform => false;
-        public static bool isEditor => false;
-        public static bool isPlaying => true;
-        public static bool isFocused => true;
         public static NetworkReachability internetReachability => NetworkReachability.ReachableViaLocalAreaNetwork;
         public static string version => "1.0";
-        public static string productName => "DrivingTestSimulator";
-        public static string companyName => "";
-        public static string identifier => "";
-        public static string persistentDataPath => Path.GetDirectoryName(Path.GetFullPath(PlayerPrefs.FilePath));
-        public static string dataPath => AppContext.BaseDirectory;
-        public static string streamingAssetsPath => Path.Combine(AppContext.BaseDirectory, "StreamingAssets");
-        public static int targetFrameRate { get; set; } = -1;
-        public static bool runInBackground { get; set; }
-        public static SystemLanguage systemLanguage => SystemLanguage.English;
 
         public static void OpenURL(string url) => Debug.Log("Application.OpenURL: " + url);
         public static void Quit() => Quit(0);
@@ -277,8 +252,6 @@ namespace UnityEngine
             PlayerPrefs.Save();
         }
     }
-
-    public enum SystemLanguage { English }
 }
 
 namespace UnityEngine.SceneManagement
@@ -289,31 +262,16 @@ namespace UnityEngine.SceneManagement
         public string name { get; }
         public int buildIndex { get; }
         public string path => name;
-        public bool isLoaded => buildIndex >= 0;
-        public bool IsValid() => buildIndex >= 0;
-        public GameObject[] GetRootGameObjects() => Engine.Objects().Where(g => g.transform.parent == null).ToArray();
     }
 
-    public enum LoadSceneMode { Single, Additive }
+    public enum LoadSceneMode { Single }
 
     public static class SceneManager
     {
         public static event Action<Scene, LoadSceneMode> sceneLoaded;
         internal static void RaiseLoaded(Scene s) => sceneLoaded?.Invoke(s, LoadSceneMode.Single);
-        public static int sceneCount => 1;
         public static Scene GetActiveScene() => Engine.activeScene;
         public static void LoadScene(string name) => Engine.RequestScene(name);
-        public static void LoadScene(string name, LoadSceneMode mode) => LoadScene(name);
         public static void LoadScene(int buildIndex) => Engine.RequestScene(Engine.SceneName(buildIndex) ?? buildIndex.ToString());
-        public static void LoadScene(int buildIndex, LoadSceneMode mode) => LoadScene(buildIndex);
-        public static AsyncOperation LoadSceneAsync(string name) { LoadScene(name); return new SceneLoad(name); }
-        public static AsyncOperation LoadSceneAsync(int buildIndex) => LoadSceneAsync(Engine.SceneName(buildIndex) ?? buildIndex.ToString());
-
-        sealed class SceneLoad : AsyncOperation
-        {
-            readonly string scene;
-            public SceneLoad(string scene) => this.scene = scene;
-            public override bool isDone => GetActiveScene().name == scene;
-        }
     }
 }

@@ -35,23 +35,12 @@ namespace UnityEngine
         protected internal override void OnCloned(Object source) => CopyState((Material)source);
 
         public Color color { get => GetColor("_Color"); set => SetColor("_Color", value); }
-        public Texture mainTexture { get => GetTexture("_MainTex"); set => SetTexture("_MainTex", value); }
 
         public void EnableKeyword(string keyword) => keywords.Add(keyword);
-        public void DisableKeyword(string keyword) => keywords.Remove(keyword);
         public bool IsKeywordEnabled(string keyword) => keywords.Contains(keyword);
 
-        public bool HasProperty(string name) => colors.ContainsKey(name) || floats.ContainsKey(name) || vectors.ContainsKey(name) || textures.ContainsKey(name);
         public void SetColor(string name, Color value) => colors[name] = value;
         public Color GetColor(string name) => colors.TryGetValue(name, out var c) ? c : default;
-        public void SetFloat(string name, float value) => floats[name] = value;
-        public float GetFloat(string name) => floats.TryGetValue(name, out var f) ? f : 0f;
-        public void SetInt(string name, int value) => floats[name] = value;
-        public int GetInt(string name) => (int)GetFloat(name);
-        public void SetVector(string name, Vector4 value) => vectors[name] = value;
-        public Vector4 GetVector(string name) => vectors.TryGetValue(name, out var v) ? v : default;
-        public void SetTexture(string name, Texture value) => textures[name] = value;
-        public Texture GetTexture(string name) => textures.TryGetValue(name, out var t) ? t : null;
     }
 
     public class Texture : Object
@@ -62,25 +51,18 @@ namespace UnityEngine
 
     public sealed class Texture2D : Texture
     {
-        public Texture2D(int width, int height) { this.width = width; this.height = height; }
     }
 
     public class RenderTexture : Texture
     {
         public int depth { get; set; }
         public RenderTexture(int width, int height, int depth) { this.width = width; this.height = height; this.depth = depth; }
-        public bool Create() => true;
         public void Release() { }
     }
 
     public sealed class Sprite : Object
     {
         Sprite() { }
-        public Texture2D texture { get; private set; }
-        public Rect rect { get; private set; }
-        public Vector2 pivot { get; private set; }
-        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot)
-            => new Sprite { texture = texture, rect = rect, pivot = pivot, name = texture != null ? texture.name : "" };
     }
 
     public sealed class Mesh : Object
@@ -96,9 +78,7 @@ namespace UnityEngine
         public int vertexCount => verts.Length;
         public Bounds bounds { get; set; }
 
-        public void Clear() { verts = Array.Empty<Vector3>(); tris = Array.Empty<int>(); bounds = default; }
         public void RecalculateBounds() => bounds = BoundsOf(verts);
-        public void RecalculateNormals() { }
 
         /// <summary>Appends every instance's vertices (moved by its matrix when useMatrices) and triangles.</summary>
         public void CombineMeshes(CombineInstance[] combine) => CombineMeshes(combine, true, true);
@@ -137,11 +117,8 @@ namespace UnityEngine
     {
         AudioClip() { }
         public int samples { get; private set; }
-        public int channels { get; private set; }
         public int frequency { get; private set; }
         public float length => frequency > 0 ? (float)samples / frequency : 0f;
-        public static AudioClip Create(string name, int lengthSamples, int channels, int frequency, bool stream)
-            => new AudioClip { name = name, samples = lengthSamples, channels = channels, frequency = frequency };
     }
 
     // ---- renderers --------------------------------------------------------------------------------------
@@ -168,11 +145,6 @@ namespace UnityEngine
         {
             get { Instance(0); return sharedMaterial; }
             set => sharedMaterial = value;
-        }
-        public Material[] materials
-        {
-            get { for (int i = 0; i < shared.Length; i++) Instance(i); return (Material[])shared.Clone(); }
-            set => sharedMaterials = value;
         }
 
         void Instance(int i)
@@ -249,11 +221,8 @@ namespace UnityEngine
         protected internal override void OnCloned(Object source) { playing = pausedSelf = false; position = 0; oneShotEnd = 0; all.Add(new WeakReference<AudioSource>(this)); }
 
         public AudioClip clip { get; set; }
-        public float volume { get; set; } = 1f;
         public float pitch { get; set; } = 1f;
         public bool loop { get; set; }
-        public bool mute { get; set; }
-        public bool playOnAwake { get; set; } = true;
         public bool ignoreListenerPause { get; set; }
 
         bool Halted => pausedSelf || AudioListener.pause && !ignoreListenerPause;
@@ -294,10 +263,7 @@ namespace UnityEngine
             if (clip == null || !isActiveAndEnabled) return;
             playing = true; pausedSelf = false; position = 0; stamp = Time.unscaledTime;
         }
-        public void Play(ulong delay) => Play();
         public void Stop() { Sync(); playing = false; pausedSelf = false; position = 0; oneShotEnd = 0; }
-        public void Pause() { Sync(); pausedSelf = true; }
-        public void UnPause() { Sync(); pausedSelf = false; }
         public void PlayOneShot(AudioClip clip) => PlayOneShot(clip, 1f);
         public void PlayOneShot(AudioClip clip, float volumeScale)
         {
@@ -327,23 +293,12 @@ namespace UnityEngine
         }
 
         public float speed { get; set; } = 1f;
-        public string currentStateName { get; private set; } = "";
 
         public void SetTrigger(string name)
         {
             parameters[name] = true;
             if (triggerEvents.TryGetValue(name, out var ev)) { parameters[name] = false; pending.Add(ev); }
         }
-        public void ResetTrigger(string name) => parameters[name] = false;
-        public void SetBool(string name, bool value) => parameters[name] = value;
-        public bool GetBool(string name) => parameters.TryGetValue(name, out var v) && v is bool b && b;
-        public void SetFloat(string name, float value) => parameters[name] = value;
-        public float GetFloat(string name) => parameters.TryGetValue(name, out var v) && v is float f ? f : 0f;
-        public void SetInteger(string name, int value) => parameters[name] = value;
-        public int GetInteger(string name) => parameters.TryGetValue(name, out var v) && v is int i ? i : 0;
-        public void Play(string stateName) => Play(stateName, -1, 0f);
-        public void Play(string stateName, int layer) => Play(stateName, layer, 0f);
-        public void Play(string stateName, int layer, float normalizedTime) => currentStateName = stateName;
 
         /// <summary>Stand-in hook (not engine API): after SetTrigger(trigger), wait delay seconds of scaled time
         /// (times speed), then send `function` to this GameObject, as a clip's animation event would.</summary>
@@ -354,9 +309,7 @@ namespace UnityEngine
         public void SetIKPositionWeight(AvatarIKGoal goal, float value) { var g = Goal(goal); g.posWeight = Math.Clamp(value, 0f, 1f); ik[goal] = g; }
         public void SetIKRotationWeight(AvatarIKGoal goal, float value) { var g = Goal(goal); g.rotWeight = Math.Clamp(value, 0f, 1f); ik[goal] = g; }
         public Vector3 GetIKPosition(AvatarIKGoal goal) => Goal(goal).pos;
-        public Quaternion GetIKRotation(AvatarIKGoal goal) => Goal(goal).rot;
         public float GetIKPositionWeight(AvatarIKGoal goal) => Goal(goal).posWeight;
-        public float GetIKRotationWeight(AvatarIKGoal goal) => Goal(goal).rotWeight;
         (Vector3 pos, Quaternion rot, float posWeight, float rotWeight) Goal(AvatarIKGoal goal)
             => ik.TryGetValue(goal, out var g) ? g : (Vector3.zero, Quaternion.identity, 0f, 0f);
 
@@ -409,7 +362,6 @@ namespace UnityEngine
         public float nearClipPlane { get; set; } = 0.3f;
         public float farClipPlane { get; set; } = 1000f;
         public int cullingMask { get; set; } = -1;
-        public float depth { get; set; }
         public Rect rect { get; set; } = new Rect(0f, 0f, 1f, 1f);
         public RenderTexture targetTexture { get; set; }
         /// <summary>How many times Render() was called (nothing is drawn; the camera's scripts get OnPreRender first).</summary>
@@ -431,7 +383,6 @@ namespace UnityEngine
             get => aspectSet ? aspectField : pixelHeight > 0 ? (float)pixelWidth / pixelHeight : 1f;
             set { aspectField = value; aspectSet = true; }
         }
-        public void ResetAspect() => aspectSet = false;
 
         public Matrix4x4 projectionMatrix
         {
@@ -457,7 +408,6 @@ namespace UnityEngine
                 return cams.FirstOrDefault(c => c.CompareTag("MainCamera")) ?? cams.FirstOrDefault();
             }
         }
-        public static Camera[] allCameras => FindObjectsOfType<Camera>().Where(c => c.isActiveAndEnabled).ToArray();
 
         float TanHalf => (float)Math.Tan(fieldOfView * Math.PI / 360.0);
 
@@ -470,16 +420,6 @@ namespace UnityEngine
             var local = new Vector3(x * TanHalf * aspect, y * TanHalf, 1f);
             var dir = transform.TransformDirection(local);
             return new Ray(transform.position + dir * nearClipPlane, dir.normalized);
-        }
-
-        /// <summary>Pixel position (z = distance along the view direction) of a world point.</summary>
-        public Vector3 WorldToScreenPoint(Vector3 position)
-        {
-            var local = transform.InverseTransformDirection(position - transform.position);
-            var pr = pixelRect;
-            float z = Math.Abs(local.z) < 1e-6f ? 1e-6f : local.z;
-            float x = local.x / (z * TanHalf * aspect), y = local.y / (z * TanHalf);
-            return new Vector3(pr.x + (x + 1f) * 0.5f * pr.width, pr.y + (y + 1f) * 0.5f * pr.height, local.z);
         }
     }
 }

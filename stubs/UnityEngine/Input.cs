@@ -10,7 +10,6 @@ namespace UnityEngine
     {
         public static bool GetKey(KeyCode key) => Control(key)?.isPressed ?? false;
         public static bool GetKeyDown(KeyCode key) => Control(key)?.wasPressedThisFrame ?? false;
-        public static bool GetKeyUp(KeyCode key) => Control(key)?.wasReleasedThisFrame ?? false;
 
         public static float GetAxis(string axisName) => GetAxisRaw(axisName);
 

@@ -11,7 +11,7 @@ namespace UnityEngine
     public enum RigidbodyConstraints
     {
         None = 0, FreezePositionX = 2, FreezePositionY = 4, FreezePositionZ = 8, FreezeRotationX = 16, FreezeRotationY = 32,
-        FreezeRotationZ = 64, FreezePosition = 14, FreezeRotation = 112, FreezeAll = 126
+        FreezeRotationZ = 64, FreezeRotation = 112
     }
 
     public class Collider : Component
@@ -78,7 +78,6 @@ namespace UnityEngine
         public float forceAppPointDistance { get; set; }
         public float wheelDampingRate { get; set; } = 0.25f;
         public Vector3 center { get; set; }
-        public bool isGrounded => true;
         /// <summary>Setting torque or steering marks the wheel as script-driven: it then pushes and steers its rigidbody.</summary>
         public float motorTorque { get => motor; set { motor = value; driven.Add(this); } }
         public float brakeTorque { get => brake; set { brake = value; driven.Add(this); } }
@@ -173,18 +172,6 @@ namespace UnityEngine
         public Vector3 position { get => transform.position; set => transform.position = value; }
         public Quaternion rotation { get => transform.rotation; set => transform.rotation = value; }
 
-        public void AddForce(Vector3 force, ForceMode mode = ForceMode.Force)
-        {
-            sleeping = false;
-            switch (mode)
-            {
-                case ForceMode.Force: accel += force / Mathf.Max(mass, 1e-6f); break;
-                case ForceMode.Acceleration: accel += force; break;
-                case ForceMode.Impulse: velocity += force / Mathf.Max(mass, 1e-6f); break;
-                default: velocity += force; break;
-            }
-        }
-        public void AddRelativeForce(Vector3 force, ForceMode mode = ForceMode.Force) => AddForce(transform.TransformDirection(force), mode);
         /// <summary>The body's inertia is taken as mass times one square metre about every axis.</summary>
         public void AddTorque(Vector3 torque, ForceMode mode = ForceMode.Force)
         {
@@ -198,17 +185,9 @@ namespace UnityEngine
             }
         }
         public void AddRelativeTorque(Vector3 torque, ForceMode mode = ForceMode.Force) => AddTorque(transform.TransformDirection(torque), mode);
-        public void AddForceAtPosition(Vector3 force, Vector3 position, ForceMode mode = ForceMode.Force)
-        {
-            AddForce(force, mode);
-            AddTorque(Vector3.Cross(position - worldCenterOfMass, force), mode);
-        }
         public Vector3 GetPointVelocity(Vector3 worldPoint) => velocity + Vector3.Cross(angular, worldPoint - worldCenterOfMass);
         public void MovePosition(Vector3 p) => position = p;
-        public void MoveRotation(Quaternion q) => rotation = q;
         public void WakeUp() => sleeping = false;
-        public void Sleep() { sleeping = true; velocity = angular = accel = angAccel = Vector3.zero; }
-        public bool IsSleeping() => sleeping;
 
         internal static void StepAll(float dt)
         {
@@ -253,12 +232,10 @@ namespace UnityEngine
         public Vector3 point { get; set; }
         public Vector3 normal { get; set; }
         public Transform transform => hitCollider != null ? hitCollider.transform : null;
-        public Rigidbody rigidbody => hitCollider != null ? hitCollider.attachedRigidbody : null;
     }
 
     public struct ContactPoint
     {
-        public ContactPoint(Vector3 point, Vector3 normal) { this.point = point; this.normal = normal; }
         public Vector3 point { get; }
         public Vector3 normal { get; }
     }
@@ -273,16 +250,14 @@ namespace UnityEngine
         public Collider collider { get; }
         public GameObject gameObject => collider != null ? collider.gameObject : null;
         public Transform transform => collider != null ? collider.transform : null;
-        public Rigidbody rigidbody => collider != null ? collider.attachedRigidbody : null;
         public Vector3 relativeVelocity { get; }
         public ContactPoint[] contacts { get; }
-        public int contactCount => contacts.Length;
         public ContactPoint GetContact(int index) => contacts[index];
     }
 
     public static class Physics
     {
-        public const int DefaultRaycastLayers = -5, AllLayers = -1;
+        public const int AllLayers = -1;
         public static Vector3 gravity { get; set; } = new Vector3(0f, -9.81f, 0f);
         public static bool queriesHitTriggers { get; set; } = true;
         public static void SyncTransforms() { }

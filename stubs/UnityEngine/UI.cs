@@ -22,7 +22,6 @@ namespace UnityEngine.Events
     public class UnityEvent : UnityEventBase
     {
         public void AddListener(UnityAction call) => calls.Add(call);
-        public void RemoveListener(UnityAction call) => calls.Remove(call);
         public void Invoke() { foreach (UnityAction c in calls.ToArray()) c(); }
     }
 
@@ -30,7 +29,6 @@ namespace UnityEngine.Events
     public class UnityEvent<T0> : UnityEventBase
     {
         public void AddListener(UnityAction<T0> call) => calls.Add(call);
-        public void RemoveListener(UnityAction<T0> call) => calls.Remove(call);
         public void Invoke(T0 arg0) { foreach (UnityAction<T0> c in calls.ToArray()) c(arg0); }
     }
 }
@@ -48,19 +46,13 @@ namespace UnityEngine.EventSystems
     {
         readonly EventSystem system;
         public BaseEventData(EventSystem eventSystem) => system = eventSystem;
-        public GameObject selectedObject
-        {
-            get => system != null ? system.currentSelectedGameObject : null;
-            set { if (system != null) system.SetSelectedGameObject(value); }
-        }
     }
 
     public class PointerEventData : BaseEventData
     {
-        public enum InputButton { Left = 0, Right = 1, Middle = 2 }
+        public enum InputButton { Left = 0, Right = 1 }
         public PointerEventData(EventSystem eventSystem) : base(eventSystem) { }
         public Vector2 position { get; set; }
-        public Vector2 delta { get; set; }
         public InputButton button { get; set; }
     }
 
@@ -84,9 +76,6 @@ namespace UnityEngine.EventSystems
         public GameObject currentSelectedGameObject => selected;
 
         public void SetSelectedGameObject(GameObject selected) => this.selected = selected;
-        public void SetSelectedGameObject(GameObject selected, BaseEventData pointer) => this.selected = selected;
-        public bool IsPointerOverGameObject() => false;
-        public bool IsPointerOverGameObject(int pointerId) => false;
 
         void OnEnable() { if (!systems.Contains(this)) systems.Add(this); }
         void OnDisable() => systems.Remove(this);
@@ -98,7 +87,6 @@ namespace UnityEngine.UI
     public abstract class Graphic : UIBehaviour
     {
         public virtual Color color { get; set; } = Color.white;
-        public virtual bool raycastTarget { get; set; } = true;
         /// <summary>The object's RectTransform (null if the object was made with a plain Transform).</summary>
         public RectTransform rectTransform => transform as RectTransform;
     }
@@ -113,11 +101,9 @@ namespace UnityEngine.UI
 
     public class Image : MaskableGraphic
     {
-        public enum Type { Simple, Sliced, Tiled, Filled }
-        float fill = 1f;
+        public enum Type { Simple }
         public Sprite sprite { get; set; }
         public Type type { get; set; }
-        public float fillAmount { get => fill; set => fill = Math.Clamp(value, 0f, 1f); }
     }
 
     public class RawImage : MaskableGraphic
@@ -184,7 +170,6 @@ namespace UnityEngine.UI
             get => Math.Abs(max - min) < 1e-6f ? 0f : Math.Clamp((value - min) / (max - min), 0f, 1f);
             set => this.value = min + (max - min) * Math.Clamp(value, 0f, 1f);
         }
-        public virtual void SetValueWithoutNotify(float input) => Set(input, false);
 
         float Clamp(float v)
         {
@@ -206,7 +191,6 @@ namespace UnityEngine.UI
         [Serializable] public class ScrollEvent : UnityEvent<float> { }
         float val;
         ScrollEvent changed = new();
-        public ScrollEvent onValueChanged { get => changed; set => changed = value; }
         public float size { get; set; } = 0.2f;
         public int numberOfSteps { get; set; }
 
@@ -216,7 +200,6 @@ namespace UnityEngine.UI
             get => numberOfSteps > 1 ? (float)Math.Round(val * (numberOfSteps - 1)) / (numberOfSteps - 1) : val;
             set => Set(value, true);
         }
-        public virtual void SetValueWithoutNotify(float input) => Set(input, false);
         void Set(float input, bool notify)
         {
             float before = value;
@@ -233,38 +216,27 @@ namespace UnityEngine.UI
         {
             public OptionData() { }
             public OptionData(string text) => this.text = text;
-            public OptionData(Sprite image) => this.image = image;
-            public OptionData(string text, Sprite image) { this.text = text; this.image = image; }
             public string text { get; set; }
-            public Sprite image { get; set; }
         }
 
         List<OptionData> opts = new();
         int val;
         DropdownEvent changed = new();
 
-        public List<OptionData> options { get => opts; set { opts = value ?? new List<OptionData>(); RefreshShownValue(); } }
+        public List<OptionData> options { get => opts; set => opts = value ?? new List<OptionData>(); }
         public DropdownEvent onValueChanged { get => changed; set => changed = value; }
-        /// <summary>Shows the selected option's text (set by RefreshShownValue).</summary>
-        public Text captionText { get; set; }
 
         /// <summary>Clamped to the options; a change fires onValueChanged. Ignored while there are no options.</summary>
         public int value { get => val; set => Set(value, true); }
-        public void SetValueWithoutNotify(int input) => Set(input, false);
         void Set(int input, bool notify)
         {
             if (input == val || opts.Count == 0) return;
             val = Math.Clamp(input, 0, opts.Count - 1);
-            RefreshShownValue();
             if (notify) changed.Invoke(val);
         }
 
-        public void RefreshShownValue()
-        {
-            if (captionText != null) captionText.text = opts.Count > 0 && val >= 0 && val < opts.Count ? opts[val].text ?? "" : "";
-        }
-        public void AddOptions(List<OptionData> options) { opts.AddRange(options); RefreshShownValue(); }
-        public void AddOptions(List<string> options) { foreach (var o in options) opts.Add(new OptionData(o)); RefreshShownValue(); }
-        public void ClearOptions() { opts.Clear(); val = 0; RefreshShownValue(); }
+        /// <summary>No caption is shown in the stand-in.</summary>
+        public void RefreshShownValue() { }
+        public void AddOptions(List<string> options) { foreach (var o in options) opts.Add(new OptionData(o)); }
     }
 }
