@@ -112,11 +112,10 @@ namespace TrafficSimulation
         }
     }
 
-    /// <summary>Scene registry of segments and intersections; saves and resumes the cars' progress.</summary>
+    /// <summary>Scene registry of segments; saves and resumes the cars' progress.</summary>
     public class TrafficSystem : MonoBehaviour
     {
         public List<Segment> segments = new List<Segment>();
-        public List<Intersection> intersections = new List<Intersection>();
 
         private readonly List<(VehicleAI car, VehicleAI.Target target, float speed, Intersection at)> saved =
             new List<(VehicleAI, VehicleAI.Target, float, Intersection)>();
