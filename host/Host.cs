@@ -136,7 +136,6 @@ public static class Host
             case UnityEngine.UI.Toggle t: t.isOn = (bool)Convert(value, typeof(bool)); break;
             case UnityEngine.UI.Slider s: s.value = float.Parse(value, CultureInfo.InvariantCulture); break;
             case UnityEngine.UI.Dropdown d: d.value = int.Parse(value); break;
-            case TMPro.TMP_Dropdown d: d.value = int.Parse(value); break;
             case TMPro.TMP_InputField i: i.text = value; break;
             case UnityEngine.UI.Text x: x.text = value; break;
             case UnityEngine.Object o when o: throw new HostException("cannot set " + path);

@@ -49,34 +49,6 @@ namespace TMPro
         }
     }
 
-    public class TMP_Dropdown : Selectable
-    {
-        [Serializable] public class DropdownEvent : UnityEvent<int> { }
-        [Serializable]
-        public class OptionData
-        {
-            public OptionData() { }
-            public OptionData(string text) => this.text = text;
-            public string text { get; set; }
-        }
-
-        List<OptionData> opts = new();
-        int val;
-        DropdownEvent changed = new();
-
-        public List<OptionData> options { get => opts; set => opts = value ?? new List<OptionData>(); }
-        public DropdownEvent onValueChanged { get => changed; set => changed = value; }
-
-        /// <summary>Clamped to the options; a change fires onValueChanged. Ignored while there are no options.</summary>
-        public int value { get => val; set => Set(value, true); }
-        void Set(int input, bool notify)
-        {
-            if (input == val || opts.Count == 0) return;
-            val = Math.Clamp(input, 0, opts.Count - 1);
-            if (notify) changed.Invoke(val);
-        }
-
-        public void AddOptions(List<string> options) { foreach (var o in options) opts.Add(new OptionData(o)); }
-        public void ClearOptions() { opts.Clear(); val = 0; }
-    }
+    /// <summary>The text-mesh dropdown: the same options, value and event as the UI dropdown.</summary>
+    public class TMP_Dropdown : UnityEngine.UI.Dropdown { }
 }

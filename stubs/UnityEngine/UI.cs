@@ -238,5 +238,6 @@ namespace UnityEngine.UI
         /// <summary>No caption is shown in the stand-in.</summary>
         public void RefreshShownValue() { }
         public void AddOptions(List<string> options) { foreach (var o in options) opts.Add(new OptionData(o)); }
+        public void ClearOptions() { opts.Clear(); val = 0; }
     }
 }
