@@ -15,13 +15,7 @@ public static class Filler
     {
         [typeof(Collider)] = typeof(BoxCollider),
         [typeof(Renderer)] = typeof(MeshRenderer),
-        [typeof(UnityEngine.UI.Graphic)] = typeof(UnityEngine.UI.Image),
-        [typeof(UnityEngine.UI.MaskableGraphic)] = typeof(UnityEngine.UI.Image),
-        [typeof(UnityEngine.UI.Selectable)] = typeof(UnityEngine.UI.Button),
         [typeof(TMPro.TMP_Text)] = typeof(TMPro.TextMeshProUGUI),
-        [typeof(Behaviour)] = typeof(MiniMapComponent),
-        [typeof(MonoBehaviour)] = typeof(MiniMapComponent),
-        [typeof(Component)] = typeof(Transform),
     };
 
     /// <summary>True for the engine's and its packages' own types, which the filler makes anew.</summary>
