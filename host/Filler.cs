@@ -29,12 +29,16 @@ public static class Filler
         foreach (var c in components) FillOne(c);
     }
 
+    /// <summary>True for a field that the editor saves with the scene and shows in the Inspector.</summary>
+    public static bool Saved(FieldInfo f) =>
+        !(f.IsNotSerialized || f.IsInitOnly || !(f.IsPublic || f.IsDefined(typeof(SerializeField))) || f.IsDefined(typeof(HideInInspector)));
+
     static void FillOne(object target)
     {
         for (var type = target.GetType(); type != null && !EngineType(type); type = type.BaseType)
             foreach (var f in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
             {
-                if (f.IsNotSerialized || f.IsInitOnly || !(f.IsPublic || f.IsDefined(typeof(SerializeField))) || f.IsDefined(typeof(HideInInspector))) continue;
+                if (!Saved(f)) continue;
                 var ft = f.FieldType;
                 var value = f.GetValue(target);
                 if (typeof(UnityEngine.Object).IsAssignableFrom(ft))

@@ -92,9 +92,15 @@ public static class Host
         return all.FirstOrDefault(c => c.gameObject.activeInHierarchy) ?? all.FirstOrDefault() ?? throw new HostException("no " + typeName + " in the scene");
     }
 
+    /// <summary>The public methods that the game runs only after a payment, a trial grant or an activation code.</summary>
+    static readonly string[] paidOnly = { "GameManager.purchaseSuccessful", "GameManager.purchaseSuccessfulLife", "GameManager.InvokeRestartForTrial",
+        "LevelChanger.purchaseSuccessful", "LevelChanger.purchaseSuccessfulLife", "TrialManager.TrialStart", "IAPManager.OnPurchaseConfirmed" };
+
     static void Call(string typeName, string method, string[] args)
     {
         var target = Find(typeName);
+        if (args.Length > 1) throw new HostException($"cannot call {typeName}.{method}: a button passes one argument at most");
+        if (paidOnly.Contains(target.GetType().Name + "." + method)) throw new HostException($"cannot call {typeName}.{method}: the game runs it only after a payment, a trial or an activation code");
         var m = target.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Public)
             .FirstOrDefault(x => x.Name == method && x.GetParameters().Length == args.Length)
             ?? throw new HostException($"no public method {typeName}.{method} with {args.Length} arguments");
@@ -110,7 +116,8 @@ public static class Host
         return System.Convert.ChangeType(text, t, CultureInfo.InvariantCulture);
     }
 
-    /// <summary>Resolves TYPE.FIELD (a field or property, public or not; TYPE may be a spawned zone's name) to its owner and member.</summary>
+    /// <summary>Resolves TYPE.FIELD (a field or property, public or not; TYPE may be a spawned zone's name) to its value, with a
+    /// setter for a field that the set command may change (Scenes.Settable), else none.</summary>
     static object Member(string path, out Action<object> setter)
     {
         int dot = path.IndexOf('.');
@@ -120,8 +127,8 @@ public static class Host
         const BindingFlags all = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.FlattenHierarchy;
         for (var t = target.GetType(); t != null; t = t.BaseType)
         {
-            if (t.GetField(name, all) is { } f) { setter = v => f.SetValue(target, Convert(v.ToString(), f.FieldType)); return f.GetValue(target); }
-            if (t.GetProperty(name, all) is { } p) { setter = v => p.SetValue(target, Convert(v.ToString(), p.PropertyType)); return p.GetValue(target); }
+            if (t.GetField(name, all) is { } f) { setter = Scenes.Settable(f, true) ? v => f.SetValue(target, Convert(v.ToString(), f.FieldType)) : null; return f.GetValue(target); }
+            if (t.GetProperty(name, all) is { } p) { setter = null; return p.GetValue(target); }
         }
         throw new HostException("no member " + path);
     }
@@ -139,6 +146,7 @@ public static class Host
             case TMPro.TMP_InputField i: i.text = value; break;
             case UnityEngine.UI.Text x: x.text = value; break;
             case UnityEngine.Object o when o: throw new HostException("cannot set " + path);
+            case var _ when setter == null: throw new HostException("cannot set " + path + ": not a field the editor saves, or it holds the paid, trial or activated state or the licensed edition");
             default: setter(value); break;
         }
     }
@@ -146,6 +154,7 @@ public static class Host
     static void Click(string path)
     {
         if (Member(path, out _) is not UnityEngine.UI.Button button || !button) throw new HostException("no button " + path);
+        if (!button.IsActive() || !button.IsInteractable()) throw new HostException("cannot click " + path + ": not active or not interactable");
         Engine.Safe(button.onClick.Invoke);
     }
 

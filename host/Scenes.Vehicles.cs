@@ -34,10 +34,14 @@ public static partial class Scenes
     {
         new GameObject("EventSystem").AddComponent<EventSystem>();
         var levelChanger = Make<LevelChanger>();
-        var scripts = new Component[] { levelChanger, Make<IAPManager>() };
+        var scripts = new Component[] { levelChanger, Make<IAPManager>(), Make<LicenseManager>() };
         WireFader(levelChanger);
         Filler.Fill(scripts);
+        ApplyInspector(scripts);
         SetField(levelChanger, "canShowModes", true);
+        Panel(levelChanger, "storePanel");
+        Panel(levelChanger, "storePanelDummy");
+        Panel(scripts[2], "accessDeniedPanel");
         T Get<T>(string field) => Field<T>(levelChanger, field);
         SetField(levelChanger, "DriveBtn", levelChanger.vehicleSceneDriveNowButton.gameObject);
         Get<Dropdown>("ddown").AddOptions(yardTests.ToList());

@@ -29,7 +29,27 @@ public static partial class Scenes
     {
         foreach (var (path, value) in Inspector)
             if (scripts.FirstOrDefault(s => s.GetType().Name == path.Split('.')[0]) is { } script)
-                SetField(script, path.Split('.')[1], value);
+            {
+                if (FieldOf(script.GetType(), path.Split('.')[1]) is { } f && Settable(f, false)) SetField(script, f.Name, value);
+                else Debug.LogWarning("Host: " + path + " is not a build value");
+            }
+    }
+
+    /// <summary>
+    /// The fields that hold the paid, trial or activated state (a lifetime purchase clears monthlySub): only the store,
+    /// the trial server and the activation codes set them.
+    /// </summary>
+    static readonly string[] paidState = { "GameManager.subscribed", "GameManager.tempsub", "GameManager.tempsubTime", "GameManager.monthlySub", "LevelChanger.isSubscribed" };
+
+    /// <summary>The licensed editions, whose licence is checked as the scene starts: a build value selects them.</summary>
+    static readonly string[] editions = { "LevelChanger.isNamibia", "LevelChanger.isCafe", "GameManager.isSynoro" };
+
+    /// <summary>True when a build value, or the set command while the scene runs, may change the field: one the editor
+    /// saves, holding no paid, trial or activated state, and no licensed edition once the scene runs.</summary>
+    public static bool Settable(FieldInfo f, bool running)
+    {
+        var name = f.DeclaringType.Name + "." + f.Name;
+        return Filler.Saved(f) && !paidState.Contains(name) && !(running && editions.Contains(name));
     }
 
     /// <summary>Hides the panel held in the script's field and puts the objects of the other fields under it.</summary>
@@ -63,12 +83,15 @@ public static partial class Scenes
     /// <summary>Sets a serialized field, public or private, as the editor would.</summary>
     public static void SetField(object target, string field, object value)
     {
-        for (var t = target.GetType(); t != null; t = t.BaseType)
-            if (t.GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly) is { } f)
-            {
-                f.SetValue(target, value is IConvertible && f.FieldType.IsPrimitive ? Convert.ChangeType(value, f.FieldType) : value);
-                return;
-            }
-        throw new MissingFieldException(target.GetType().Name, field);
+        var f = FieldOf(target.GetType(), field) ?? throw new MissingFieldException(target.GetType().Name, field);
+        f.SetValue(target, value is IConvertible && f.FieldType.IsPrimitive ? Convert.ChangeType(value, f.FieldType) : value);
+    }
+
+    /// <summary>The type's field of that name, public or private, its own or a base type's.</summary>
+    static FieldInfo FieldOf(Type type, string field)
+    {
+        for (var t = type; t != null; t = t.BaseType)
+            if (t.GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly) is { } f) return f;
+        return null;
     }
 }

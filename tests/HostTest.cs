@@ -27,6 +27,12 @@ public abstract class HostTest : IDisposable
         Host.Start(scene);
     }
 
+    /// <summary>Starts another build: its Inspector values, as given on the command line.</summary>
+    protected static void Build(params (string field, object value)[] values)
+    {
+        foreach (var (field, value) in values) Scenes.Inspector[field] = value;
+    }
+
     protected static void Run(params string[] commands)
     {
         foreach (var c in commands) Host.Execute(c);
@@ -37,6 +43,7 @@ public abstract class HostTest : IDisposable
 
     public virtual void Dispose()
     {
+        Scenes.Inspector.Clear();
         Engine.Reset();
         File.Delete(prefs);
     }

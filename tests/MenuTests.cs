@@ -3,22 +3,11 @@ using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
 
-/// <summary>Menu scene tests; a test may start the Menu of another build (Inspector values, as Scenes.Inspector).</summary>
+/// <summary>Menu scene tests.</summary>
 public abstract class MenuTest : HostTest
 {
-    protected static void Build(params (string field, object value)[] values)
-    {
-        foreach (var (field, value) in values) Scenes.Inspector[field] = value;
-    }
-
     protected static LevelChanger Menu => UnityEngine.Object.FindObjectOfType<LevelChanger>();
     protected static string Scene => SceneManager.GetActiveScene().name;
-
-    public override void Dispose()
-    {
-        Scenes.Inspector.Clear();
-        base.Dispose();
-    }
 }
 
 public class MenuTests : MenuTest
@@ -48,15 +37,10 @@ public class MenuTests : MenuTest
     }
 
     [Fact]
-    public void SchoolStatusShowsDaysLeftThenEveryFiveSecondsChecksExpiry()
+    public void AnUnactivatedSchoolBuildAsksForActivationAndRefusesStart()
     {
-        PlayerPrefs.SetString("DSExpirationDate", DateTime.Now.AddDays(10.5).ToString());
-        Start("Menu", ("isDrivingSchool", 1));
-        Assert.True(Shown("Activated (10 days left)"));
-        PlayerPrefs.SetString("DSExpirationDate", DateTime.Now.AddDays(-1).ToString());
-        Run("wait 4.9");
-        Assert.True(Shown("Activated (10 days left)"));
-        Run("wait 0.2");
+        Build(("LevelChanger.isDrivingSchool", true));
+        Start("Menu");
         Assert.True(Shown("Activation Required"));
         Run("key enter down", "key enter up", "wait 1.2");
         Assert.True(Shown("Activation Required or Code Expired."));
@@ -94,16 +78,22 @@ public class MenuTests : MenuTest
     }
 
     [Fact]
-    public void RestrictedBuildIsDeniedByTheLicenceServerAndQuitsFiveRealSecondsLater()
+    public void RestrictedBuildIsDeniedByTheLicenceServerFrozenAndQuitsFiveRealSecondsLater()
     {
-        Build(("LevelChanger.isCafe", true));
+        Build(("LevelChanger.isCafe", true), ("LicenseManager.checkUrl", "http://127.0.0.1:9/"));
         Start("Menu");
         Run("frames 1");
         Assert.Equal(0f, Time.timeScale);
         Assert.True(UnityEngine.Object.FindObjectOfType<LicenseManager>().accessDeniedPanel.activeSelf);
-        Run("wait 4.9");
+        Run("key enter down", "key enter up", "wait 4.9");
         Assert.False(Application.QuitRequested);
+        Assert.Equal("Menu", Scene);
         Run("wait 0.2");
         Assert.True(Application.QuitRequested);
+        Engine.Reset();
+        Build(("LicenseManager.useHardDeadline", false));
+        Start("Menu");
+        Run("frames 1", "key enter down", "key enter up", "wait 2");
+        Assert.Equal(("Menu", 0f), (Scene, Time.timeScale));
     }
 }

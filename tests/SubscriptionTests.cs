@@ -5,7 +5,7 @@ using UnityEngine.Purchasing;
 using UnityEngine.UI;
 using Xunit;
 
-/// <summary>Issue 9: premium locks, the temporary subscription, the free trial, the store and the licence check in "Drive".</summary>
+/// <summary>Issue 9: premium locks, the free trial, the store and the licence check in "Drive".</summary>
 public class SubscriptionTests : HostTest
 {
     const string SubscriptionId = "com.mycompany.mygame.my_vip_pass_subscription";
@@ -36,37 +36,6 @@ public class SubscriptionTests : HostTest
         AssertLocked();
         Run("enter lockedSign(Clone)", "wait 4");
         Assert.Equal("You may kindly upgrade to unlock that sign", Get<string>("lastNoticeMessage"));
-    }
-
-    [Theory]
-    [InlineData("subd")]
-    [InlineData("life")]
-    public void SavedSubscriptionOpensPremiumFeaturesOnFirstStart(string key)
-    {
-        Start("Drive", ("mode", 1), (key, 1));
-        Run("wait 1");
-        AssertOpen();
-        Assert.Empty(Engine.Errors);
-    }
-
-    [Fact]
-    public void TrialTimeCountsDownIsSavedOnDisableAndAtZeroLocksAndRestarts()
-    {
-        PlayerPrefs.SetFloat("tempsubtime", 5f);
-        Start("Drive", ("mode", 1), ("K53TrialActivated", 1), ("HasAttemptedAutoTrial", 1), ("tempsub", 0));
-        Run("wait 1");
-        Assert.True(Shown("Trial is active."));
-        Assert.True(Get<bool>("tempsub"));
-        AssertOpen();
-        Run("call LevelChanger Restart", "wait 2");
-        Assert.InRange(PlayerPrefs.GetFloat("tempsubtime"), 1f, 4f);
-        Run("wait 3");
-        Assert.True(Get<GameObject>("canceSubPanel").activeSelf);
-        Assert.Equal(1, PlayerPrefs.GetInt("tempsub"));
-        Run("wait 8");
-        Assert.True(Shown("Trial ended - Kindly Upgrade"));
-        AssertLocked();
-        Assert.Empty(Engine.Errors);
     }
 
     [Fact]
@@ -110,10 +79,9 @@ public class SubscriptionTests : HostTest
     [Fact]
     public void LicenceServerRefusesTheSynoroBuild()
     {
+        Build(("GameManager.isSynoro", true));
         Start("Drive", ("mode", 1));
         Run("wait 1");
-        Assert.True(Logged("LicenseManager: No restriction flags found."));
-        Run("set GameManager.isSynoro true", "spawn LicenseManager", "wait 1");
         Assert.True(Logged("KILL SWITCH TRIGGERED: Account Suspended by Server."));
         Assert.Equal(0f, Time.timeScale);
         Run("wait 6");

@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using System.Linq;
 using System.Reflection;
 using UnityEngine;
@@ -19,9 +20,7 @@ public class VehiclesTests : HostTest
     {
         Start("Vehicles", ("PlayerVehicleIndex", 10));
         Assert.True(Line("LicenceCodeText: Licence: Code 14 (EC)"));
-        Run("key 1 down", "key 1 up", "set LevelChanger.isNamibia true", "key leftArrow down", "key leftArrow up");
-        Assert.True(Line("vehicleName: Rigid Heavy Truck") && Line("LicenceCodeText: Licence: Code C"));
-        Run("set LevelChanger.isNamibia false", "key rightArrow down", "key rightArrow up", "key rightArrow down", "key rightArrow up");
+        Run("key 1 down", "key 1 up", "key rightArrow down", "key rightArrow up");
         Assert.Equal("Motorbike", Active);
         Assert.True(Line("GearsN: Gears: 5") && Line("SpeedMx: Max Speed: 160 km/h") && Line("Weight: Weight: 180 kg") && Line("LicenceCodeText: Licence: Code 8 (B)") && Line("priceText: Price: 250pts"));
         Run("call LevelChanger HandleBuyVehicleButton");
@@ -31,6 +30,30 @@ public class VehiclesTests : HostTest
         Assert.True(Line("noiceText: Unlocked!") && Line("scoreText: 50"));
         Run("key enter down", "key enter up", "wait 2");
         Assert.Equal(("Drive", 1, 50), (SceneManager.GetActiveScene().name, Pref("PlayerVehicleIndex"), Pref("score")));
+    }
+
+    [Fact]
+    public void TheNamibianEditionShowsItsCodesAndTheLicenceServerFreezesAndQuitsIt()
+    {
+        Build(("LevelChanger.isNamibia", true));
+        Start("Vehicles", ("PlayerVehicleIndex", 9));
+        Assert.True(Line("vehicleName: Rigid Heavy Truck") && Line("LicenceCodeText: Licence: Code C"));
+        Run("frames 1", "key 1 down", "key 1 up", "key rightArrow down", "key rightArrow up", "wait 4.9");
+        Assert.Equal(("Rigid Heavy Truck", 0f, false), (Active, Time.timeScale, Application.QuitRequested));
+        Run("wait 0.2");
+        Assert.True(Application.QuitRequested);
+    }
+
+    [Fact]
+    public void TheStoreBuildOpensItsStoreForYardTestsAndLocksPremiumVehiclesUnpaid()
+    {
+        File.WriteAllText(PlayerPrefs.FilePath, ""); // a new user's empty preferences file
+        Build(("LevelChanger.isIAPEnabled", true));
+        Start("Vehicles");
+        var store = Scenes.Field<GameObject>(Host.Find("LevelChanger"), "storePanel");
+        Assert.False(store.activeSelf);
+        Run("key 2 down", "key 2 up", "call IAPManager BuyProduct life", "wait 1", "key 1 down", "key 1 up", "key rightArrow down", "key rightArrow up");
+        Assert.True(store.activeSelf && Line("subdDiscription: Purchase unsuccessful.") && Line("priceText: Premium Access Required"));
     }
 
     [Fact]

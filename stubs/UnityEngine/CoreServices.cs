@@ -54,8 +54,9 @@ namespace UnityEngine
             {
                 if (prefs != null) return prefs;
                 prefs = new();
-                if (File.Exists(FilePath))
-                    foreach (var kv in JsonSerializer.Deserialize<Dictionary<string, string[]>>(File.ReadAllText(FilePath)))
+                var text = File.Exists(FilePath) ? File.ReadAllText(FilePath) : "";
+                if (text.Trim().Length > 0) // an empty file holds no preferences, as a missing one
+                    foreach (var kv in JsonSerializer.Deserialize<Dictionary<string, string[]>>(text))
                         prefs[kv.Key] = (kv.Value[0][0], kv.Value[1]);
                 return prefs;
             }
