@@ -96,11 +96,16 @@ public static class Host
     static readonly string[] paidOnly = { "GameManager.purchaseSuccessful", "GameManager.purchaseSuccessfulLife", "GameManager.InvokeRestartForTrial",
         "LevelChanger.purchaseSuccessful", "LevelChanger.purchaseSuccessfulLife", "TrialManager.TrialStart", "IAPManager.OnPurchaseConfirmed" };
 
+    static readonly FieldInfo listeners = typeof(UnityEngine.Events.UnityEventBase).GetField("calls", BindingFlags.Instance | BindingFlags.NonPublic);
+
     static void Call(string typeName, string method, string[] args)
     {
         var target = Find(typeName);
         if (args.Length > 1) throw new HostException($"cannot call {typeName}.{method}: a button passes one argument at most");
         if (paidOnly.Contains(target.GetType().Name + "." + method)) throw new HostException($"cannot call {typeName}.{method}: the game runs it only after a payment, a trial or an activation code");
+        var wired = UnityEngine.Object.FindObjectsOfType<UnityEngine.UI.Button>(true)
+            .Where(b => ((List<Delegate>)listeners.GetValue(b.onClick)).Any(d => d.Target == target && d.Method.Name == method)).ToList();
+        if (wired.Count > 0 && !wired.Any(b => b.IsActive() && b.IsInteractable())) throw new HostException($"cannot call {typeName}.{method}: its buttons are not active or not interactable");
         var m = target.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Public)
             .FirstOrDefault(x => x.Name == method && x.GetParameters().Length == args.Length)
             ?? throw new HostException($"no public method {typeName}.{method} with {args.Length} arguments");

@@ -16,7 +16,8 @@ public class GatesTests : HostTest
         Assert.Equal((true, false, false), (game.monthlySub, Scenes.Field<bool>(game, "subscribed"), game.tempsub));
         Assert.False(PlayerPrefs.HasKey("subd") || PlayerPrefs.HasKey("life") || PlayerPrefs.GetInt("tempsub") == 0);
         Start("Vehicles");
-        Run("key 1 down", "key 1 up", "key leftArrow down", "key leftArrow up", "click LevelChanger.vehicleSceneDriveNowButton", "wait 2");
+        Run("key 1 down", "key 1 up", "key leftArrow down", "key leftArrow up", "click LevelChanger.vehicleSceneDriveNowButton",
+            "call LevelChanger HandleVehicleDriveNowButton", "wait 2");
         Assert.Equal("Vehicles", SceneManager.GetActiveScene().name);
     }
 }

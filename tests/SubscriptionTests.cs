@@ -45,7 +45,7 @@ public class SubscriptionTests : HostTest
         Run("wait 1");
         Assert.True(Shown("This device has already used a trial."));
         AssertLocked();
-        Run("call LevelChanger Restart", "wait 3");
+        Run("key escape down", "key escape up", "call LevelChanger Restart", "wait 3");
         Assert.True(Shown("Trial ended - Kindly Upgrade"));
         AssertLocked();
         Assert.Empty(Engine.Errors);
