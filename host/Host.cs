@@ -191,10 +191,14 @@ public static class Host
         var other = inside ?? Other(tag, zone.transform.position);
         var zoneCollider = zone.GetComponent<Collider>();
         if (enter) contacts.Add((zone, other)); else contacts.Remove((zone, other));
+        if (!Live(zone, zoneCollider) || !Live(other.gameObject, other)) return;
         var message = enter ? "OnTriggerEnter" : "OnTriggerExit";
         zone.SendMessage(message, other, SendMessageOptions.DontRequireReceiver);
         if (zoneCollider) other.gameObject.SendMessage(message, zoneCollider, SendMessageOptions.DontRequireReceiver);
     }
+
+    /// <summary>Physics reports contacts only on active objects, and of enabled colliders.</summary>
+    static bool Live(GameObject g, Collider c) => g.activeInHierarchy && (!c || c.enabled);
 
     /// <summary>The player's collider (or one tagged so) collides with OBJECT, as physics would report it to both.</summary>
     static void Hit(string objectName, string tag)
@@ -202,6 +206,7 @@ public static class Host
         var target = GameObject.Find(objectName) ?? throw new HostException("no object " + objectName);
         var other = Other(tag, target.transform.position);
         var velocity = other.attachedRigidbody ? other.attachedRigidbody.linearVelocity : Vector3.zero;
+        if (!Live(target, target.GetComponent<Collider>()) || !Live(other.gameObject, other)) return;
         target.SendMessage("OnCollisionEnter", new Collision(other, velocity), SendMessageOptions.DontRequireReceiver);
         if (target.GetComponent<Collider>() is { } c && c) other.gameObject.SendMessage("OnCollisionEnter", new Collision(c, -velocity), SendMessageOptions.DontRequireReceiver);
     }
@@ -224,6 +229,7 @@ public static class Host
         contacts.RemoveAll(c => !c.zone || !c.other);
         foreach (var (zone, other) in contacts.ToArray())
         {
+            if (!Live(zone, zone.GetComponent<Collider>()) || !Live(other.gameObject, other)) continue;
             zone.SendMessage("OnTriggerStay", other, SendMessageOptions.DontRequireReceiver);
             if (zone.GetComponent<Collider>() is { } zc && zc) other.gameObject.SendMessage("OnTriggerStay", zc, SendMessageOptions.DontRequireReceiver);
         }

@@ -103,6 +103,14 @@ public class YardTests : HostTest
         Assert.True(Shown("subTextPanel: 3 point turn completed successfully!") && Panel("arrivedYardPanel"));
     }
 
+    [Fact]
+    public void HiddenTurnPointTakesNoContact()
+    {
+        Yard(2);
+        Run("wait 1.5", "enter TurnPoint2", "wait 0.5");
+        Assert.False(Panel("gameOverPanel"));
+    }
+
     /// <summary>Up the incline onto the stop line, parking brake on until the countdown ends.</summary>
     static readonly string[] StopAtTheLine = new[] { "wait 1.5" }.Concat(Keys("f1"))
         .Concat(new[] { "key w down", "wait 2.5", "enter stopIncline", "key w up", "key s down", "wait 1.5" }).Concat(Keys("space"))
