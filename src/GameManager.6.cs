@@ -805,6 +805,7 @@ public partial class GameManager : MonoBehaviour
     public void AlleyDocking()
     {
         alleyDocking.currentState = 0;
+        SetTriggerStates();
 
         // Each run alternates between the right and left alley start.
         if (rightstart)

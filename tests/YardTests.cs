@@ -76,6 +76,19 @@ public class YardTests : HostTest
     }
 
     [Fact]
+    public void AlleyDockingRetestDocksAtTheCentreAgain()
+    {
+        Yard(0);
+        Run("wait 1.5");
+        Run(Move("r", 0.5f, 2.5f, "enter centerTrigger"));
+        Run(Park);
+        Run("wait 200", "call GameManager resetAfterGameOver", "wait 3", "exit centerTrigger", "key space down", "key space up", "key r down", "key r up", "wait 0.5");
+        Run(Move("r", 0.5f, 2.5f, "enter centerTrigger"));
+        Run(Park);
+        Assert.True(Shown("There! Now drive out to the block by the right end of the alley."));
+    }
+
+    [Fact]
     public void AlleyDockingFailsOnDrivingForwardBeforeTheCentre()
     {
         Yard(0);
