@@ -21,7 +21,9 @@ public static partial class Scenes
         ((Transform)Field(gm, "playerMarker")).gameObject.tag = "playerMarker";
 
         // The clutch lesson: leaving its area (the trigger on CcManager) puts the car back; its "no lap" hint starts hidden.
+        // The scene saves its one lap attempt per load armed (started, canAdd); leaving the area disarms it.
         var lesson = Object.FindObjectOfType<CcManager>(true);
+        lesson.started = lesson.canAdd = true;
         lesson.gameObject.AddComponent<BoxCollider>().isTrigger = true;
         ((GameObject)Field(lesson, "subText2")).SetActive(false);
 

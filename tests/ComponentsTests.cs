@@ -35,7 +35,6 @@ public class ComponentsTests : HostTest
     [Fact]
     public void ClutchLessonCountsAnArmedLapParkedWithTheManualClutchOnly()
     {
-        Scenes.Inspector["CcManager.started"] = Scenes.Inspector["CcManager.canAdd"] = true;
         foreach (var (added, laps) in new[] { ("0 Lap added", 0), ("1 Lap added", 1) })
         {
             if (laps == 1)
