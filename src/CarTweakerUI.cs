@@ -120,8 +120,7 @@ public class CarTweakerUI : MonoBehaviour
 
         // Each slider's range is set before its value. Unity clamps a value to the current min and
         // max, so setting the value first could cut the car's real value down to the old range. A
-        // car value outside the range set here is still clamped, and the slider then fires its
-        // listener and writes the clamped value back to the car.
+        // car value outside the range set here is still clamped, on the slider only.
         if (finalDriveSlider != null)
         {
             finalDriveSlider.minValue = 1.0f; finalDriveSlider.maxValue = 6.0f;
@@ -203,9 +202,6 @@ public class CarTweakerUI : MonoBehaviour
                 cameraDistanceSlider.onValueChanged.AddListener(SetCameraDistance);
             }
         }
-        // InitializeUI runs again from RestoreDefaults, so AddListener is called once per restore.
-        // After n restores, each handler (and the restore button itself) fires n+1 times per
-        // change.
         if (restoreDefaultsButton != null)
         {
             restoreDefaultsButton.onClick.AddListener(RestoreDefaults);
@@ -216,8 +212,8 @@ public class CarTweakerUI : MonoBehaviour
     }
 
     /// <summary>
-    /// The car values are written back first. InitializeUI then moves the sliders to match, and
-    /// moving a slider fires its listener with the same default value, which writes it again.
+    /// The car values are written back first. InitializeUI then moves the sliders to match, with
+    /// their listeners taken off first, so no clamped slider value reaches the car.
     /// </summary>
     public void RestoreDefaults()
     {
@@ -242,13 +238,16 @@ public class CarTweakerUI : MonoBehaviour
         // This ensures the shift points are correct for the restored state.
         if (gameManager != null)
         {
-            // The recalculation runs before InitializeUI. InitializeUI fires the slider listeners
-            // again, and some of them also recalculate.
+            // The recalculation runs before InitializeUI.
             gameManager.CalculateAndSetDynamicShiftPoints(targetCarController);
         }
 
-        // This pushes the restored values into the sliders and the text. It also adds one more set
-        // of listeners.
+        // The listeners come off first, so a slider clamping a restored value writes nothing into the car and none piles
+        // up; InitializeUI then pushes the restored values into the sliders and the text, and adds them again.
+        foreach (var slider in new[] { finalDriveSlider, maxSpeedSlider, brakeTorqueSlider, massSlider, gearUpRPMSlider, gearDownRPMSlider, maxEngineTorqueSlider,
+            steeringSensitivitySlider, keyboardThrottleSmoothingSlider, keyboardBrakeSmoothingSlider, cameraHeightSlider, cameraDistanceSlider })
+            if (slider != null) slider.onValueChanged.RemoveAllListeners();
+        if (restoreDefaultsButton != null) restoreDefaultsButton.onClick.RemoveAllListeners();
         InitializeUI();
     }
 

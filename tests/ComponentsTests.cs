@@ -31,6 +31,14 @@ public class ComponentsTests : HostTest
         Assert.True(Shown("massValueText: 1300"));
     }
 
+    [Fact]
+    public void TweakerRestoreKeepsTheHeavyTruckAtItsOwnMass()
+    {
+        Start("Drive", ("PlayerVehicleIndex", 10), ("isCode14Enabled", 1));
+        Run("set CarTweakerUI.massSlider 10000", "click CarTweakerUI.restoreDefaultsButton");
+        Assert.Equal(36000f, Player.Rigid.mass);
+    }
+
     /// <summary>Free users drive with the automatic clutch, so the manual clutch needs a subscriber: this test's own purchase.</summary>
     [Fact]
     public void ClutchLessonCountsAnArmedLapParkedWithTheManualClutchOnly()
