@@ -263,9 +263,9 @@ public class PolishedBikeControll : MonoBehaviour
         tableIndex = Mathf.Clamp(tableIndex, 0, efficiencyTable.Length - 1);
         // The gear ratio sets the sign, so torque is negative in reverse.
         float torque = bikeSetting.bikePower * bikeSetting.gears[currentGear] * efficiencyTable[tableIndex];
-        // Brakes act only in forward gears. In gear 0, brake input goes to the else branch and
-        // drives the bike backwards.
-        if (brakeInput && currentGear > 0)
+        // In forward gears the brake input brakes; in gear 0 the throttle does, while the brake
+        // input goes to the else branch and drives the bike backwards.
+        if (accelInput > 0 && brakeInput == (currentGear > 0))
         {
             ApplyBrakeTorque(bikeSetting.brakePower);
             bikeWheels.wheelBack.motorTorque = 0;

@@ -153,4 +153,13 @@ public class BikeTests : HostTest
         Run("key w up", "key s down", "wait 6");
         Assert.True(Field<int>(alternative, "currentGear") == 0 && Field<float>(alternative, "speedKPH") > 10);
     }
+
+    [Fact]
+    public void AlternativeBikeThrottleBrakesItOutOfReverse()
+    {
+        Ride();
+        var alternative = Object.FindObjectOfType<PolishedBikeControll>();
+        Run("set PolishedBikeControll.activeControl true", "key s down", "wait 3", "key s up", "key w down", "wait 0.6");
+        Assert.True(Field<int>(alternative, "currentGear") == 1 && Field<float>(alternative, "speedKPH") < 5);
+    }
 }
