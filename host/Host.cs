@@ -200,15 +200,16 @@ public static class Host
     /// <summary>Physics reports contacts only on active objects, and of enabled colliders.</summary>
     static bool Live(GameObject g, Collider c) => g.activeInHierarchy && (!c || c.enabled);
 
-    /// <summary>The player's collider (or one tagged so) collides with OBJECT, as physics would report it to both.</summary>
+    /// <summary>The player's collider (or one tagged so) collides with OBJECT, as physics would report it to both (with one
+    /// contact, whose point and normal the host, having no shapes, leaves at zero).</summary>
     static void Hit(string objectName, string tag)
     {
         var target = GameObject.Find(objectName) ?? throw new HostException("no object " + objectName);
         var other = Other(tag, target.transform.position);
         var velocity = other.attachedRigidbody ? other.attachedRigidbody.linearVelocity : Vector3.zero;
         if (!Live(target, target.GetComponent<Collider>()) || !Live(other.gameObject, other)) return;
-        target.SendMessage("OnCollisionEnter", new Collision(other, velocity), SendMessageOptions.DontRequireReceiver);
-        if (target.GetComponent<Collider>() is { } c && c) other.gameObject.SendMessage("OnCollisionEnter", new Collision(c, -velocity), SendMessageOptions.DontRequireReceiver);
+        target.SendMessage("OnCollisionEnter", new Collision(other, velocity, new ContactPoint()), SendMessageOptions.DontRequireReceiver);
+        if (target.GetComponent<Collider>() is { } c && c) other.gameObject.SendMessage("OnCollisionEnter", new Collision(c, -velocity, new ContactPoint()), SendMessageOptions.DontRequireReceiver);
     }
 
     /// <summary>The collider of the object with that tag (the player's by default) nearest to the zone.</summary>
