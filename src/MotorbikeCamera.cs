@@ -255,7 +255,7 @@ public class MotorbikeCamera : MonoBehaviour
         // per m/s. The local axes are swapped: z becomes pitch, y becomes yaw and x becomes roll.
         var localImpact = transform.InverseTransformDirection(impact) / (10f / collisionImpactFactor);
         collisionDisplacement -= new Vector3(localImpact.z * 2, localImpact.y * 2, localImpact.x * 2);
-        targetFOV -= Mathf.Clamp(c.relativeVelocity.magnitude, 0f, 15f);
+        cam.fieldOfView -= Mathf.Clamp(c.relativeVelocity.magnitude, 0f, 15f);
     }
 
     private void UpdateCollisionDisplacement()

@@ -73,6 +73,15 @@ public class BikeTests : HostTest
     }
 
     [Fact]
+    public void BikeCameraZoomsInOnAHardHit()
+    {
+        Ride();
+        var camera = Object.FindObjectOfType<MotorbikeCamera>().GetComponent<Camera>();
+        Run("key w down", "wait 8", "spawn poleHit Pole", "hit Pole");
+        Assert.True(camera.fieldOfView < 65);
+    }
+
+    [Fact]
     public void BikeTunerSlidersChangeSettingsAndShowValues()
     {
         var bike = Ride();
