@@ -205,19 +205,25 @@ public static class Host
         var other = inside ?? Other(tag, zone.transform.position);
         var zoneCollider = zone.GetComponent<Collider>();
         if (enter) contacts.Add((zone, other)); else contacts.Remove((zone, other));
+        if (!Live(zone, zoneCollider) || !Live(other.gameObject, other)) return;
         var message = enter ? "OnTriggerEnter" : "OnTriggerExit";
         zone.SendMessage(message, other, SendMessageOptions.DontRequireReceiver);
         if (zoneCollider) other.gameObject.SendMessage(message, zoneCollider, SendMessageOptions.DontRequireReceiver);
     }
 
-    /// <summary>The player's collider (or one tagged so) collides with OBJECT, as physics would report it to both.</summary>
+    /// <summary>Physics reports contacts only on active objects, and of enabled colliders.</summary>
+    static bool Live(GameObject g, Collider c) => g.activeInHierarchy && (!c || c.enabled);
+
+    /// <summary>The player's collider (or one tagged so) collides with OBJECT, as physics would report it to both (with one
+    /// contact, whose point and normal the host, having no shapes, leaves at zero).</summary>
     static void Hit(string objectName, string tag)
     {
         var target = GameObject.Find(objectName) ?? throw new HostException("no object " + objectName);
         var other = Other(tag, target.transform.position);
         var velocity = other.attachedRigidbody ? other.attachedRigidbody.linearVelocity : Vector3.zero;
-        target.SendMessage("OnCollisionEnter", new Collision(other, velocity), SendMessageOptions.DontRequireReceiver);
-        if (target.GetComponent<Collider>() is { } c && c) other.gameObject.SendMessage("OnCollisionEnter", new Collision(c, -velocity), SendMessageOptions.DontRequireReceiver);
+        if (!Live(target, target.GetComponent<Collider>()) || !Live(other.gameObject, other)) return;
+        target.SendMessage("OnCollisionEnter", new Collision(other, velocity, new ContactPoint()), SendMessageOptions.DontRequireReceiver);
+        if (target.GetComponent<Collider>() is { } c && c) other.gameObject.SendMessage("OnCollisionEnter", new Collision(c, -velocity, new ContactPoint()), SendMessageOptions.DontRequireReceiver);
     }
 
     /// <summary>The collider of the object with that tag (the player's by default) nearest to the zone.</summary>
@@ -238,6 +244,7 @@ public static class Host
         contacts.RemoveAll(c => !c.zone || !c.other);
         foreach (var (zone, other) in contacts.ToArray())
         {
+            if (!Live(zone, zone.GetComponent<Collider>()) || !Live(other.gameObject, other)) continue;
             zone.SendMessage("OnTriggerStay", other, SendMessageOptions.DontRequireReceiver);
             if (zone.GetComponent<Collider>() is { } zc && zc) other.gameObject.SendMessage("OnTriggerStay", zc, SendMessageOptions.DontRequireReceiver);
         }

@@ -73,6 +73,15 @@ public class BikeTests : HostTest
     }
 
     [Fact]
+    public void BikeCameraZoomsInOnAHardHit()
+    {
+        Ride();
+        var camera = Object.FindObjectOfType<MotorbikeCamera>().GetComponent<Camera>();
+        Run("key w down", "wait 8", "spawn poleHit Pole", "hit Pole");
+        Assert.True(camera.fieldOfView < 65);
+    }
+
+    [Fact]
     public void BikeTunerSlidersChangeSettingsAndShowValues()
     {
         var bike = Ride();
@@ -152,5 +161,14 @@ public class BikeTests : HostTest
         Assert.Equal(PolishedBikeControll.VehicleState.Driving, Field<PolishedBikeControll.VehicleState>(alternative, "currentState"));
         Run("key w up", "key s down", "wait 6");
         Assert.True(Field<int>(alternative, "currentGear") == 0 && Field<float>(alternative, "speedKPH") > 10);
+    }
+
+    [Fact]
+    public void AlternativeBikeThrottleBrakesItOutOfReverse()
+    {
+        Ride();
+        var alternative = Object.FindObjectOfType<PolishedBikeControll>();
+        Run("set PolishedBikeControll.activeControl true", "key s down", "wait 3", "key s up", "key w down", "wait 0.6");
+        Assert.True(Field<int>(alternative, "currentGear") == 1 && Field<float>(alternative, "speedKPH") < 5);
     }
 }

@@ -76,6 +76,19 @@ public class YardTests : HostTest
     }
 
     [Fact]
+    public void AlleyDockingRetestDocksAtTheCentreAgain()
+    {
+        Yard(0);
+        Run("wait 1.5");
+        Run(Move("r", 0.5f, 2.5f, "enter centerTrigger"));
+        Run(Park);
+        Run("wait 200", "call GameManager resetAfterGameOver", "wait 3", "exit centerTrigger", "key space down", "key space up", "key r down", "key r up", "wait 0.5");
+        Run(Move("r", 0.5f, 2.5f, "enter centerTrigger"));
+        Run(Park);
+        Assert.True(Shown("There! Now drive out to the block by the right end of the alley."));
+    }
+
+    [Fact]
     public void AlleyDockingFailsOnDrivingForwardBeforeTheCentre()
     {
         Yard(0);
@@ -101,6 +114,14 @@ public class YardTests : HostTest
         Run("wait 2");
         Assert.True(Shown("parallelParkMovementsText: 3/3 Movements"));
         Assert.True(Shown("subTextPanel: 3 point turn completed successfully!") && Panel("arrivedYardPanel"));
+    }
+
+    [Fact]
+    public void HiddenTurnPointTakesNoContact()
+    {
+        Yard(2);
+        Run("wait 1.5", "enter TurnPoint2", "wait 0.5");
+        Assert.False(Panel("gameOverPanel"));
     }
 
     /// <summary>Up the incline onto the stop line, parking brake on until the countdown ends.</summary>
