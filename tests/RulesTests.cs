@@ -262,4 +262,16 @@ public class RulesTests : HostTest
         Run("call GameManager leftIndicate", "key r down", "key w down", "wait 1", "key w up");
         Assert.Equal(0, Faults("kerb"));
     }
+
+    [Fact]
+    public void TheIndicatorKeysSignalAndSwitchOffAsTheStalkDoes()
+    {
+        Drive("", ("mode", 2), ("test", 1));
+        Run("key e down", "key e up");
+        Assert.True(gm.indicated);
+        Run("key e down", "key e up");
+        Assert.False(gm.indicated);
+        Run("key q down", "key q up", "key r down", "key w down", "wait 1", "key w up");
+        Assert.Equal(0, Faults("You did not indicate your intention to turn"));
+    }
 }

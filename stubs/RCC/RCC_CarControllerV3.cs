@@ -102,8 +102,10 @@ public class RCC_CarControllerV3 : MonoBehaviour
 
     bool IsPlayer => !externalController && RCC_SceneManager.Instance.activePlayerVehicle == this;
     void InputStartStop() { if (!IsPlayer) return; if (engineRunning) KillEngine(); else StartEngine(); }
-    void InputLeft() { if (IsPlayer) indicatorsOn = indicatorsOn == IndicatorsOn.Left ? IndicatorsOn.Off : IndicatorsOn.Left; }
-    void InputRight() { if (IsPlayer) indicatorsOn = indicatorsOn == IndicatorsOn.Right ? IndicatorsOn.Off : IndicatorsOn.Right; }
+    void InputLeft() { if (IsPlayer) Signal(indicatorsOn = indicatorsOn == IndicatorsOn.Left ? IndicatorsOn.Off : IndicatorsOn.Left); }
+    void InputRight() { if (IsPlayer) Signal(indicatorsOn = indicatorsOn == IndicatorsOn.Right ? IndicatorsOn.Off : IndicatorsOn.Right); }
+    /// <summary>Project addition: the player's indicator keys reach the game's indicator handlers, as its on-screen stalk does.</summary>
+    void Signal(IndicatorsOn on) { if (!game) return; if (on == IndicatorsOn.Left) game.leftIndicate(); else if (on == IndicatorsOn.Right) game.rightIndicate(); else game.cancelSignal(); }
     void InputHazard() { if (IsPlayer) indicatorsOn = indicatorsOn == IndicatorsOn.All ? IndicatorsOn.Off : IndicatorsOn.All; }
     void InputGearUp() { if (IsPlayer && !automaticGear && (NGear || direction <= 0 || currentGear < gears.Length - 1)) RequestManualGear(NGear || direction <= 0 ? 0 : currentGear + 1); }
     void InputGearDown() { if (IsPlayer && !automaticGear && !NGear && direction > 0 && currentGear > 0) RequestManualGear(currentGear - 1); }
