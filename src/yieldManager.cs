@@ -88,6 +88,7 @@ public class yieldManager : MonoBehaviour
         gotInFirst = false;
         _accusedStopNoTraffic = false;
         gameManager.inStopZone = false;
+        gameManager.stopped = false;
     }
 
     public void checkIfYieded()

@@ -99,6 +99,18 @@ public class RulesTests : HostTest
     }
 
     [Fact]
+    public void AStopAtAYieldSignEndsOnLeavingIt()
+    {
+        Drive("YieldcrossTrigger Cross, yieldManager Yield, stopCheck Zone, stopLine Line");
+        MoveOff();
+        const string yieldStop = "You do not have to stop at yield signs", noStop = "You did not stop or come to a full stop!";
+        Run("enter Yield"); Halt(); Go(); Run("exit Yield");
+        Assert.Equal(1, Faults(yieldStop));
+        Run("enter Yield", "wait 0.1", "exit Yield", "enter Zone", "enter Line", "exit Line", "exit Zone");
+        Assert.Equal((1, 1), (Faults(yieldStop), Faults(noStop)));
+    }
+
+    [Fact]
     public void TrafficLightsFaultRedAndLateAmberOnly()
     {
         Drive("RedLightStatus Light, redLightCheck Check");
