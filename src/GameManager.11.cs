@@ -38,7 +38,7 @@ public partial class GameManager : MonoBehaviour
     [SerializeField]
     int labouringOffset = 50;
     [SerializeField]
-    bool canMonitorTakeOff = true;
+    bool canMonitorTakeOff = false;
     [Header("K53 Gear Logic Settings")]
     int lastManualGear = 1;
 

@@ -118,6 +118,19 @@ public class DriveTests : HostTest
     }
 
     [Fact]
+    public void AnOverRevvedTakeOffIsJudgedOnce()
+    {
+        Subscribe();
+        Start("Drive", ("mode", 1), ("dif", 1), ("auto", 0), ("automaticclutchy", 0));
+        Run("wait 1.5", "call GameManager CloseStartPanelAndStartGame");
+        Press("i");
+        Run("key c down");
+        Press("f1", 0.5f);
+        Run("key w down", "wait 1", "key c up", "wait 0.5", "key w up", "wait 8");
+        Assert.Equal(1, Field<int>(Game, "accCount"));
+    }
+
+    [Fact]
     public void SignalsAndCabinControlsAnswerTheirKeys()
     {
         Start("Drive", ("mode", 1), ("dif", 0));
