@@ -981,6 +981,7 @@ public partial class GameManager : MonoBehaviour
                         hbAccused = false;
                     }
                 }
+                else if (condition && !hbAccused) { hbAccused = true; forgottenHB(); }
             }
             else // Using Wheel
             {
@@ -993,6 +994,7 @@ public partial class GameManager : MonoBehaviour
                 {
                     isNotified_ThrottleWithHandbrake = false;
                 }
+                else if (condition && !isNotified_ThrottleWithHandbrake) { isNotified_ThrottleWithHandbrake = true; forgottenHB(); }
             }
         }
     }

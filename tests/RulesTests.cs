@@ -265,6 +265,16 @@ public class RulesTests : HostTest
     }
 
     [Fact]
+    public void ThrottleWithTheParkingBrakeOnFailsTheTest()
+    {
+        Drive("");
+        Run("key space down", "key space up");
+        MoveOff();
+        Assert.Equal(1, Faults("You forgot to release the parking brake!"));
+        Assert.True(gm.gameEnded);
+    }
+
+    [Fact]
     public void SideParkingJudgesTheIndicatorWithoutBlamingTheKerbSideOfADriverWhoIndicated()
     {
         Drive("", ("mode", 2), ("test", 1));

@@ -116,7 +116,7 @@ public class YardTests : HostTest
         Assert.True(Shown("countDown: 2"));
         Run("wait 2.5");
         Assert.True(Shown("Great! Release the parking brake and drive on without rolling backwards"));
-        Run("key w down", "wait 0.5", "key space down", "key space up", "wait 1", "exit stopIncline", "enter InclineStart", "wait 0.5", "exit InclineStart", "key w up", "wait 2");
+        Run("key space down", "key space up", "key w down", "wait 1", "exit stopIncline", "enter InclineStart", "wait 0.5", "exit InclineStart", "key w up", "wait 2");
         Assert.True(Shown("subTextPanel: Incline start completed successfully!") && Panel("arrivedYardPanel"));
         Assert.False(Panel("gameOverPanel"));
     }
