@@ -659,6 +659,7 @@ public partial class GameManager : MonoBehaviour
         }
         // PCcontrols is forced true here, so mobile controllers are always turned off below.
         PCcontrols = true;
+        LoadShowFeedbackState(); // the notice below needs it; LoadPlayerPrefs runs later
         if (!clutchcontrol && Difficulty.value < 1)
         {
             showGenNoticeFree("Press key O for the controls panel");

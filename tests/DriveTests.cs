@@ -55,6 +55,14 @@ public class DriveTests : HostTest
     }
 
     [Fact]
+    public void TheStartNoticeTellsTheControlsPanelKey()
+    {
+        Start("Drive", ("mode", 1), ("dif", 0));
+        Run("wait 1");
+        Assert.True(Shown("genNotices: Press key O for the controls panel"));
+    }
+
+    [Fact]
     public void TheCarIsDrivenFromTheKeyboard()
     {
         Start("Drive", ("mode", 1), ("dif", 0));
