@@ -78,7 +78,7 @@ public class pedScript : MonoBehaviour
             if (warnedPlayer)
                 warnedPlayer = false;
         }
-        gameManager.canHooter = true;
+        gameManager.canHooter = false;
     }
 
     void Update()

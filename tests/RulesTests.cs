@@ -231,6 +231,14 @@ public class RulesTests : HostTest
     }
 
     [Fact]
+    public void TheHooterIsFreeOnlyWhileAPedestrianIsNear()
+    {
+        Drive("pedScript Ped");
+        Run("wait 10", "enter laneCheck", "enter Ped", "key h down", "key h up", "exit Ped", "key h down", "key h up");
+        Assert.Equal(1, Faults("You should only use the hooter to warn of immediate danger"));
+    }
+
+    [Fact]
     public void HittingAPoleFailsOnceAndBumperSensorsTellWhichEndMetACar()
     {
         Drive("poleHit Pole, colDetectSc Front, colDetectSc Rear");
