@@ -646,7 +646,7 @@ public partial class GameManager : MonoBehaviour
 
     private void Awake()
     {
-        mode = PlayerPrefs.GetInt("mode");
+        mode = PlayerPrefs.GetInt("mode", 1);
         LoadProtocolToggleState();
         LoadToggleState();
         LoadPhysicalShifterState();

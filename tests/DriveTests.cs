@@ -55,6 +55,14 @@ public class DriveTests : HostTest
     }
 
     [Fact]
+    public void AFirstStartStraightIntoDriveIsTheRoadTest()
+    {
+        Start("Drive");
+        Run("wait 1.5");
+        Assert.True(Game.mode == 1 && Game.playerTransform.position == Game.currentStartSpot.position);
+    }
+
+    [Fact]
     public void TheStartNoticeTellsTheControlsPanelKey()
     {
         Start("Drive", ("mode", 1), ("dif", 0));
