@@ -926,11 +926,12 @@ public partial class GameManager : MonoBehaviour
         {
             TrySpawnPedestrian();
         }
-        else
+        else if (!pedToggle.isOn) // switched on, TrySpawnPedestrian places them at the spawn points
         {
-            foreach (GameObject ped in hiddenPeds)
+            foreach (var ped in FindObjectsOfType<pedScript>())
             {
-                ped.SetActive(pedToggle.isOn);
+                hiddenPeds.Add(ped.transform.root.gameObject);
+                ped.transform.root.gameObject.SetActive(false);
             }
         }
         PlayerPrefs.SetInt("pedest", pedToggle.isOn ? 1 : 0);

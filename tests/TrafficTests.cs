@@ -112,6 +112,16 @@ public class TrafficTests : HostTest
     }
 
     [Fact]
+    public void PedestriansSwitchedOnMidDriveComeAtTheKerbsAndSwitchedOffLeaveTheRoad()
+    {
+        StartDrive();
+        Run("wait 11", "set GameManager.pedToggle true", "wait 10");
+        Assert.All(Object.FindObjectsOfType<pedScript>(), p => Assert.Equal(-5, p.transform.position.x)); // the kerb spawn points, not the pool at the origin
+        Run("set GameManager.pedToggle false");
+        Assert.True(Object.FindObjectsOfType<pedScript>().Length == 0 && Gm.hiddenPeds.Count == 5);
+    }
+
+    [Fact]
     public void HootingIsFaultedUnlessAPedestrianIsThere()
     {
         StartDrive(("pedest", 1));
