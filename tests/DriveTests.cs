@@ -55,6 +55,22 @@ public class DriveTests : HostTest
     }
 
     [Fact]
+    public void AFirstStartStraightIntoDriveIsTheRoadTest()
+    {
+        Start("Drive");
+        Run("wait 1.5");
+        Assert.True(Game.mode == 1 && Game.playerTransform.position == Game.currentStartSpot.position);
+    }
+
+    [Fact]
+    public void TheStartNoticeTellsTheControlsPanelKey()
+    {
+        Start("Drive", ("mode", 1), ("dif", 0));
+        Run("wait 1");
+        Assert.True(Shown("genNotices: Press key O for the controls panel"));
+    }
+
+    [Fact]
     public void TheCarIsDrivenFromTheKeyboard()
     {
         Start("Drive", ("mode", 1), ("dif", 0));
@@ -115,6 +131,19 @@ public class DriveTests : HostTest
             "key escape down", "key escape up", "key s up", "key c up", "wait 2");
         Assert.True(Game.canStall && !Car.engineRunning && Shown("RPMLabel: 0"));
         Assert.Empty(Engine.Errors);
+    }
+
+    [Fact]
+    public void AnOverRevvedTakeOffIsJudgedOnce()
+    {
+        Subscribe();
+        Start("Drive", ("mode", 1), ("dif", 1), ("auto", 0), ("automaticclutchy", 0));
+        Run("wait 1.5", "call GameManager CloseStartPanelAndStartGame");
+        Press("i");
+        Run("key c down");
+        Press("f1", 0.5f);
+        Run("key w down", "wait 1", "key c up", "wait 0.5", "key w up", "wait 8");
+        Assert.Equal(1, Field<int>(Game, "accCount"));
     }
 
     [Fact]

@@ -99,6 +99,18 @@ public class RulesTests : HostTest
     }
 
     [Fact]
+    public void AStopAtAYieldSignEndsOnLeavingIt()
+    {
+        Drive("YieldcrossTrigger Cross, yieldManager Yield, stopCheck Zone, stopLine Line");
+        MoveOff();
+        const string yieldStop = "You do not have to stop at yield signs", noStop = "You did not stop or come to a full stop!";
+        Run("enter Yield"); Halt(); Go(); Run("exit Yield");
+        Assert.Equal(1, Faults(yieldStop));
+        Run("enter Yield", "wait 0.1", "exit Yield", "enter Zone", "enter Line", "exit Line", "exit Zone");
+        Assert.Equal((1, 1), (Faults(yieldStop), Faults(noStop)));
+    }
+
+    [Fact]
     public void TrafficLightsFaultRedAndLateAmberOnly()
     {
         Drive("RedLightStatus Light, redLightCheck Check");
@@ -219,6 +231,14 @@ public class RulesTests : HostTest
     }
 
     [Fact]
+    public void TheHooterIsFreeOnlyWhileAPedestrianIsNear()
+    {
+        Drive("pedScript Ped");
+        Run("wait 10", "enter laneCheck", "enter Ped", "key h down", "key h up", "exit Ped", "key h down", "key h up");
+        Assert.Equal(1, Faults("You should only use the hooter to warn of immediate danger"));
+    }
+
+    [Fact]
     public void HittingAPoleFailsOnceAndBumperSensorsTellWhichEndMetACar()
     {
         Drive("poleHit Pole, colDetectSc Front, colDetectSc Rear");
@@ -253,6 +273,16 @@ public class RulesTests : HostTest
     }
 
     [Fact]
+    public void ThrottleWithTheParkingBrakeOnFailsTheTest()
+    {
+        Drive("");
+        Run("key space down", "key space up");
+        MoveOff();
+        Assert.Equal(1, Faults("You forgot to release the parking brake!"));
+        Assert.True(gm.gameEnded);
+    }
+
+    [Fact]
     public void SideParkingJudgesTheIndicatorWithoutBlamingTheKerbSideOfADriverWhoIndicated()
     {
         Drive("", ("mode", 2), ("test", 1));
@@ -261,5 +291,17 @@ public class RulesTests : HostTest
         Drive("", ("mode", 2), ("test", 1));
         Run("call GameManager leftIndicate", "key r down", "key w down", "wait 1", "key w up");
         Assert.Equal(0, Faults("kerb"));
+    }
+
+    [Fact]
+    public void TheIndicatorKeysSignalAndSwitchOffAsTheStalkDoes()
+    {
+        Drive("", ("mode", 2), ("test", 1));
+        Run("key e down", "key e up");
+        Assert.True(gm.indicated);
+        Run("key e down", "key e up");
+        Assert.False(gm.indicated);
+        Run("key q down", "key q up", "key r down", "key w down", "wait 1", "key w up");
+        Assert.Equal(0, Faults("You did not indicate your intention to turn"));
     }
 }
