@@ -221,9 +221,10 @@ public static class Host
         var target = GameObject.Find(objectName) ?? throw new HostException("no object " + objectName);
         var other = Other(tag, target.transform.position);
         var velocity = other.attachedRigidbody ? other.attachedRigidbody.linearVelocity : Vector3.zero;
-        if (!Live(target, target.GetComponent<Collider>()) || !Live(other.gameObject, other)) return;
+        var c = target.GetComponent<Collider>();
+        if (!Live(target, c) || !Live(other.gameObject, other)) return;
         target.SendMessage("OnCollisionEnter", new Collision(other, velocity, new ContactPoint()), SendMessageOptions.DontRequireReceiver);
-        if (target.GetComponent<Collider>() is { } c && c) other.gameObject.SendMessage("OnCollisionEnter", new Collision(c, -velocity, new ContactPoint()), SendMessageOptions.DontRequireReceiver);
+        if (c) other.gameObject.SendMessage("OnCollisionEnter", new Collision(c, -velocity, new ContactPoint()), SendMessageOptions.DontRequireReceiver);
     }
 
     /// <summary>The collider of the object with that tag (the player's by default) nearest to the zone.</summary>
@@ -244,9 +245,10 @@ public static class Host
         contacts.RemoveAll(c => !c.zone || !c.other);
         foreach (var (zone, other) in contacts.ToArray())
         {
-            if (!Live(zone, zone.GetComponent<Collider>()) || !Live(other.gameObject, other)) continue;
+            var zc = zone.GetComponent<Collider>();
+            if (!Live(zone, zc) || !Live(other.gameObject, other)) continue;
             zone.SendMessage("OnTriggerStay", other, SendMessageOptions.DontRequireReceiver);
-            if (zone.GetComponent<Collider>() is { } zc && zc) other.gameObject.SendMessage("OnTriggerStay", zc, SendMessageOptions.DontRequireReceiver);
+            if (zc) other.gameObject.SendMessage("OnTriggerStay", zc, SendMessageOptions.DontRequireReceiver);
         }
     }
 
