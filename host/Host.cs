@@ -105,6 +105,7 @@ public static class Host
         if (paidOnly.Contains(target.GetType().Name + "." + method)) throw new HostException($"cannot call {typeName}.{method}: the game runs it only after a payment, a trial or an activation code");
         var wired = UnityEngine.Object.FindObjectsOfType<UnityEngine.UI.Button>(true)
             .Where(b => ((List<Delegate>)listeners.GetValue(b.onClick)).Any(d => d.Target == target && d.Method.Name == method)).ToList();
+        if (wired.Count == 0 && target is LevelChanger) throw new HostException($"cannot call {typeName}.{method}: no button of the scene is wired to it");
         if (wired.Count > 0 && !wired.Any(b => b.IsActive() && b.IsInteractable())) throw new HostException($"cannot call {typeName}.{method}: its buttons are not active or not interactable");
         var m = target.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Public)
             .FirstOrDefault(x => x.Name == method && x.GetParameters().Length == args.Length)

@@ -19,7 +19,11 @@ public static partial class Scenes
         levelChanger.menuStartButton.onClick.AddListener(levelChanger.HandleMenuStartButton);
         levelChanger.menuQuitButton.onClick.AddListener(levelChanger.HandleMenuQuitButton);
         levelChanger.menuAboutUsButton.onClick.AddListener(levelChanger.HandleMenuAboutButton);
-        Panel(levelChanger, "upgradePanel");
+        Button(null, "Beginner Lesson", levelChanger.Beginner);
+        levelChanger.freeTrialButtonObject.AddComponent<UnityEngine.UI.Button>().onClick.AddListener(levelChanger.ActivateFreeTrial);
+        // The code entry sits in the upgrade panel, which a successful activation closes (closeThis).
+        Panel(levelChanger, "upgradePanel", "adminInputField");
+        Button(((GameObject)Field(levelChanger, "upgradePanel")).transform, "Submit Code", levelChanger.SubmitSubscriptionCode);
         Panel(levelChanger, "loadscreen", "loadingTipText");
         Panel(scripts[1], "loginPanel", "usernameLoginInput", "passwordLoginInput", "loginButton", "loginMessageText");
         Panel(scripts[1], "registerPanel", "usernameRegisterInput", "passwordRegisterInput", "registerButton", "backToLoginButton", "registerMessageText");

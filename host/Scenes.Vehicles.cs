@@ -53,6 +53,7 @@ public static partial class Scenes
         levelChanger.vehicleSceneMode1Button.onClick.AddListener(levelChanger.HandleVehicleMode1Button);
         levelChanger.vehicleSceneMode2Button.onClick.AddListener(levelChanger.HandleVehicleMode2Button);
         levelChanger.vehicleSceneModePanelBackButton.onClick.AddListener(levelChanger.HandleVehicleModePanelBackButton);
+        Get<GameObject>("buyVehBtn").AddComponent<Button>().onClick.AddListener(levelChanger.HandleBuyVehicleButton);
         Get<Toggle>("Code8").onValueChanged.AddListener(_ => levelChanger.OnCode8ToggleChanged());
         Get<Toggle>("Code10").onValueChanged.AddListener(_ => levelChanger.OnCode10ToggleChanged());
         Get<Toggle>("Code14").onValueChanged.AddListener(_ => levelChanger.OnCode14ToggleChanged());

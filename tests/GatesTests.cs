@@ -1,8 +1,9 @@
+using System.Linq;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
 
-/// <summary>Issue 14: no host command or build value reaches the paid, trial or activated state.</summary>
+/// <summary>Issues 14 and 19: no host command or build value reaches the paid, trial or activated state.</summary>
 public class GatesTests : HostTest
 {
     [Fact]
@@ -19,5 +20,13 @@ public class GatesTests : HostTest
         Run("key 1 down", "key 1 up", "key leftArrow down", "key leftArrow up", "click LevelChanger.vehicleSceneDriveNowButton",
             "call LevelChanger HandleVehicleDriveNowButton", "wait 2");
         Assert.Equal("Vehicles", SceneManager.GetActiveScene().name);
+        Build(("LevelChanger.isIAPEnabled", true)); // issue 19: LevelChanger's steps behind the locked Sedan's hidden Drive button
+        foreach (var run in new[] { "call LevelChanger driveNow", "call LevelChanger selectVehicle|call LevelChanger FadeToLevel 2",
+            "call LevelChanger selectVehicle|call LevelChanger FadeToNextLevel" })
+        {
+            Start("Vehicles");
+            Run(new[] { "key 1 down", "key 1 up", "key rightArrow down", "key rightArrow up" }.Concat(run.Split('|')).Append("wait 2").ToArray());
+            Assert.Equal("Vehicles", SceneManager.GetActiveScene().name);
+        }
     }
 }

@@ -64,6 +64,7 @@ public class MenuTests : MenuTest
     [Fact]
     public void CodesAndTheFreeTrialAreRefusedByTheServer()
     {
+        Build(("LevelChanger.isDrivingSchool", true)); // an unactivated school build opens the upgrade panel with the code entry
         Start("Menu");
         Run("call LevelChanger SubmitSubscriptionCode");
         Assert.True(Shown("noiceText: Please enter a code."));

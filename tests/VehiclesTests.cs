@@ -80,15 +80,15 @@ public class VehiclesTests : HostTest
     [Fact]
     public void ModesSaveModeAndTestAndLoadDriveAndBackReturnsToTheMenu()
     {
-        foreach (var (commands, scene, mode, test) in new[]
+        foreach (var (start, commands, scene, mode, test) in new[]
         {
-            ("key 1 down|key 1 up|call LevelChanger HandleVehicleDriveNowButton", "Drive", 1, -1),
-            ("key 2 down|key 2 up|set LevelChanger.ddown 3|call LevelChanger HandleVehicleDriveNowButton", "Drive", 2, 3),
-            ("call LevelChanger Beginner", "Drive", 2, 99),
-            ("call LevelChanger HandleVehicleModePanelBackButton", "Menu", 2, 99),
+            ("Vehicles", "key 1 down|key 1 up|call LevelChanger HandleVehicleDriveNowButton", "Drive", 1, -1),
+            ("Vehicles", "key 2 down|key 2 up|set LevelChanger.ddown 3|call LevelChanger HandleVehicleDriveNowButton", "Drive", 2, 3),
+            ("Menu", "call LevelChanger Beginner", "Drive", 2, 99),
+            ("Vehicles", "call LevelChanger HandleVehicleModePanelBackButton", "Menu", 2, 99),
         })
         {
-            Start("Vehicles");
+            Start(start);
             Run(commands.Split('|').Append("wait 2").ToArray());
             Assert.Equal((scene, mode, test), (SceneManager.GetActiveScene().name, Pref("mode"), Pref("test")));
         }
