@@ -159,7 +159,8 @@ public static class Host
 
     static void Click(string path)
     {
-        if (Member(path, out _) is not UnityEngine.UI.Button button || !button) throw new HostException("no button " + path);
+        var member = Member(path, out _);
+        if ((member is GameObject o ? o.GetComponent<UnityEngine.UI.Button>() : member) is not UnityEngine.UI.Button button || !button) throw new HostException("no button " + path);
         if (!button.IsActive() || !button.IsInteractable()) throw new HostException("cannot click " + path + ": not active or not interactable");
         Engine.Safe(button.onClick.Invoke);
     }

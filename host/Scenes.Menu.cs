@@ -20,6 +20,10 @@ public static partial class Scenes
         levelChanger.menuQuitButton.onClick.AddListener(levelChanger.HandleMenuQuitButton);
         levelChanger.menuAboutUsButton.onClick.AddListener(levelChanger.HandleMenuAboutButton);
         Button(null, "Beginner Lesson", levelChanger.Beginner);
+        Button(null, "Quick Drive", levelChanger.FadeToNextLevelDrive);
+        Button(levelChanger.aboutUsPanel.transform, "Site Link", levelChanger.k53SIMSite);
+        levelChanger.demoBuyLinkObject.AddComponent<UnityEngine.UI.Button>().onClick.AddListener(levelChanger.OpenDemoBuyLink);
+        levelChanger.drivingSchoolBuyLinkObject.AddComponent<UnityEngine.UI.Button>().onClick.AddListener(levelChanger.OpenDrivingSchoolBuyLink);
         levelChanger.freeTrialButtonObject.AddComponent<UnityEngine.UI.Button>().onClick.AddListener(levelChanger.ActivateFreeTrial);
         // The code entry sits in the upgrade panel, which a successful activation closes (closeThis).
         Panel(levelChanger, "upgradePanel", "adminInputField");

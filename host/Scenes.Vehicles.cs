@@ -41,6 +41,7 @@ public static partial class Scenes
         SetField(levelChanger, "canShowModes", true);
         Panel(levelChanger, "storePanel");
         Panel(levelChanger, "storePanelDummy");
+        Button(Get<GameObject>("storePanelDummy").transform, "Full Version", levelChanger.downloadFullVers);
         Panel(scripts[2], "accessDeniedPanel");
         T Get<T>(string field) => Field<T>(levelChanger, field);
         SetField(levelChanger, "DriveBtn", levelChanger.vehicleSceneDriveNowButton.gameObject);

@@ -62,6 +62,27 @@ public class MenuTests : MenuTest
     }
 
     [Fact]
+    public void TheShownBuyLinkOpensItsPage()
+    {
+        Build(("LevelChanger.isDemo", true));
+        Start("Menu");
+        Run("click LevelChanger.demoBuyLinkObject", "call LevelChanger OpenDemoBuyLink"); // hidden while the trial is active
+        Assert.False(Logged("Application.OpenURL"));
+        Engine.Reset();
+        PlayerPrefs.SetString("DemoStartTime", DateTime.Now.AddHours(-2).ToString());
+        Start("Menu");
+        Run("click LevelChanger.demoBuyLinkObject");
+        Assert.True(Logged("Application.OpenURL: " + Menu.demoBuyURL));
+        Engine.Reset();
+        Scenes.Inspector.Clear();
+        PlayerPrefs.DeleteAll(); // another device: the first run saves its edition
+        Build(("LevelChanger.isDrivingSchool", true));
+        Start("Menu");
+        Run("click LevelChanger.drivingSchoolBuyLinkObject");
+        Assert.True(Logged("Application.OpenURL: " + Menu.drivingSchoolBuyURL));
+    }
+
+    [Fact]
     public void CodesAndTheFreeTrialAreRefusedByTheServer()
     {
         Build(("LevelChanger.isDrivingSchool", true)); // an unactivated school build opens the upgrade panel with the code entry

@@ -86,6 +86,7 @@ public class VehiclesTests : HostTest
             ("Vehicles", "key 2 down|key 2 up|set LevelChanger.ddown 3|call LevelChanger HandleVehicleDriveNowButton", "Drive", 2, 3),
             ("Menu", "call LevelChanger Beginner", "Drive", 2, 99),
             ("Vehicles", "call LevelChanger HandleVehicleModePanelBackButton", "Menu", 2, 99),
+            ("Menu", "call LevelChanger FadeToNextLevelDrive", "Drive", 1, 0), // the quick drive
         })
         {
             Start(start);
