@@ -103,24 +103,22 @@ public class forTheCar : MonoBehaviour
             if (customKeyboardThrottleSmoothing != 0)
             {
                 carController.keyboardThrottleSmoothing = customKeyboardThrottleSmoothing;
-                // gameManager is not null-checked on this path and must exist when an override is
-                // set.
-                gameManager.savedKeyboardThrottleSmoothingValue = customKeyboardThrottleSmoothing;
+                if (gameManager != null) gameManager.savedKeyboardThrottleSmoothingValue = customKeyboardThrottleSmoothing;
             }
             if (customKeyboardBrakeSmoothing != 0)
             {
                 carController.keyboardBrakeSmoothing = customKeyboardBrakeSmoothing;
-                gameManager.savedKeyboardBrakeSmoothingValue = customKeyboardBrakeSmoothing;
+                if (gameManager != null) gameManager.savedKeyboardBrakeSmoothingValue = customKeyboardBrakeSmoothing;
             }
         }
 
         if (rccCamera != null)
         {
-            // Only height decides; distance is copied even when it is 0.
+            // Height decides; a distance of 0 keeps the camera's default distance.
             if (customCameraHeight != 0)
             {
                 rccCamera.TPSHeight = customCameraHeight;
-                rccCamera.TPSDistance = customCameraDistance;
+                if (customCameraDistance != 0) rccCamera.TPSDistance = customCameraDistance;
                 
                 if (RCC_Singleton<RCC_SceneManager>.Instance.activePlayerCamera != null)
                 {
@@ -131,7 +129,7 @@ public class forTheCar : MonoBehaviour
                 
                 if (gameManager != null)
                 {
-                    gameManager.RegisterSeatPreferences(customCameraHeight, customCameraDistance);
+                    gameManager.RegisterSeatPreferences(customCameraHeight, rccCamera.TPSDistance);
                 }
             }
             else

@@ -39,6 +39,14 @@ public class ComponentsTests : HostTest
         Assert.Equal(36000f, Player.Rigid.mass);
     }
 
+    [Fact]
+    public void ACarsOwnCameraHeightKeepsTheDefaultDistanceWhenItsDistanceIsZero()
+    {
+        Build(("forTheCar.customCameraHeight", 3f));
+        Start("Drive");
+        Assert.Equal((3f, 6f), (Find<RCC_Camera>().TPSHeight, Find<RCC_Camera>().TPSDistance));
+    }
+
     /// <summary>Free users drive with the automatic clutch, so the manual clutch needs a subscriber: this test's own purchase.</summary>
     [Fact]
     public void ClutchLessonCountsAnArmedLapParkedWithTheManualClutchOnly()
