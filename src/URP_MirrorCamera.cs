@@ -32,12 +32,28 @@ public class URP_MirrorCamera : MonoBehaviour
         }
     }
 
+    // URP sends no OnPreRender, so the flip runs from the pipeline's per-camera callbacks.
+    void OnEnable()
+    {
+        RenderPipelineManager.beginCameraRendering += OnBeginCameraRendering;
+        RenderPipelineManager.endCameraRendering += OnEndCameraRendering;
+    }
+
+    void OnDisable()
+    {
+        RenderPipelineManager.beginCameraRendering -= OnBeginCameraRendering;
+        RenderPipelineManager.endCameraRendering -= OnEndCameraRendering;
+    }
+
     /// <summary>
     /// The matrices are reset every frame before flipping; without the reset, multiplying by -1
-    /// each frame would undo the flip every other frame.
+    /// each frame would undo the flip every other frame. The flip reverses the triangle winding,
+    /// so culling is inverted while this camera renders.
     /// </summary>
-    void OnPreRender()
+    void OnBeginCameraRendering(ScriptableRenderContext context, Camera camera)
     {
+        if (camera != cam) return;
+
         // Return the camera to its automatically calculated view and projection matrices.
         cam.ResetWorldToCameraMatrix();
         cam.ResetProjectionMatrix();
@@ -45,6 +61,12 @@ public class URP_MirrorCamera : MonoBehaviour
         // Multiply the projection matrix by a scaling matrix.
         // This horizontally flips the image without changing the camera's physical location.
         cam.projectionMatrix *= Matrix4x4.Scale(new Vector3(-1, 1, 1));
+        GL.invertCulling = true;
+    }
+
+    void OnEndCameraRendering(ScriptableRenderContext context, Camera camera)
+    {
+        if (camera == cam) GL.invertCulling = false;
     }
 
     // This ensures that if you change the viewport rect in the editor, it takes effect immediately.

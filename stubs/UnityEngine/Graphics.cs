@@ -364,7 +364,8 @@ namespace UnityEngine
         public int cullingMask { get; set; } = -1;
         public Rect rect { get; set; } = new Rect(0f, 0f, 1f, 1f);
         public RenderTexture targetTexture { get; set; }
-        /// <summary>How many times Render() was called (nothing is drawn; the camera's scripts get OnPreRender first).</summary>
+        /// <summary>How many times Render() was called (nothing is drawn; as under the Universal Render Pipeline, the
+        /// pipeline's beginCameraRendering and endCameraRendering are raised around it, and no OnPreRender is sent).</summary>
         public int renderCount { get; private set; }
 
         public int pixelWidth => (int)Math.Round(pixelRect.width);
@@ -396,7 +397,7 @@ namespace UnityEngine
         }
         public void ResetProjectionMatrix() => projSet = false;
         public void ResetWorldToCameraMatrix() => viewSet = false;
-        public void Render() { gameObject.SendMessage("OnPreRender", SendMessageOptions.DontRequireReceiver); renderCount++; }
+        public void Render() { Rendering.RenderPipelineManager.BeginCamera(this); renderCount++; Rendering.RenderPipelineManager.EndCamera(this); }
 
 
         /// <summary>First enabled camera tagged "MainCamera"; if none is tagged, the first enabled camera.</summary>
@@ -421,5 +422,27 @@ namespace UnityEngine
             var dir = transform.TransformDirection(local);
             return new Ray(transform.position + dir * nearClipPlane, dir.normalized);
         }
+    }
+}
+
+namespace UnityEngine
+{
+    /// <summary>Only the culling flag that a mirrored camera sets while it renders; nothing is drawn.</summary>
+    public static class GL
+    {
+        public static bool invertCulling { get; set; }
+    }
+}
+
+namespace UnityEngine.Rendering
+{
+    public struct ScriptableRenderContext { }
+
+    /// <summary>The Universal Render Pipeline's per-camera callbacks, raised by Camera.Render().</summary>
+    public static class RenderPipelineManager
+    {
+        public static event Action<ScriptableRenderContext, Camera> beginCameraRendering, endCameraRendering;
+        internal static void BeginCamera(Camera camera) => beginCameraRendering?.Invoke(default, camera);
+        internal static void EndCamera(Camera camera) => endCameraRendering?.Invoke(default, camera);
     }
 }

@@ -1,7 +1,6 @@
 // Stand-in for engine namespaces that src imports but takes no type from (rendering pipelines, audio
 // mixer, animation rigging, playables, jobs, player loop): each only has to exist, so an internal marker
 // class keeps it declared.
-namespace UnityEngine.Rendering { internal static class RenderingNamespaceMarker { } }
 namespace UnityEngine.Rendering.Universal { internal static class UniversalNamespaceMarker { } }
 namespace UnityEngine.Audio { internal static class AudioNamespaceMarker { } }
 namespace UnityEngine.Animations { internal static class AnimationsNamespaceMarker { } }
