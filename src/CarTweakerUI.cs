@@ -304,14 +304,13 @@ public class CarTweakerUI : MonoBehaviour
     
     public void SetSteeringSensitivity(float value) { if (targetCarController != null) targetCarController.steeringSensitivityFactor = value; }
     /// <summary>
-    /// The smoothing values are also copied onto the GameManager. That call looks it up on every
-    /// change and assumes one exists.
+    /// The smoothing values are also copied onto the GameManager, when the scene has one.
     /// </summary>
     public void SetKeyboardThrottleSmoothing(float value) { if (targetCarController != null) {targetCarController.keyboardThrottleSmoothing = value;
-    FindObjectOfType<GameManager>().savedKeyboardThrottleSmoothingValue = value;
+    if (gameManager != null) gameManager.savedKeyboardThrottleSmoothingValue = value;
     } }
     public void SetKeyboardBrakeSmoothing(float value) { if (targetCarController != null) {targetCarController.keyboardBrakeSmoothing = value; 
-    FindObjectOfType<GameManager>().savedKeyboardBrakeSmoothingValue = value;
+    if (gameManager != null) gameManager.savedKeyboardBrakeSmoothingValue = value;
     }}
     public void SetCameraHeight(float value) { if (rccCamera != null) rccCamera.TPSHeight = value; }
     public void SetCameraDistance(float value) { if (rccCamera != null) rccCamera.TPSDistance = value; }

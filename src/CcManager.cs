@@ -47,6 +47,7 @@ public class CcManager : MonoBehaviour
     /// ResetLaps.
     /// </summary>
     private string saveKey = "CurrentLapsCount";
+    private float? coneStartZ; // the cone's z before any lap offset
 
     void OnTriggerExit(Collider col)
     {
@@ -122,10 +123,11 @@ public class CcManager : MonoBehaviour
         SequencesBtn.SetActive(false);
         Invoke("OpenpanelBgnnr", 0.5f);
         finishObject.SetActive(true);
-        // The cone moves 30 units along z for each saved lap. For example, 3 laps gives +90. It
-        // moves again on every enable, adding to the offset already there. The laps field is only
+        // The cone stands 30 units along z from its first position for each saved lap. For
+        // example, 3 laps gives +90, however often this mode is enabled. The laps field is only
         // the default when no value has been saved.
-        cone.transform.position = new Vector3(cone.transform.position.x, cone.transform.position.y, cone.transform.position.z + (PlayerPrefs.GetInt(saveKey, laps)) * 30);
+        if (coneStartZ == null) coneStartZ = cone.transform.position.z;
+        cone.transform.position = new Vector3(cone.transform.position.x, cone.transform.position.y, coneStartZ.Value + (PlayerPrefs.GetInt(saveKey, laps)) * 30);
         blockOld.SetActive(false);
 
         if (lapsTxtObj != null)

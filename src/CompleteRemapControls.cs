@@ -234,9 +234,8 @@ public class CompleteRemapControls : MonoBehaviour
             var binding = action.bindings[i];
             
             var groups = binding.groups;
-            // This is a substring test on the raw semicolon-separated group list, so a scheme
-            // whose group name is contained in another group's name also matches that group.
-            if (string.IsNullOrEmpty(groups) || !groups.Contains(selectedScheme.bindingGroup))
+            // The semicolon-separated group list is split, so only a whole group name matches.
+            if (string.IsNullOrEmpty(groups) || !groups.Split(';').Contains(selectedScheme.bindingGroup))
             {
                 continue;
             }
