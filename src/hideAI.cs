@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using UnityEngine;
 using TrafficSimulation;
 
@@ -20,6 +21,7 @@ public class hideAI : MonoBehaviour
   [SerializeField] private bool waitTime;
   [SerializeField] private float coolOff = 7;
   private VehicleAI vehicleAI;
+  private List<VehicleAI> heldCars = new List<VehicleAI>();
 
   void Awake()
   {
@@ -31,14 +33,17 @@ public class hideAI : MonoBehaviour
         if (col.gameObject.CompareTag("AutonomousVehicle") && delaying)
         {
             dist = (transform.position - gameManager.playerTransform.position).sqrMagnitude;
-            // Release only after the cool-off, so cars are not moved back to back.
+            // Release only after the cool-off, so cars are not moved back to back; each held car
+            // is released in turn.
             if (dist > squaredDelayMinThreshold && !waitTime)
             {
+                vehicleAI = col.gameObject.GetComponent<VehicleAI>();
                 if (vehicleAI != null)
                 {
                     vehicleAI.ClearExternalStatusOverride();
+                    heldCars.Remove(vehicleAI);
                 }
-                delaying = false;
+                delaying = heldCars.Count > 0;
                 rb = col.gameObject.GetComponent<Rigidbody>();
                 if (rb != null)
                 {
@@ -85,6 +90,7 @@ public class hideAI : MonoBehaviour
                 if (vehicleAI != null)
                 {
                     vehicleAI.SetExternalStatusOverride(Status.STOP, "hideAI_PlayerProximity");
+                    heldCars.Add(vehicleAI);
                 }
                 delaying = true;
             }

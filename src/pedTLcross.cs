@@ -23,9 +23,10 @@ public class pedTLcross : MonoBehaviour
 
             if (RS.isRedActive)
             {
-                if (AIobj == null)
+                if (AIobj == null || !AIobj.transform.IsChildOf(col.transform))
                 {
-                    // The AI object is expected two children deep under the collider.
+                    // The AI object is expected two children deep under the collider; each
+                    // pedestrian inside uses its own.
                     AIobj = col.gameObject.transform.GetChild(0).transform.GetChild(0).gameObject;
                 }
 
@@ -37,7 +38,7 @@ public class pedTLcross : MonoBehaviour
             }
             else
             {
-                if (AIobj != null && AIobj.activeSelf)
+                if (AIobj != null && AIobj.activeSelf && AIobj.transform.IsChildOf(col.transform))
                 {
                     AIobj.SetActive(false);
                     col.gameObject.GetComponentInChildren<pedScript>().inTrafficLights = false;

@@ -71,12 +71,17 @@ public class TrafficTests : HostTest
         StartDrive();
         Run("set GameManager.trafficToggle true", "enter TrafficSpawner", "enter HideZone AutonomousVehicle");
         var held = Car("HideZone");
-        Run("wait 2");
-        Assert.Equal(Status.STOP, held.vehicleStatus);
+        var second = Gm.spawnedAICars.First(c => c != held.gameObject).GetComponent<VehicleAI>();
+        second.transform.position = GameObject.Find("HideZone").transform.position;
+        Run("enter HideZone AutonomousVehicle", "wait 2");
+        Assert.Equal((Status.STOP, Status.STOP), (held.vehicleStatus, second.vehicleStatus));
         DriveOn(4);
         Assert.True(held.transform.position.z > 400);
         Run("wait 1");
-        Assert.Equal(Status.GO, held.vehicleStatus);
+        Assert.Equal((Status.GO, Status.STOP), (held.vehicleStatus, second.vehicleStatus));
+        Run("exit HideZone AutonomousVehicle", "wait 8"); // the first car has left, taken back; the second goes after the cool-off
+        Assert.True(second.transform.position.z > 400);
+        Assert.Equal(Status.GO, second.vehicleStatus);
     }
 
     [Fact]
@@ -119,6 +124,26 @@ public class TrafficTests : HostTest
         Assert.All(Object.FindObjectsOfType<pedScript>(), p => Assert.Equal(-5, p.transform.position.x)); // the kerb spawn points, not the pool at the origin
         Run("set GameManager.pedToggle false");
         Assert.True(Object.FindObjectsOfType<pedScript>().Length == 0 && Gm.hiddenPeds.Count == 5);
+    }
+
+    [Fact]
+    public void PedestriansAtALightCrossingWalkOnlyOnRed()
+    {
+        StartDrive(("pedest", 1));
+        Run("wait 10", "spawn RedLightStatus Light", "spawn pedTLcross Walk", "set Light.lightGroupId 1", "wait 9");
+        var walk = GameObject.Find("Walk").transform;
+        walk.GetComponent<pedTLcross>().AIobj = null; // the pedestrian's AI object is looked up, not set in the scene
+        var peds = Object.FindObjectsOfType<pedScript>().Take(2).ToArray();
+        foreach (var ped in peds) // two pedestrians waiting at the crossing step into it one after the other
+        {
+            ped.AIobj.SetActive(false);
+            ped.transform.SetPositionAndRotation(walk.position, walk.rotation);
+            Run("enter Walk Animal");
+            ped.transform.position += walk.right * 2;
+        }
+        Assert.All(peds, p => Assert.True(p.AIobj.activeSelf && p.inTrafficLights));
+        Run("set Light.lightGroupId 2", "wait 0.1");
+        Assert.All(peds, p => Assert.False(p.AIobj.activeSelf || p.inTrafficLights));
     }
 
     [Fact]
