@@ -9,6 +9,8 @@ public class overTakeSC : MonoBehaviour
     // Game Manager
     [SerializeField]
     private GameManager gameManager;
+    // Animals now inside the sensor, so closing an overtake window leaves their hooter permission.
+    private int animalsInside;
     void OnTriggerEnter(Collider col)
     {
         if (col.gameObject.tag == "hazard")
@@ -18,6 +20,7 @@ public class overTakeSC : MonoBehaviour
         if (col.gameObject.tag == "Animal")
         {
             gameManager.canHooter = true;
+            animalsInside++;
         }
 
 
@@ -26,9 +29,10 @@ public class overTakeSC : MonoBehaviour
         {
             if (gameManager.laneTrans != null)
             {
-                // Stored before the front check, so any AI entering replaces the target even when
-                // no window opens.
-                gameManager.AIToOvertake = col.gameObject.transform;
+                // Stored before the front check, but not while a window is open, so another AI
+                // entering then does not replace the target.
+                if (!gameManager.canOverTake)
+                    gameManager.AIToOvertake = col.gameObject.transform;
                 // Check if the AI vehicle is in a 'Front' position relative to the player
                 if (IsAIInFrontPosition(col.gameObject.transform))
                 {
@@ -167,18 +171,19 @@ public class overTakeSC : MonoBehaviour
         if (col.gameObject.tag == "Animal")
         {
             gameManager.canHooter = false;
+            animalsInside--;
         }
         if (col.gameObject.tag == "AutonomousVehicle")
         {
-            // Only proceed if an overtake is currently possible (i.e., player was close)
-            if (gameManager.canOverTake)
+            // Only proceed if an overtake is currently possible (i.e., player was close) and the
+            // AI leaving is the one being overtaken
+            if (gameManager.canOverTake && col.gameObject.transform == gameManager.AIToOvertake)
             {
                 // --- Check if the exiting AI was the one that was initially in Front Position ---
                 // We use the transform of the AI stored during OnTriggerEnter
                 if (gameManager.overTakeAttempted)
                 {
-                    // Uses the stored AI, not the collider leaving, so any AI exit judges the
-                    // stored target.
+                    // The AI leaving is the stored target.
                     if (IsAIBehindPlayer(gameManager.AIToOvertake))
                     {
                         // The AI that triggered the overtake window has now exited the collider AND is behind the player.
@@ -207,8 +212,8 @@ public class overTakeSC : MonoBehaviour
                     gameManager.canOverTake = false;
                     gameManager.canOverTakeImg.enabled = false;
                 }
-                // Clears the hooter even if an animal is still inside the trigger.
-                gameManager.canHooter = false;
+                // Keeps the hooter while an animal is still inside the trigger.
+                gameManager.canHooter = animalsInside > 0;
             }
         }
     }

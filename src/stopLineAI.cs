@@ -23,7 +23,8 @@ public class stopLineAI : MonoBehaviour
 
     void OnTriggerExit(Collider col)
     {
-        // Only one car is held. A later entry replaces it, and any traffic car leaving clears it.
+        // The traffic car leaving is unbound, whichever car entered last.
+        vehicleAI = col.GetComponent<TrafficSimulation.VehicleAI>();
         if (col.gameObject.tag == "AutonomousVehicle" && vehicleAI != null)
         {
             if (vehicleAI.lanecheck != null)

@@ -74,8 +74,13 @@ public class RulesTests : HostTest
         var ai = GameObject.FindGameObjectsWithTag("AutonomousVehicle")[0].GetComponent<VehicleAI>();
         Run("set Lane.priority true", "enter Lane AutonomousVehicle", "enter LineAI AutonomousVehicle");
         Assert.Equal("Lane", ai.lanecheck.name);
+        var second = gm.AIcars[1].GetComponent<VehicleAI>(); // a second car on the line; the first leaves before it
+        second.gameObject.SetActive(true);
+        second.transform.position = GameObject.Find("LineAI").transform.position;
+        Run("enter LineAI AutonomousVehicle", "exit LineAI AutonomousVehicle");
+        Assert.True(ai.lanecheck == null && !ai.approchingListHandled && second.approchingListHandled);
         Run("exit LineAI AutonomousVehicle");
-        Assert.Null(ai.lanecheck);
+        Assert.True(second.lanecheck == null && !second.approchingListHandled);
         Assert.Empty(Engine.Errors);
     }
 
@@ -194,6 +199,21 @@ public class RulesTests : HostTest
         Assert.True(gm.canOverTake && gm.canOverTakeImg.enabled && gm.canHooter);
         Run("exit Sensor AutonomousVehicle");
         Assert.False(gm.canOverTake || gm.canOverTakeImg.enabled);
+
+        // An oncoming car passes through the sensor while the window is open on the car ahead: the window stays on
+        // that car, and once it has been overtaken it is credited
+        var oncoming = gm.AIcars[1].transform;
+        oncoming.gameObject.SetActive(true);
+        oncoming.SetPositionAndRotation(gm.playerTransform.position + gm.playerTransform.forward * 4, Quaternion.LookRotation(-gm.playerTransform.forward));
+        Run("enter Sensor AutonomousVehicle");
+        ai.SetPositionAndRotation(gm.playerTransform.position + gm.playerTransform.forward * 2, gm.playerTransform.rotation);
+        Run("enter Sensor AutonomousVehicle", "exit Sensor AutonomousVehicle");
+        Assert.True(gm.canOverTake && gm.AIToOvertake == ai);
+        ai.position = gm.playerTransform.position + gm.playerTransform.forward * 8;
+        Run("enter Sensor AutonomousVehicle", "set GameManager.overTakeAttempted true");
+        ai.SetPositionAndRotation(gm.playerTransform.position - gm.playerTransform.forward * 8, gm.playerTransform.rotation);
+        Run("exit Sensor AutonomousVehicle");
+        Assert.True(gm.overtook && !gm.canOverTake);
 
         Drive("", ("mode", 2), ("test", 4));
         Run("key r down", "key w down", "wait 1.5", "key w up", "key s down", "wait 2", "key s up", "spawn reverseInStraight Block", "enter Block",
