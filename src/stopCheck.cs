@@ -78,7 +78,7 @@ public class stopCheck : MonoBehaviour
                 }
 
                 // Hide slider once the car front tip passes the line or has stopped at the point of breaking the traffic sign
-                if (sliderValue <= 0f || (sliderValue < 1f && gameManager.stopped))
+                if (signedMargin <= 0f || (sliderValue < 1f && gameManager.stopped))
                 {
                     gameManager.stopLineSlider.gameObject.SetActive(false);
                 }
