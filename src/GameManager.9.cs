@@ -1399,8 +1399,8 @@ public partial class GameManager : MonoBehaviour
         // Compare squared distance against our threshold
         distToDest = Mathf.Sqrt(sqrDistance);
         // A spot closer than the minimum triggers a fresh random pick by recursion, repeating
-        // until a far enough spot is drawn.
-        if (sqrDistance < squaredMinDistToDestThreshold)
+        // until a far enough spot is drawn; when no spot is far enough, the drawn one is taken.
+        if (sqrDistance < squaredMinDistToDestThreshold && activePool.Exists(spot => (spot.position - currentStartSpot.position).sqrMagnitude >= squaredMinDistToDestThreshold))
         {
             setDestDist();
         }

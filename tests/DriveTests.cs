@@ -198,9 +198,11 @@ public class DriveTests : HostTest
         Press("h");
         Run("wait 2.3");
         Assert.True(Active("gameOverPanel") && Shown("You have exceeded the warnings threshhold of 7"));
+        foreach (var spot in Field<System.Collections.Generic.List<Transform>>(Game, "arriveSpots")) spot.position = new Vector3(40, 0, 100); // all within the minimum distance of every start spot
         Press("enter");
         Run("wait 3.5");
         Assert.True(!Active("gameOverPanel") && !Game.gameEnded && Shown("accCountText: 0/7"));
+        Assert.True(Vector3.Distance(Field<Transform>(Game, "arriveTrans").position, Game.currentStartSpot.position) < 200); // the nearest spots are taken
         Assert.True(Shown("genNotices: Task: Defensively drive")); // not blanked by the notice loop the retest stopped
         Assert.Empty(Engine.Errors);
     }
