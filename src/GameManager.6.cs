@@ -620,8 +620,7 @@ public partial class GameManager : MonoBehaviour
                 testFailed();
                 subTextPanel.text = "You have a dashboard warning light that is lit!";
             }
-
-            if (!beltChecked)
+            else if (!beltChecked)
             {
                 testFailed();
                 subTextPanel.text = "You did not put on your safety belf!";

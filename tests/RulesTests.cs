@@ -152,6 +152,9 @@ public class RulesTests : HostTest
         Drive("", ("mode", 2), ("test", 6));
         Run("call GameManager ShiftManualGear 0", "key w down", "wait 1.5", "call GameManager ShiftManualGear 1", "wait 1", "enter movingOffEnd");
         Assert.Equal("You did not put on your safety belf!", gm.subTextPanel.text);
+        Drive("", ("mode", 2), ("test", 6), ("k53start", 1));
+        Run("set GameManager.wLightOn true", "call GameManager startEngine", "key 1 down", "key 1 up", "wait 3");
+        Assert.True(gm.subTextPanel.text == "Great, you took notice of the lit dashboard warning light" && !Scenes.Field<GameObject>(gm, "gameOverPanel").activeSelf);
         Assert.Empty(Engine.Errors);
     }
 
