@@ -278,7 +278,7 @@ public partial class GameManager : MonoBehaviour
         playerVeh.rigid.position = new Vector3(gasSpotRescue.position.x, myYpos.y, gasSpotRescue.position.z);
         // Random.Range(1, 3) gives 1 or 2, so half the time the car gets an alternative heading
         // instead of the spot's own rotation.
-        playerVeh.rigid.rotation = (UnityEngine.Random.Range(1, 3) == 2) ? Quaternion.Euler(transform.eulerAngles.x, gasSpotRescue.rotation.y + 270, transform.eulerAngles.z) : gasSpotRescue.rotation;
+        playerVeh.rigid.rotation = (UnityEngine.Random.Range(1, 3) == 2) ? Quaternion.Euler(transform.eulerAngles.x, gasSpotRescue.eulerAngles.y + 270, transform.eulerAngles.z) : gasSpotRescue.rotation;
         
         // Penalty
         score -= rescueFee;

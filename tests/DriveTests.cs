@@ -225,6 +225,20 @@ public class DriveTests : HostTest
     }
 
     [Fact]
+    public void AnEmptyTankIsRescuedToTheFuelSpotForTheFee()
+    {
+        Start("Drive", ("mode", 1), ("dif", 0), ("FuelConsumptionPref", 1), ("gasLevel", 0));
+        Field<Transform>(Game, "gasSpotRescue").rotation = Quaternion.Euler(0, 90, 0);
+        Run("wait 1.5", "call GameManager CloseStartPanelAndStartGame");
+        for (int i = 1; i <= 12; i++)
+        {
+            Run("key f down", "key f up", "key enter down", "key enter up", "wait 2");
+            Assert.True(Game.score == 200 - 50 * i && Car.rigid.position == Field<Transform>(Game, "gasSpotRescue").position);
+            Assert.Contains((int)System.Math.Round(Car.rigid.rotation.eulerAngles.y) % 360, new[] { 90, 0 }); // the spot's heading, or a quarter turn from it
+        }
+    }
+
+    [Fact]
     public void SettingsAreSavedAndReadBackOnTheNextStart()
     {
         Subscribe();
