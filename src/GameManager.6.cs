@@ -1041,7 +1041,7 @@ public partial class GameManager : MonoBehaviour
         playerVeh.rigid.rotation = yardSpot.rotation;
         yardTest();
 
-        if (UnityEngine.Random.Range(1, 2) == 1)
+        if (UnityEngine.Random.Range(1, 3) == 1)
         {
             playerVeh.pbrakeon = false;
             playerVeh.handbrakeInput = 0;
@@ -1059,7 +1059,7 @@ public partial class GameManager : MonoBehaviour
         if (!physicalSteeringWheel)
         {
 
-            if (UnityEngine.Random.Range(1, 2) == 1)
+            if (UnityEngine.Random.Range(1, 3) == 1)
             {
                 // Picks a gear state 0, 1 or 2.
                 int randomPrank = UnityEngine.Random.Range(0, 3);

@@ -130,6 +130,21 @@ public class YardTests : HostTest
         .Concat(new[] { "key s up", "wait 1" }).ToArray();
 
     [Fact]
+    public void StartUpProcedureLeavesTheParkingBrakeOnOrOff()
+    {
+        var brakes = new System.Collections.Generic.HashSet<bool>();
+        for (int i = 0; i < 16; i++)
+        {
+            Engine.Reset();
+            Yard(7);
+            Run("wait 1.5");
+            brakes.Add(Object.FindObjectOfType<GameManager>().playerVeh.pbrakeon);
+        }
+        Assert.Equal(2, brakes.Count);
+        Assert.Empty(Engine.Errors);
+    }
+
+    [Fact]
     public void InclineStartStopsAtTheLineCountsDownAndPullsOff()
     {
         Yard(3);
