@@ -1048,8 +1048,8 @@ public partial class GameManager : MonoBehaviour
     private void sendEmail(string toEmail, string emailSubject, string emailBody)
     {
         // Subject and body are escaped so spaces and symbols stay valid inside the mailto URI.
-        emailSubject = System.Uri.EscapeUriString(emailSubject);
-        emailBody = System.Uri.EscapeUriString(emailBody);
+        emailSubject = System.Uri.EscapeDataString(emailSubject);
+        emailBody = System.Uri.EscapeDataString(emailBody);
 
         Application.OpenURL("mailto:" + toEmail + "?subject=" + emailSubject + "&body=" + emailBody);
     }
