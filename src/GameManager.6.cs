@@ -278,7 +278,7 @@ public partial class GameManager : MonoBehaviour
         playerVeh.rigid.position = new Vector3(gasSpotRescue.position.x, myYpos.y, gasSpotRescue.position.z);
         // Random.Range(1, 3) gives 1 or 2, so half the time the car gets an alternative heading
         // instead of the spot's own rotation.
-        playerVeh.rigid.rotation = (UnityEngine.Random.Range(1, 3) == 2) ? Quaternion.Euler(transform.eulerAngles.x, gasSpotRescue.rotation.y + 270, transform.eulerAngles.z) : gasSpotRescue.rotation;
+        playerVeh.rigid.rotation = (UnityEngine.Random.Range(1, 3) == 2) ? Quaternion.Euler(transform.eulerAngles.x, gasSpotRescue.eulerAngles.y + 270, transform.eulerAngles.z) : gasSpotRescue.rotation;
         
         // Penalty
         score -= rescueFee;
@@ -620,8 +620,7 @@ public partial class GameManager : MonoBehaviour
                 testFailed();
                 subTextPanel.text = "You have a dashboard warning light that is lit!";
             }
-
-            if (!beltChecked)
+            else if (!beltChecked)
             {
                 testFailed();
                 subTextPanel.text = "You did not put on your safety belf!";
@@ -1042,7 +1041,7 @@ public partial class GameManager : MonoBehaviour
         playerVeh.rigid.rotation = yardSpot.rotation;
         yardTest();
 
-        if (UnityEngine.Random.Range(1, 2) == 1)
+        if (UnityEngine.Random.Range(1, 3) == 1)
         {
             playerVeh.pbrakeon = false;
             playerVeh.handbrakeInput = 0;
@@ -1060,7 +1059,7 @@ public partial class GameManager : MonoBehaviour
         if (!physicalSteeringWheel)
         {
 
-            if (UnityEngine.Random.Range(1, 2) == 1)
+            if (UnityEngine.Random.Range(1, 3) == 1)
             {
                 // Picks a gear state 0, 1 or 2.
                 int randomPrank = UnityEngine.Random.Range(0, 3);

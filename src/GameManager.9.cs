@@ -1048,8 +1048,8 @@ public partial class GameManager : MonoBehaviour
     private void sendEmail(string toEmail, string emailSubject, string emailBody)
     {
         // Subject and body are escaped so spaces and symbols stay valid inside the mailto URI.
-        emailSubject = System.Uri.EscapeUriString(emailSubject);
-        emailBody = System.Uri.EscapeUriString(emailBody);
+        emailSubject = System.Uri.EscapeDataString(emailSubject);
+        emailBody = System.Uri.EscapeDataString(emailBody);
 
         Application.OpenURL("mailto:" + toEmail + "?subject=" + emailSubject + "&body=" + emailBody);
     }
@@ -1399,8 +1399,8 @@ public partial class GameManager : MonoBehaviour
         // Compare squared distance against our threshold
         distToDest = Mathf.Sqrt(sqrDistance);
         // A spot closer than the minimum triggers a fresh random pick by recursion, repeating
-        // until a far enough spot is drawn.
-        if (sqrDistance < squaredMinDistToDestThreshold)
+        // until a far enough spot is drawn; when no spot is far enough, the drawn one is taken.
+        if (sqrDistance < squaredMinDistToDestThreshold && activePool.Exists(spot => (spot.position - currentStartSpot.position).sqrMagnitude >= squaredMinDistToDestThreshold))
         {
             setDestDist();
         }

@@ -198,9 +198,11 @@ public class DriveTests : HostTest
         Press("h");
         Run("wait 2.3");
         Assert.True(Active("gameOverPanel") && Shown("You have exceeded the warnings threshhold of 7"));
+        foreach (var spot in Field<System.Collections.Generic.List<Transform>>(Game, "arriveSpots")) spot.position = new Vector3(40, 0, 100); // all within the minimum distance of every start spot
         Press("enter");
         Run("wait 3.5");
         Assert.True(!Active("gameOverPanel") && !Game.gameEnded && Shown("accCountText: 0/7"));
+        Assert.True(Vector3.Distance(Field<Transform>(Game, "arriveTrans").position, Game.currentStartSpot.position) < 200); // the nearest spots are taken
         Assert.True(Shown("genNotices: Task: Defensively drive")); // not blanked by the notice loop the retest stopped
         Assert.Empty(Engine.Errors);
     }
@@ -220,6 +222,20 @@ public class DriveTests : HostTest
         Run("wait 1", "call GameManager CloseStartPanelAndStartGame", "key escape down", "key escape up", "call LevelChanger FadeToNextLevelDDD", "wait 2");
         Assert.Equal("Menu", SceneManager.GetActiveScene().name);
         Assert.Empty(Engine.Errors);
+    }
+
+    [Fact]
+    public void AnEmptyTankIsRescuedToTheFuelSpotForTheFee()
+    {
+        Start("Drive", ("mode", 1), ("dif", 0), ("FuelConsumptionPref", 1), ("gasLevel", 0));
+        Field<Transform>(Game, "gasSpotRescue").rotation = Quaternion.Euler(0, 90, 0);
+        Run("wait 1.5", "call GameManager CloseStartPanelAndStartGame");
+        for (int i = 1; i <= 12; i++)
+        {
+            Run("key f down", "key f up", "key enter down", "key enter up", "wait 2");
+            Assert.True(Game.score == 200 - 50 * i && Car.rigid.position == Field<Transform>(Game, "gasSpotRescue").position);
+            Assert.Contains((int)System.Math.Round(Car.rigid.rotation.eulerAngles.y) % 360, new[] { 90, 0 }); // the spot's heading, or a quarter turn from it
+        }
     }
 
     [Fact]
