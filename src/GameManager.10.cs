@@ -631,7 +631,7 @@ public partial class GameManager : MonoBehaviour
         }
 
         // Cornering check
-        bool isEffectivelyCorning = inIntersection && playerVeh.steerInput > 0.2f; // Cornering threshold
+        bool isEffectivelyCorning = inIntersection && Mathf.Abs(playerVeh.steerInput) > 0.2f; // Cornering threshold
 
         // RPM settings
         float vehicleMaxRPM = playerVeh.maxEngineRPM;
@@ -642,7 +642,7 @@ public partial class GameManager : MonoBehaviour
         float laboringRPMWithRevLimit = laboringRPM + vehicleRevLimit;
 
         // Shift up logic
-        if (playerVeh.engineRPM > shiftUpRPMWithRevLimit && isMoving && !isEffectivelyCorning && !gameEnded && playerVeh.currentGear < playerVeh.totalGears)
+        if (playerVeh.engineRPM > shiftUpRPMWithRevLimit && isMoving && !isEffectivelyCorning && !gameEnded && playerVeh.currentGear < playerVeh.totalGears - 1)
         {
             if (!shiftUpArrow.enabled)
                 shiftUpArrow.enabled = true;
