@@ -1347,7 +1347,7 @@ public partial class GameManager : MonoBehaviour
                     playerVeh.StartCoroutine("ChangeGear", 0); // Request gear 0 for drive
                     parkEngaged = false; // If we're going into drive, we're definitely not in P anymore
 
-                    if (autoTranny)
+                    if (autoTranny.isOn)
                     {
                         ToggleParkingBrakeOff();
                     }
@@ -1385,7 +1385,7 @@ public partial class GameManager : MonoBehaviour
                     playerVeh.StartCoroutine("ChangeGear", -1); // Gear -1 for reverse
                     parkEngaged = false; // If we're going into reverse, we're definitely not in P anymore
 
-                    if (autoTranny)
+                    if (autoTranny.isOn)
                     {
                         ToggleParkingBrakeOff();
                     }
