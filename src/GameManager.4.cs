@@ -87,7 +87,7 @@ public partial class GameManager : MonoBehaviour
             }
         }
 
-        if (autoTranny && !RCC_Settings.Instance.mobileControllerEnabled)
+        if (autoTranny.isOn && !RCC_Settings.Instance.mobileControllerEnabled)
         {
             UpdateAutoShifterVisuals();
         }
