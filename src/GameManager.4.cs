@@ -888,7 +888,7 @@ public partial class GameManager : MonoBehaviour
             {
                 if (playerVeh.NGear || playerVeh.clutchInput == 1)
                 {
-                    Vector3 pushDirection = UnityEngine.Random.Range(1, 3) == 1 ? transform.forward : -transform.forward;
+                    Vector3 pushDirection = UnityEngine.Random.Range(1, 3) == 1 ? playerVeh.transform.forward : -playerVeh.transform.forward;
                     playerVeh.rigid.linearVelocity = pushDirection * pushSpeed * Time.deltaTime;
                     pushed = true;
                 }
