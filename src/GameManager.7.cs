@@ -1223,10 +1223,10 @@ public partial class GameManager : MonoBehaviour
         beltSlider.interactable = true;
         beltChecked = false;
         // With the key at On or beyond (stateValue 3 or more), the lamp is lit red.
-        // SeatBeltSystemOn is true only below that state, which lets the key-state methods light
-        // the lamp later.
+        // SeatBeltSystemOn stays true while the belt is off, which lets the key-state methods light
+        // the lamp and clear it as the key turns.
         SeatBeltSystem.color = (stateValue >= 3) ? Color.red : offWLight;
-        SeatBeltSystemOn = (stateValue < 3);
+        SeatBeltSystemOn = true;
         if (PCcontrols)
         {
             pcbeltup = false;
