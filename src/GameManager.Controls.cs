@@ -1238,6 +1238,9 @@ public partial class GameManager
 
     void gasMeUpNow()
     {
+        // The check in addGasOnRoad is repeated here: a second press within the second schedules
+        // a second refill.
+        if (score < 200) return;
         // Hazard lights are checked only in a lane or intersection; the refill goes ahead whether
         // or not they are on.
         if (laneTrans != null || inIntersection == true)
@@ -1247,8 +1250,7 @@ public partial class GameManager
                 showGenNotice("You should have hazard lights turned on by the time you call for road-side help", 240);
             }
         }
-        // The points are deducted when the refill is applied; the check in addGasOnRoad is not
-        // repeated here.
+        // The points are deducted when the refill is applied.
         score -= 200;
         handleScore();
         playerVeh.fuelTank = playerVeh.fuelTankCapacity;
