@@ -193,7 +193,7 @@ public class MotorbikeCamera : MonoBehaviour
         // The ray is cast from the bike toward the desired spot. Hits on the bike's own child
         // colliders are ignored. Any other hit moves the camera to the hit point, pushed
         // collisionPadding off the surface.
-        if (Physics.Raycast(target.position, (desiredPosition - target.position).normalized, out var hit, distance, collisionLayers, QueryTriggerInteraction.Ignore))
+        if (Physics.Raycast(target.position, (desiredPosition - target.position).normalized, out var hit, (desiredPosition - target.position).magnitude, collisionLayers, QueryTriggerInteraction.Ignore))
         {
             if (!hit.transform.IsChildOf(target))
                 desiredPosition = hit.point + hit.normal * collisionPadding;

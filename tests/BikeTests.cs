@@ -62,6 +62,11 @@ public class BikeTests : HostTest
     {
         var bike = Ride();
         var camera = Object.FindObjectOfType<MotorbikeCamera>();
+        var wall = new GameObject("Wall");
+        wall.transform.position = bike.transform.position + new Vector3(0, 2, -4.3f);
+        wall.AddComponent<BoxCollider>().size = new Vector3(4, 4, 0.2f);
+        Run("wait 1");
+        Assert.True(camera.transform.position.z > wall.transform.position.z);
         Run("key w down", "key d down", "wait 3", "key d up", "wait 1");
         var behind = bike.transform.InverseTransformPoint(camera.transform.position);
         Assert.True(bike.transform.eulerAngles.y > 45 && behind.z < -3 && Mathf.Abs(behind.x) < 1);
