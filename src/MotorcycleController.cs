@@ -628,7 +628,7 @@ public class MotorcycleController : MonoBehaviour
 
                 if (!maxSpeedReached)
                 {
-                    float torqueToApply = _currentTorque * _throttleInput;
+                    float torqueToApply = _currentTorque * (CurrentGear == 0 ? Mathf.Abs(_throttleInput) : _throttleInput);
                     w.Collider.motorTorque = Mathf.Lerp(w.Collider.motorTorque, torqueToApply, 1f);
                 }
                 else
