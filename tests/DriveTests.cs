@@ -227,6 +227,7 @@ public class DriveTests : HostTest
     [Fact]
     public void AnEmptyTankIsRescuedToTheFuelSpotForTheFee()
     {
+        Random.InitState(1); // the same draws of heading on every run
         Start("Drive", ("mode", 1), ("dif", 0), ("FuelConsumptionPref", 1), ("gasLevel", 0));
         Field<Transform>(Game, "gasSpotRescue").rotation = Quaternion.Euler(0, 90, 0);
         Run("wait 1.5", "call GameManager CloseStartPanelAndStartGame");

@@ -136,6 +136,7 @@ public class YardTests : HostTest
         for (int i = 0; i < 16; i++)
         {
             Engine.Reset();
+            Random.InitState(i); // the same sixteen draws on every run
             Yard(7);
             Run("wait 1.5");
             brakes.Add(Object.FindObjectOfType<GameManager>().playerVeh.pbrakeon);
