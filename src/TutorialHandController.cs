@@ -85,14 +85,14 @@ public class TutorialHandController : MonoBehaviour
 
         // Bobbing Animation (Hold for 2.5 seconds)
         float timer = 0;
-        float duration = 0;
+        float elapsed = 0;
         Vector3 basePos = target.position + offset;
 
         // Loops for 2.5 seconds; with bobSpeed 10 the sine phase reaches 25 radians, about four
         // up-and-down cycles of ±bobAmount.
-        while (duration < 2.5f)
+        while (elapsed < 2.5f)
         {
-            duration += Time.deltaTime;
+            elapsed += Time.deltaTime;
             timer += Time.deltaTime * bobSpeed;
 
             // Sine wave bobbing on Y axis
