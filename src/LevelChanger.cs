@@ -1420,8 +1420,7 @@ public class LevelChanger : MonoBehaviour
         PlayButtonClickSound();
         if (IsTrialExpired()) return;
         PlayerPrefs.SetInt("mode", 2); PlayerPrefs.SetInt("test", 99); PlayerPrefs.Save();
-        bool shouldEnableMobileCon = false;
-        if (RCC_Settings.Instance != null) RCC_Settings.Instance.mobileControllerEnabled = shouldEnableMobileCon;
+        if (RCC_Settings.Instance != null) RCC_Settings.Instance.mobileControllerEnabled = false;
         FadeToLevel(2); 
     }
 
@@ -1434,8 +1433,7 @@ public class LevelChanger : MonoBehaviour
         {
             if (PlayerPrefs.GetInt("test", 0) == 99) PlayerPrefs.SetInt("test", 0);
             PlayerPrefs.SetInt("mode", 1); PlayerPrefs.Save();
-            bool shouldEnableMobileCon = false;
-            if (RCC_Settings.Instance != null) RCC_Settings.Instance.mobileControllerEnabled = shouldEnableMobileCon;
+            if (RCC_Settings.Instance != null) RCC_Settings.Instance.mobileControllerEnabled = false;
             FadeToLevel(1); 
         }
         else if (isVehiclesSceneActive)
@@ -1565,8 +1563,7 @@ public class LevelChanger : MonoBehaviour
         {
             if (PlayerPrefs.GetInt("test", 0) == 99) PlayerPrefs.SetInt("test", 0);
             PlayerPrefs.SetInt("mode", 1); PlayerPrefs.Save();
-            bool shouldEnableMobileCon = false;
-            if (RCC_Settings.Instance != null) RCC_Settings.Instance.mobileControllerEnabled = shouldEnableMobileCon;
+            if (RCC_Settings.Instance != null) RCC_Settings.Instance.mobileControllerEnabled = false;
             FadeToLevel(2); 
         }
         else
