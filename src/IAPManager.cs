@@ -67,7 +67,7 @@ public class IAPManager : MonoBehaviour
         var subProduct = products.FirstOrDefault(p => p.definition.id == subscriptionProductId);
         bool isSubActive = subProduct != null && IsSubscribedTo(subProduct);
 
-        // --- Yearly Subscription (NEW) ---
+        // --- Yearly Subscription ---
         var yearlySubProduct = products.FirstOrDefault(p => p.definition.id == subscriptionProductId2);
         bool isYearlyActive = yearlySubProduct != null && IsSubscribedTo(yearlySubProduct);
 
