@@ -371,19 +371,19 @@ public class laneCheck : MonoBehaviour
         // Inside an intersection laneTrans is kept, so lane data carries across the junction.
         if (!gameManager.inIntersection)
         {
-            bool playerWasOnMyRight = false;
+            bool playerWasOnMyLeft = false;
             if (gameManager.playerTransform != null)
             {
                 // A negative x means the player is on this lane's local -x side when leaving. Only
                 // that side, outside an intersection and on a lane that is not additional,
                 // triggers the kerb check.
-                playerWasOnMyRight = myTransform.InverseTransformPoint(gameManager.playerTransform.position).x < 0;
+                playerWasOnMyLeft = myTransform.InverseTransformPoint(gameManager.playerTransform.position).x < 0;
             }
 
             gameManager.laneTrans = null;
             gameManager.resetCheckBothSidesBools();
             gameManager.playerHere = false;
-            if (playerWasOnMyRight && !additionalLane)
+            if (playerWasOnMyLeft && !additionalLane)
             {
                 gameManager.checkKerb();
             }
