@@ -23,7 +23,6 @@ public class overTakeSC : MonoBehaviour
             animalsInside++;
         }
 
-
         // Overtaking Logic
         if (col.gameObject.tag == "AutonomousVehicle")
         {
@@ -46,7 +45,7 @@ public class overTakeSC : MonoBehaviour
                             gameManager.canHooter = true;
                             gameManager.canOverTakeImg.enabled = true; // Enable an image to indicate overtaking is allowed
                             // Attaches the AIotOBJ marker to the AI being overtaken.
-                            thisIsIt();
+                            AttachMarkerToOvertakeTarget();
                         }
                     }
 
@@ -55,7 +54,6 @@ public class overTakeSC : MonoBehaviour
             }
         }
     }
-
 
     /// <summary>
     /// Checks if the target AI vehicle is in a 'Front' position relative to the player
@@ -81,7 +79,6 @@ public class overTakeSC : MonoBehaviour
             Debug.LogWarning("AI Transform passed to IsAIInFrontPosition is null.");
             return false;
         }
-
 
         Vector3 directionToAI = aiTransform.position - gameManager.playerTransform.position; // Direction from Player to AI
         Vector3 playerForward = gameManager.playerTransform.forward; // Player's forward direction
@@ -188,7 +185,6 @@ public class overTakeSC : MonoBehaviour
                     {
                         // The AI that triggered the overtake window has now exited the collider AND is behind the player.
 
-                        // --- Trigger Deactivation ---
                         gameManager.canOverTake = false;
                         gameManager.canOverTakeImg.enabled = false;
 
@@ -218,7 +214,7 @@ public class overTakeSC : MonoBehaviour
         }
     }
 
-    void thisIsIt()
+    void AttachMarkerToOvertakeTarget()
     {
         // Parenting makes the marker follow the AI; position and rotation are then snapped onto
         // it.
