@@ -45,7 +45,6 @@ public class reverseInStraight : MonoBehaviour
                     done = true;
                 }
 
-
             }
         }
     }

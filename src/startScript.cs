@@ -1,7 +1,5 @@
 using UnityEngine;
 
-
-
 /// <summary>
 /// Trigger at start, end, fuel, U-turn and parking points. Lane checking pauses while the player is
 /// inside. Leaving runs the start checks and switches off single-use spots.
@@ -45,7 +43,6 @@ public class startScript : MonoBehaviour
             {
                 gameManager.isStartEnd = true;
             }
-
 
         }
     }
@@ -135,7 +132,6 @@ public class startScript : MonoBehaviour
                 this.gameObject.SetActive(false);
             }
         }
-
 
     }
 }
