@@ -121,10 +121,10 @@ public class RCC_InputManager : RCC_Singleton<RCC_InputManager>
     private void Awake()
     {
         // Find and store a reference to GameManager
-        GameObject GameObjManager = GameObject.Find("GameManager");
-        if (GameObjManager != null)
+        GameObject gameManagerObject = GameObject.Find("GameManager");
+        if (gameManagerObject != null)
         {
-            gameManager = GameObjManager.GetComponent<GameManager>();
+            gameManager = gameManagerObject.GetComponent<GameManager>();
         }
 
         inputs = new RCC_Inputs();
