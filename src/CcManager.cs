@@ -200,7 +200,7 @@ public class CcManager : MonoBehaviour
         if (canAdd && (RCC_Singleton<RCC_SceneManager>.Instance.activePlayerVehicle.AutomaticGear ||
             !RCC_Singleton<RCC_SceneManager>.Instance.activePlayerVehicle.UseAutomaticClutch))
         {
-            // Lap logic (new system)
+            // Lap logic
             laps++;
             subText.text = "1 Lap added";
             canAdd = false;
@@ -283,7 +283,7 @@ public class CcManager : MonoBehaviour
             EventSystem.current.SetSelectedGameObject(button.gameObject);
         }
 
-        // Centralized cursor unlocking (Phase 3.6)
+        // Centralized cursor unlocking
         if (RCC_Settings.Instance != null)
         {
             RCC_Settings.Instance.lockAndUnlockCursor = false;
@@ -334,7 +334,7 @@ public class CcManager : MonoBehaviour
 
         }
 
-        // Centralized cursor management (Phase 3.6)
+        // Centralized cursor management
         gameManager.ToggleCursorState(false);
 
         // --- Input Switch: Enable game controls, disable UI ---
