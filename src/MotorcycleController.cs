@@ -41,7 +41,7 @@ public class MotorcycleController : MonoBehaviour
     // --- Extension Variables ---
     public bool IsInNeutral = true;
     float _powerShiftAmount = 100;
-    bool _shifmotor = true;
+    bool _useBikePower = true;
 
     // Engine Efficiency Table (Mapping RPM to Torque multiplier)
     private readonly float[] _efficiencyTable = new float[] { 0.6f, 0.65f, 0.7f, 0.75f, 0.8f, 0.85f, 0.9f, 1f, 1f, 0.95f, 0.8f, 0.7f, 0.6f, 0.5f, 0.45f, 0.4f, 0.36f, 0.33f, 0.3f, 0.2f, 0.1f, 0.05f };
@@ -539,16 +539,16 @@ public class MotorcycleController : MonoBehaviour
         {
             _shifting = true;
             _powerShiftAmount = Mathf.MoveTowards(_powerShiftAmount, 0f, Time.fixedDeltaTime * 10f);
-            if (_powerShiftAmount <= 0f) _shifmotor = false; // Switch to shift power
+            if (_powerShiftAmount <= 0f) _useBikePower = false; // Switch to shift power
         }
         else
         {
             _shifting = false;
             _powerShiftAmount = Mathf.MoveTowards(_powerShiftAmount, 100f, Time.fixedDeltaTime * 5f);
-            if (_powerShiftAmount >= 20) _shifmotor = true; // Revert to bike power
+            if (_powerShiftAmount >= 20) _useBikePower = true; // Revert to bike power
         }
 
-        float powerToApply = _shifmotor ? Settings.BikePower : Settings.ShiftPower;
+        float powerToApply = _useBikePower ? Settings.BikePower : Settings.ShiftPower;
         // Index 0 is reverse with a negative ratio, so torque, and later motor torque, flips sign
         // in reverse.
         _currentTorque = powerToApply * Settings.Gears[CurrentGear];
@@ -763,7 +763,7 @@ public class MotorcycleController : MonoBehaviour
         w.Axle.localPosition = new Vector3(w.StartPos.x, localLocation.y, w.StartPos.z);
 
         // Apply wheel rotation based on RPM
-        w.Rotation += (w.Collider.rpm * (6f)) * Time.deltaTime;
+        w.Rotation += (w.Collider.rpm * 6f) * Time.deltaTime;
         w.Wheel.localRotation = Quaternion.Euler(w.Rotation, 0, 0);
     }
 

@@ -237,9 +237,9 @@ public class PolishedBikeControll : MonoBehaviour
         WheelFrictionCurve sideway = col.sidewaysFriction;
         sideway.stiffness = bikeSetting.stiffness;
         col.sidewaysFriction = sideway;
-        WheelFrictionCurve front = col.forwardFriction;
-        front.stiffness = bikeSetting.stiffness;
-        col.forwardFriction = front;
+        WheelFrictionCurve forward = col.forwardFriction;
+        forward.stiffness = bikeSetting.stiffness;
+        col.forwardFriction = forward;
     }
 
     private void HandleEngineAndGears()
