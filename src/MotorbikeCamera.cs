@@ -244,18 +244,18 @@ public class MotorbikeCamera : MonoBehaviour
         cam.fieldOfView = Mathf.Lerp(cam.fieldOfView, targetFOV, Time.deltaTime * 5f);
     }
 
-    private void HandleCollision(Collision c)
+    private void HandleCollision(Collision collision)
     {
         // Contacts slower than 5 m/s cause no jolt.
-        if (c.relativeVelocity.magnitude < 5f) return;
+        if (collision.relativeVelocity.magnitude < 5f) return;
         // Impacts along the camera's up axis, such as landing on the ground, are scaled toward
         // zero; side hits keep their full strength.
-        var impact = c.relativeVelocity * (1f - Mathf.Abs(Vector3.Dot(transform.up, c.GetContact(0).normal)));
+        var impact = collision.relativeVelocity * (1f - Mathf.Abs(Vector3.Dot(transform.up, collision.GetContact(0).normal)));
         // With impact factor 5 the divisor is 2, and the doubling below makes the result 1 degree
         // per m/s. The local axes are swapped: z becomes pitch, y becomes yaw and x becomes roll.
         var localImpact = transform.InverseTransformDirection(impact) / (10f / collisionImpactFactor);
         collisionDisplacement -= new Vector3(localImpact.z * 2, localImpact.y * 2, localImpact.x * 2);
-        cam.fieldOfView -= Mathf.Clamp(c.relativeVelocity.magnitude, 0f, 15f);
+        cam.fieldOfView -= Mathf.Clamp(collision.relativeVelocity.magnitude, 0f, 15f);
     }
 
     private void UpdateCollisionDisplacement()
@@ -292,9 +292,9 @@ public class MotorbikeCamera : MonoBehaviour
         Debug.Log($"Camera AutoFocus complete: Distance set to {distance}, Height set to {height}");
     }
 
-    private float GetMaxBounds(GameObject g)
+    private float GetMaxBounds(GameObject obj)
     {
-        Renderer[] renderers = g.GetComponentsInChildren<Renderer>();
+        Renderer[] renderers = obj.GetComponentsInChildren<Renderer>();
         // With no renderers the size is 1, which clamps to distance 4 and height 1.
         if (renderers.Length == 0) return 1f;
 
