@@ -1,5 +1,5 @@
 using UnityEngine;
-using UnityEngine.UI; // WICHTIG: Zeile für UI-Elemente hinzugefügt
+using UnityEngine.UI;
 
 /// <summary>
 /// This script connects the UI elements we created with a specific motorcycle controller script.
@@ -14,7 +14,7 @@ public class BikeTunerUI : MonoBehaviour
     [Tooltip("Drag your motorcycle GameObject here.")]
     public MotorcycleController bikeController;
 
-    // --- New UI Element References ---
+    // --- UI Element References ---
     [Header("UI Elements (Drag from Hierarchy)")]
     public Slider autoBalanceSlider;
     /// <summary>

@@ -54,8 +54,6 @@ public class IKControl : MonoBehaviour
     {
         if (animator == null) return;
 
-        // --- Accessors ---
-
         // Set IK active state based on master switch
         if (!ikActive)
         {
