@@ -38,14 +38,14 @@ public class AISpawner : MonoBehaviour
                 {
                     if (gameManager.AIcars.Count == 0) break;
                     int random = Random.Range(0, gameManager.AIcars.Count);
-                    GameObject temp = gameManager.AIcars[random];
-                    gameManager.AIcars.Remove(temp);
-                    temp.transform.position = mySPs[i].position;
-                    temp.transform.rotation = mySPs[i].rotation;
-                    gameManager.spawnedAICars.Add(temp);
-                    temp.SetActive(true);
-                    Debug.Log("SpawnAIcar " + temp.name + " by " + gameObject.name);
-                    temp.GetComponent<TrafficSimulation.VehicleAI>().mySpawnInfo = "SpawnOnComingTrafficNow at " + mySPs[i].name;
+                    GameObject car = gameManager.AIcars[random];
+                    gameManager.AIcars.Remove(car);
+                    car.transform.position = mySPs[i].position;
+                    car.transform.rotation = mySPs[i].rotation;
+                    gameManager.spawnedAICars.Add(car);
+                    car.SetActive(true);
+                    Debug.Log("SpawnAIcar " + car.name + " by " + gameObject.name);
+                    car.GetComponent<TrafficSimulation.VehicleAI>().mySpawnInfo = "SpawnOnComingTrafficNow at " + mySPs[i].name;
                 }
                 // Set only when traffic is enabled, so a pass with traffic switched off leaves the
                 // trigger armed.

@@ -92,29 +92,29 @@ public class dspSpawnAI : MonoBehaviour
     {
         // Random.Range with ints excludes the max, so this picks a valid index when the pool is
         // not empty.
-        int randomCar = Random.Range(0, gameManager.AIcars.Count);
+        int carIndex = Random.Range(0, gameManager.AIcars.Count);
         if (gameManager.AIcars.Count == 0)
         {
             Debug.LogWarning("No AI cars available to spawn.");
             return;
         }
         
-        GameObject pedsCar = gameManager.AIcars[randomCar];
-        gameManager.AIcars.RemoveAt(randomCar);
+        GameObject car = gameManager.AIcars[carIndex];
+        gameManager.AIcars.RemoveAt(carIndex);
 
-        vehicleAI = pedsCar.GetComponent<VehicleAI>();
+        vehicleAI = car.GetComponent<VehicleAI>();
         if (vehicleAI == null)
         {
-            Debug.LogError("VehicleAI component not found on spawned AI car: " + pedsCar.name);
+            Debug.LogError("VehicleAI component not found on spawned AI car: " + car.name);
             // Reinserting at the same index restores the pool as it was before removal.
-            gameManager.AIcars.Insert(randomCar, pedsCar); // Put it back if failed
+            gameManager.AIcars.Insert(carIndex, car); // Put it back if failed
             return;
         }
 
         if (sgSpot2 == null && sgSpot1 == null)
         {
              Debug.LogWarning("Both sgSpot1 and sgSpot2 are null. Cannot assign custom segment.");
-             gameManager.AIcars.Insert(randomCar, pedsCar); // Put it back if failed
+             gameManager.AIcars.Insert(carIndex, car); // Put it back if failed
              return;
         }
 
@@ -140,13 +140,13 @@ public class dspSpawnAI : MonoBehaviour
             }
         }
         // Only x and z come from spot; the car keeps its own height.
-        pedsCar.transform.position = new Vector3(spot.position.x, pedsCar.transform.position.y, spot.position.z);
-        pedsCar.transform.rotation = spot.rotation;
-        Debug.Log("SpawnAIcar " + pedsCar.name + " by " + gameObject.name);
-        gameManager.spawnedAICars.Add(pedsCar);
+        car.transform.position = new Vector3(spot.position.x, car.transform.position.y, spot.position.z);
+        car.transform.rotation = spot.rotation;
+        Debug.Log("SpawnAIcar " + car.name + " by " + gameObject.name);
+        gameManager.spawnedAICars.Add(car);
         // The car is positioned and listed before activation so it appears directly in place.
-        pedsCar.SetActive(true);
+        car.SetActive(true);
         
-        Debug.Log("DSP spawning " + pedsCar.name + " seated on " + gameObject.name);
+        Debug.Log("DSP spawning " + car.name + " seated on " + gameObject.name);
     }
 }
