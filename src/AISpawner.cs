@@ -67,8 +67,8 @@ public class AISpawner : MonoBehaviour
                         // Keeps the pedestrian's own height and takes only the horizontal position
                         // of the spawn point.
                         ped.transform.position = new Vector3(mySPs[i].position.x, ped.transform.position.y, mySPs[i].position.z);
-                        GameObject goldenChild = ped.transform.GetChild(0).GetChild(0).gameObject;
-                        gameManager.spawnedPed = goldenChild.GetComponent<MalbersAnimations.Controller.AI.MAnimalAIControl>();
+                        GameObject pedestrianAIObject = ped.transform.GetChild(0).GetChild(0).gameObject;
+                        gameManager.spawnedPed = pedestrianAIObject.GetComponent<MalbersAnimations.Controller.AI.MAnimalAIControl>();
                         gameManager.spawnedPed.Target = mySpot; //The Target of the NPC
                         ped.SetActive(true);
                         Debug.Log(gameObject.name + " and " + ped.name);
