@@ -38,14 +38,14 @@ public class AISpawner : MonoBehaviour
                 {
                     if (gameManager.AIcars.Count == 0) break;
                     int random = Random.Range(0, gameManager.AIcars.Count);
-                    GameObject temp = gameManager.AIcars[random];
-                    gameManager.AIcars.Remove(temp);
-                    temp.transform.position = mySPs[i].position;
-                    temp.transform.rotation = mySPs[i].rotation;
-                    gameManager.spawnedAICars.Add(temp);
-                    temp.SetActive(true);
-                    Debug.Log("SpawnAIcar " + temp.name + " by " + gameObject.name);
-                    temp.GetComponent<TrafficSimulation.VehicleAI>().mySpawnInfo = "SpawnOnComingTrafficNow at " + mySPs[i].name;
+                    GameObject car = gameManager.AIcars[random];
+                    gameManager.AIcars.Remove(car);
+                    car.transform.position = mySPs[i].position;
+                    car.transform.rotation = mySPs[i].rotation;
+                    gameManager.spawnedAICars.Add(car);
+                    car.SetActive(true);
+                    Debug.Log("SpawnAIcar " + car.name + " by " + gameObject.name);
+                    car.GetComponent<TrafficSimulation.VehicleAI>().mySpawnInfo = "SpawnOnComingTrafficNow at " + mySPs[i].name;
                 }
                 // Set only when traffic is enabled, so a pass with traffic switched off leaves the
                 // trigger armed.
@@ -67,8 +67,8 @@ public class AISpawner : MonoBehaviour
                         // Keeps the pedestrian's own height and takes only the horizontal position
                         // of the spawn point.
                         ped.transform.position = new Vector3(mySPs[i].position.x, ped.transform.position.y, mySPs[i].position.z);
-                        GameObject goldenChild = ped.transform.GetChild(0).GetChild(0).gameObject;
-                        gameManager.spawnedPed = goldenChild.GetComponent<MalbersAnimations.Controller.AI.MAnimalAIControl>();
+                        GameObject pedestrianAIObject = ped.transform.GetChild(0).GetChild(0).gameObject;
+                        gameManager.spawnedPed = pedestrianAIObject.GetComponent<MalbersAnimations.Controller.AI.MAnimalAIControl>();
                         gameManager.spawnedPed.Target = mySpot; //The Target of the NPC
                         ped.SetActive(true);
                         Debug.Log(gameObject.name + " and " + ped.name);
