@@ -1,7 +1,7 @@
 using UnityEngine;
 using System;
 
-// Main class adapted for MonoBehaviour component on a GameObject
+// The motorbike controller, a component on the bike's GameObject
 public class MotorcycleController : MonoBehaviour
 {
     // --- Inspector Settings ---
