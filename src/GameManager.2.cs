@@ -376,7 +376,7 @@ public partial class GameManager : MonoBehaviour
                     // The cool-off stops the same warning firing again on the next move-off until
                     // warn360Time runs out.
                     warn360CoolOff = true;
-                    warn360Time = MAX_INTERACT_DISTANCE;
+                    warn360Time = 10f;
                 }
                 // The observation is consumed on every move-off, so each stop needs a fresh 360°
                 // check.

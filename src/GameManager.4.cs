@@ -219,7 +219,7 @@ public partial class GameManager : MonoBehaviour
 
         HandleVehicleBehavior();
 
-        // ADDED FOR K53STOST & SHIFTRPM Feedback
+        // Shift RPM feedback
         if (Difficulty.value < 2 || showShiftArrows == true)
         {
             if (!playerVeh.AutomaticGear && playerVeh.direction >= 0)
@@ -274,7 +274,7 @@ public partial class GameManager : MonoBehaviour
             HandleTurningSequence();
         }
 
-        // -----------------------    ADDED FOR LICENCE APP   ---------------------------------
+        // Gear-shift RPM monitoring
         if (Difficulty.value > 0 && !playerVeh.AutomaticGear && currentVehicleType == ActiveVehicleType.Car && playerVeh.engineRunning == true && enableRpmMonitoring == true)
         {
             MonitorGearShiftRPM();
@@ -298,9 +298,8 @@ public partial class GameManager : MonoBehaviour
             {
                 canBreakAI = true;
                 gameJustStarted = false;
-                // The start countdown is reset to MAX_INTERACT_DISTANCE, so that constant is also
-                // used as a duration in seconds.
-                startedTime = MAX_INTERACT_DISTANCE;
+                // The start countdown is reset to 10 seconds.
+                startedTime = 10f;
             }
         }
 
@@ -320,7 +319,7 @@ public partial class GameManager : MonoBehaviour
         }
 
         // This dereferences playerVeh before the null return further down in this method.
-        if (lanecheck != null && lanecheck.quietLane && playerVeh.speed > MAX_INTERACT_DISTANCE && Difficulty.value == 2)
+        if (lanecheck != null && lanecheck.quietLane && playerVeh.speed > 10f && Difficulty.value == 2)
         {
             if (stopTheCarTest) // Checks if player selected the car should stop emergency test
             {
@@ -342,7 +341,7 @@ public partial class GameManager : MonoBehaviour
             }
         }
 
-        // ----------    LICENCE APP    -------------
+        // Clutch cool-off
         if (clutchCoolOff)
         {
             clutchCoolOffTime -= Time.deltaTime;
@@ -464,7 +463,7 @@ public partial class GameManager : MonoBehaviour
             else
             {
                 canCheckFoursWaitTime = false;
-                maxWaitTimeFourWays = MAX_INTERACT_DISTANCE;
+                maxWaitTimeFourWays = 10f;
                 if (!isMoving)
                 {
                     accuseWaitTooLongFourWays();
@@ -493,7 +492,7 @@ public partial class GameManager : MonoBehaviour
         }
 
         // The belt reminder keeps coming back: checkBelt fires whenever the cool-off has run out
-        // while throttle is applied, then the cool-off resets to MAX_INTERACT_DISTANCE seconds. It
+        // while throttle is applied, then the cool-off resets to 10 seconds. It
         // stops only once beltChecked is set.
         if (!beltChecked && laneTrans != null)
         {
@@ -503,7 +502,7 @@ public partial class GameManager : MonoBehaviour
                 if (beltCoolOff <= 0 && playerVeh.throttleInput > 0)
                 {
                     checkBelt();
-                    beltCoolOff = MAX_INTERACT_DISTANCE;
+                    beltCoolOff = 10f;
                 }
             }
         }
@@ -957,8 +956,8 @@ public partial class GameManager : MonoBehaviour
             }
         }
 
-        // Adjusted with Handbrake checks
-        bool condition = (playerVeh.throttleInput > 0) ? playerVeh.pbrakeon : false;
+        // Throttle applied while the parking brake is on
+        bool throttleWithHandbrake = (playerVeh.throttleInput > 0) ? playerVeh.pbrakeon : false;
         // This runs only when the engine is running, so this branch never fires here.
         if (playerVeh.throttleInput > 0 && !playerVeh.engineRunning && engineStartAccused == false)
         {
@@ -981,7 +980,7 @@ public partial class GameManager : MonoBehaviour
                         hbAccused = false;
                     }
                 }
-                else if (condition && !hbAccused) { hbAccused = true; forgottenHB(); }
+                else if (throttleWithHandbrake && !hbAccused) { hbAccused = true; forgottenHB(); }
             }
             else // Using Wheel
             {
@@ -994,7 +993,7 @@ public partial class GameManager : MonoBehaviour
                 {
                     isNotified_ThrottleWithHandbrake = false;
                 }
-                else if (condition && !isNotified_ThrottleWithHandbrake) { isNotified_ThrottleWithHandbrake = true; forgottenHB(); }
+                else if (throttleWithHandbrake && !isNotified_ThrottleWithHandbrake) { isNotified_ThrottleWithHandbrake = true; forgottenHB(); }
             }
         }
     }

@@ -158,12 +158,12 @@ public partial class GameManager : MonoBehaviour
     [SerializeField] Transform correctLane;
 
     [SerializeField] private string whatsAppStrings, whatsAppStringsFeedback;
-    [Header("Refactor Flags (physicalSteeringWheel)")]
+    [Header("Notification Flags (physicalSteeringWheel)")]
     [SerializeField] private bool isNotified_ThrottleWithHandbrake = false;
     [SerializeField] private bool isNotified_StaticSteering = false;
     [SerializeField] private bool isNotified_Coasting = false;
     public float data = 0f;
-    // New variable to track the current gear state
+    // Tracks the current gear state
     public int currentGearState = 0; // 0 = Neutral, 1+ = Forward gears, -1 or negative = Reverse gears
     [SerializeField] bool turnedRight = false;
     int numgears = 0;
@@ -542,7 +542,7 @@ public partial class GameManager : MonoBehaviour
     public Toggle fuelConsumptionToggle;
     public Toggle swipeToIndicate;
     public Toggle enableTTSToggle;
-    [Header("New Settings Toggles")]
+    [Header("Settings Toggles")]
     public Toggle rpmMonitorToggle;
     public Toggle observationCheckToggle;
     public bool checkedBothSides;
