@@ -36,15 +36,15 @@ public partial class GameManager : MonoBehaviour
             // example, index 8 becomes 256.
             pretripLayerMask = 1 << pretripLayerIndex;
         }
-        // Critical Check 2: Camera Assignment
+        // Critical check: camera assignment
         if (fpsCamera == null)
         {
             Debug.LogError("FATAL: 'fpsCamera' is not manually assigned in the Inspector! Raycasting will not work.");
         }
         if (currentVehicleType == ActiveVehicleType.Car)
         {
-            int savedllReq = PlayerPrefs.GetInt("needTrailer", 0);
-            needsTrailer = (savedllReq == 1);
+            int savedNeedTrailer = PlayerPrefs.GetInt("needTrailer", 0);
+            needsTrailer = (savedNeedTrailer == 1);
         }
         LoadKeepMirrorsOnToggleState();
         missionsCompleted = 0;
@@ -791,7 +791,7 @@ public partial class GameManager : MonoBehaviour
         }
         if (allMirrors != null)
         {
-            //Option B: Use enabled state (stops rendering entirely)
+            // Use the enabled state (stops rendering entirely)
             bool renderEnabled = shouldBeActive && renderMirrors;
 
             // Null entries in allMirrors are skipped.

@@ -13,7 +13,6 @@ using UnityEngine;
 
 public partial class GameManager : MonoBehaviour
 {
-    // --- Helper: Update Mirror Visuals ---
     private void RefreshMirrorVisuals(bool shouldShow)
     {
         // 1. Sync Cameras
@@ -160,20 +159,20 @@ public partial class GameManager : MonoBehaviour
             // changed about one time in three.
             if (UnityEngine.Random.Range(1, 4) == 3)
             {
-                // c is 1, 2 or 3, and the knob image is moved to the matching gear slot.
-                int c = UnityEngine.Random.Range(1, 4);
+                // randomGear is 1, 2 or 3, and the knob image is moved to the matching gear slot.
+                int randomGear = UnityEngine.Random.Range(1, 4);
 
-                playerVeh.ShiftGear(c);
+                playerVeh.ShiftGear(randomGear);
 
-                if (c == 1)
+                if (randomGear == 1)
                 {
                     theKnob.position = g1Sprite.transform.position;
                 }
-                else if (c == 2)
+                else if (randomGear == 2)
                 {
                     theKnob.position = g2Sprite.transform.position;
                 }
-                else if (c == 3)
+                else if (randomGear == 3)
                 {
                     theKnob.position = g3Sprite.transform.position;
                 }
@@ -989,13 +988,13 @@ public partial class GameManager : MonoBehaviour
         Transform straightPoint;
 
         // Picks one of three reverse start spots with equal chance.
-        int ran = UnityEngine.Random.Range(1, 4);
+        int randomSpot = UnityEngine.Random.Range(1, 4);
 
-        if(ran == 1)
+        if(randomSpot == 1)
         {
             straightPoint = reverseSSpot1;
         }
-        else if(ran == 2)
+        else if(randomSpot == 2)
         {
             straightPoint = reverseSSpot2;
         }
@@ -1228,7 +1227,7 @@ public partial class GameManager : MonoBehaviour
 
         audioSource.Play();//indicator sound working
 
-        if (inIntersection)//if check added for the right indicator in junction
+        if (inIntersection)// right indicator inside a junction
         {
             indicated = true;
 
@@ -1286,7 +1285,7 @@ public partial class GameManager : MonoBehaviour
 
         audioSource.Play();//indicator sound working
 
-        if (inIntersection)//if check added for the left indicator in junction
+        if (inIntersection)// left indicator inside a junction
         {
 
             indicateIntersectionAccused = true;
@@ -1352,7 +1351,7 @@ public partial class GameManager : MonoBehaviour
 
             if (Difficulty.value > 0 && !gameEnded && !isResetting)
             {
-                if (!checkedBothSides && !accusedLevelCross && !rescueTime && !isLevelCross)//If check added for complete the left/right observance before entering the intersection which the others match
+                if (!checkedBothSides && !accusedLevelCross && !rescueTime && !isLevelCross)// the left/right observation must be complete before entering the intersection
                 {
                     showGenNotice("You need to check cross traffic (right & left) before entering the intersection", 1);
                 }
@@ -1367,7 +1366,7 @@ public partial class GameManager : MonoBehaviour
             }
 
         }
-        else//Another If check added for right/left observance before crossing a stop-line
+        else// right/left observation before crossing a stop-line
         {
             if (canAccuseStop && !rescueTime)
             {
