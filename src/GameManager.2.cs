@@ -340,9 +340,6 @@ public partial class GameManager : MonoBehaviour
                     CheckSideParkIndicate();
                 }
 
-
-
-
                 canMonitorTakeOff = true;
                 if (shouldCheckBrakeRelease) shouldCheckBrakeRelease = false;
 
@@ -382,8 +379,6 @@ public partial class GameManager : MonoBehaviour
                 // check.
                 ResetObservationState();
 
-
-
                 useHazardOnRoadAccused = true;
                 stationaryTimeCheck = 0f;
                 if (accusedNoPBfiveSec) accusedNoPBfiveSec = false;
@@ -415,8 +410,6 @@ public partial class GameManager : MonoBehaviour
             {
                 stopped = true;
             }
-
-
 
         }
     }
@@ -607,9 +600,6 @@ public partial class GameManager : MonoBehaviour
                 }
             }
            
-
-
-
             // --- Wait for Display Duration ---
             yield return new WaitForSeconds(3f);
         }
@@ -639,10 +629,6 @@ public partial class GameManager : MonoBehaviour
             showGenNoticeFree(lastNoticeMessage); // Use the non-acc version
         }
     }
-
-
-
-
 
     private void Awake()
     {
