@@ -340,9 +340,6 @@ public partial class GameManager : MonoBehaviour
                     CheckSideParkIndicate();
                 }
 
-
-
-
                 canMonitorTakeOff = true;
                 if (shouldCheckBrakeRelease) shouldCheckBrakeRelease = false;
 
@@ -376,13 +373,11 @@ public partial class GameManager : MonoBehaviour
                     // The cool-off stops the same warning firing again on the next move-off until
                     // warn360Time runs out.
                     warn360CoolOff = true;
-                    warn360Time = MAX_INTERACT_DISTANCE;
+                    warn360Time = 10f;
                 }
                 // The observation is consumed on every move-off, so each stop needs a fresh 360°
                 // check.
                 ResetObservationState();
-
-
 
                 useHazardOnRoadAccused = true;
                 stationaryTimeCheck = 0f;
@@ -415,8 +410,6 @@ public partial class GameManager : MonoBehaviour
             {
                 stopped = true;
             }
-
-
 
         }
     }
@@ -607,9 +600,6 @@ public partial class GameManager : MonoBehaviour
                 }
             }
            
-
-
-
             // --- Wait for Display Duration ---
             yield return new WaitForSeconds(3f);
         }
@@ -639,10 +629,6 @@ public partial class GameManager : MonoBehaviour
             showGenNoticeFree(lastNoticeMessage); // Use the non-acc version
         }
     }
-
-
-
-
 
     private void Awake()
     {
