@@ -109,7 +109,7 @@ public partial class GameManager : MonoBehaviour
     public bool editorSimulateTrial = true;
 
     #endregion
-    float ccoolTime = 20;
+    float collidedCoolTime = 20;
     bool collidedCoolOff = true;
 
 
@@ -197,7 +197,7 @@ public partial class GameManager : MonoBehaviour
     float coolOffTime = 1.3f;
 
     bool SeatBeltSystemOn = true;
-    float scoolTime = 5;
+    float speedCoolTime = 5;
 
     string previousState = "LockState";
     [SerializeField]

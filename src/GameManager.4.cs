@@ -407,9 +407,9 @@ public partial class GameManager : MonoBehaviour
 
         if (speedCoolOff)
         {
-            scoolTime -= Time.deltaTime;
+            speedCoolTime -= Time.deltaTime;
 
-            if (scoolTime <= 0f)
+            if (speedCoolTime <= 0f)
             {
                 speedCoolOff = false;
                 if (accusedSpeed)
@@ -421,9 +421,9 @@ public partial class GameManager : MonoBehaviour
 
         if (collidedCoolOff)
         {
-            ccoolTime -= Time.deltaTime;
+            collidedCoolTime -= Time.deltaTime;
 
-            if (ccoolTime <= 0f)
+            if (collidedCoolTime <= 0f)
             {
                 collidedCoolOff = false;
             }

@@ -1197,16 +1197,16 @@ public partial class GameManager : MonoBehaviour
         // Safety Check: Beginner cannot use Monitoring or Observation checks.
         if (Difficulty.value == 0) // or clutch
         {
-            One();
+            ApplyBeginnerChecks();
         }
 
         else if (Difficulty.value == 1)
         {
-            Two();
+            ApplyIntermediateChecks();
         }
         else // hard
         {
-            Three();
+            ApplyAdvancedChecks();
         }
 
         if (Difficulty.value <= 1)

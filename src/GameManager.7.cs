@@ -139,7 +139,7 @@ public partial class GameManager : MonoBehaviour
         }
         // Every handled hit, including animals and silent ones, starts the 20-second cool-off.
         // Repeated contact with the same object therefore cannot stack notices or failures.
-        ccoolTime = 20f;
+        collidedCoolTime = 20f;
         collidedCoolOff = true;
     }
 
@@ -448,9 +448,9 @@ public partial class GameManager : MonoBehaviour
             if (!string.IsNullOrEmpty(message))
             {
                 showGenNotice(message);
-                // After a speeding notice, another one cannot fire for 15 seconds, until scoolTime
+                // After a speeding notice, another one cannot fire for 15 seconds, until speedCoolTime
                 // runs out.
-                scoolTime = 15f;
+                speedCoolTime = 15f;
                 speedCoolOff = true;
             }
         }
@@ -1080,13 +1080,13 @@ public partial class GameManager : MonoBehaviour
     {
         if (!isApproachingTurn || playerVeh == null) return;
 
-        // 1. Braking Detection (Step 1)
+        // 1. Braking Detection
         if (!brakingPhaseOneComplete && playerVeh.brakeInput > 0.1f && !downshiftComplete)
         {
             brakingPhaseOneComplete = true;
         }
 
-        // 2. Downshift Detection (Step 3)
+        // 2. Downshift Detection
         if (brakingPhaseOneComplete && !downshiftComplete && playerVeh.changingGear)
         {
             downshiftComplete = true;
@@ -1146,8 +1146,8 @@ public partial class GameManager : MonoBehaviour
         rightBlindSpotChecked = false;
     }
 
-    ///four way Options
-    void One()
+    /// Check options for each difficulty: Beginner, Intermediate and Advanced.
+    void ApplyBeginnerChecks()
     {
         keyToOnFirst = false;
         stopTheCarTest = false;
@@ -1163,7 +1163,7 @@ public partial class GameManager : MonoBehaviour
 
         checkOvertakeIndicate = false;
     }
-    void Two()
+    void ApplyIntermediateChecks()
     {
         keyToOnFirst = false;
 
@@ -1180,7 +1180,7 @@ public partial class GameManager : MonoBehaviour
         checkOvertakeIndicate = false;
     }
 
-    void Three()
+    void ApplyAdvancedChecks()
     {
         checkOvertakeIndicate = true;
         engineLightCanComeOn = true;
