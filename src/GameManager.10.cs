@@ -114,10 +114,10 @@ public partial class GameManager : MonoBehaviour
         // enough cars whatever the player picks later.
         for (int i = 0; i < numberOfAIcarsSlider.maxValue; i++)
         {
-            int random = UnityEngine.Random.Range(0, prefabCars.Count);
+            int prefabIndex = UnityEngine.Random.Range(0, prefabCars.Count);
             // Each clone is placed at its prefab's own position and rotation; the spawn code moves
             // it later.
-            GameObject AIobj = Instantiate(prefabCars[random], prefabCars[random].transform.position, prefabCars[random].transform.rotation);
+            GameObject AIobj = Instantiate(prefabCars[prefabIndex], prefabCars[prefabIndex].transform.position, prefabCars[prefabIndex].transform.rotation);
             AIcars.Add(AIobj);
         }
     }
@@ -126,8 +126,8 @@ public partial class GameManager : MonoBehaviour
     {
         for (int i = 0; i < townPedestriansMax; i++)
         {
-            int random = UnityEngine.Random.Range(0, pedestrianPrefabs.Count);
-            GameObject pedObj = Instantiate(pedestrianPrefabs[random], pedestrianPrefabs[random].transform.position, pedestrianPrefabs[random].transform.rotation);
+            int prefabIndex = UnityEngine.Random.Range(0, pedestrianPrefabs.Count);
+            GameObject pedObj = Instantiate(pedestrianPrefabs[prefabIndex], pedestrianPrefabs[prefabIndex].transform.position, pedestrianPrefabs[prefabIndex].transform.rotation);
             hiddenPeds.Add(pedObj);
         }
     }
@@ -138,8 +138,8 @@ public partial class GameManager : MonoBehaviour
         // The heavy traffic pool is a fixed size of 10.
         for (int i = 0; i < 10; i++)
         {
-            int random = UnityEngine.Random.Range(0, prefabsHeavyMotor.Count);
-            GameObject AIobj = Instantiate(prefabsHeavyMotor[random], prefabsHeavyMotor[random].transform.position, prefabsHeavyMotor[random].transform.rotation);
+            int prefabIndex = UnityEngine.Random.Range(0, prefabsHeavyMotor.Count);
+            GameObject AIobj = Instantiate(prefabsHeavyMotor[prefabIndex], prefabsHeavyMotor[prefabIndex].transform.position, prefabsHeavyMotor[prefabIndex].transform.rotation);
             HeavyAIcarsList.Add(AIobj);
         }
     }
@@ -560,7 +560,7 @@ public partial class GameManager : MonoBehaviour
 
         // This runs after the manoeuvre timer is set above. When the timer is off, that value is
         // overridden with 5400 seconds (90 minutes) and the text is hidden.
-        useYardTimer = PlayerPrefs.GetInt("useyardtime") == 1 ? true : false;
+        useYardTimer = PlayerPrefs.GetInt("useyardtime") == 1;
 
         if (!useYardTimer)
         {
@@ -586,7 +586,6 @@ public partial class GameManager : MonoBehaviour
         rotTime = true;
     }
 
-    // --- Shift Arrow Toggle Functions ---
     public void SaveShiftArrowsPreference()
     {
         if (ShiftArrowsToggler == null) { return; }
@@ -854,8 +853,8 @@ public partial class GameManager : MonoBehaviour
     {
         if (trafficToggle.isOn && carsAIsps.Count > 0 && AIcars.Count > 0)
         {
-            int random = UnityEngine.Random.Range(0, carsAIsps.Count);
-            Transform spawn = carsAIsps[random];
+            int spawnIndex = UnityEngine.Random.Range(0, carsAIsps.Count);
+            Transform spawn = carsAIsps[spawnIndex];
             // The spawn point and the pooled car are both removed from their lists, so each is
             // used only once. The call repeats until either list runs out.
             carsAIsps.Remove(spawn);
@@ -882,13 +881,13 @@ public partial class GameManager : MonoBehaviour
         if (Difficulty.value == 2)
         {
             // Each call turns on a random hazard spot; earlier ones are left active.
-            int random = UnityEngine.Random.Range(0, hazardSpots.Count);
+            int hazardIndex = UnityEngine.Random.Range(0, hazardSpots.Count);
 
-            hazardSpots[random].gameObject.SetActive(true);
+            hazardSpots[hazardIndex].gameObject.SetActive(true);
 
 
-            hazardOBJ.transform.position = hazardSpots[random].position;
-            hazardOBJ.transform.rotation = hazardSpots[random].rotation;
+            hazardOBJ.transform.position = hazardSpots[hazardIndex].position;
+            hazardOBJ.transform.rotation = hazardSpots[hazardIndex].rotation;
 
             hazardOBJ.SetActive(true);
         }

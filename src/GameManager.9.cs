@@ -81,7 +81,6 @@ public partial class GameManager : MonoBehaviour
 
         PauseMenuPanel.SetActive(isPaused);
 
-        // --- Robust UI selection setting ---
         if (PauseMenuPanel.activeSelf)
         {
             // The first active Button in the panel is selected so keyboard and gamepad navigation,
@@ -573,7 +572,7 @@ public partial class GameManager : MonoBehaviour
         bool isKeyStart = ignitionToggle.isOn;
         k53Start = isKeyStart;
 
-        // ✅ Save the toggle state
+        // Save the toggle state
         PlayerPrefs.SetInt("k53start", k53Start ? 1 : 0);
 
         // A physical wheel takes this branch even with key start off, and hides the ignition
@@ -672,8 +671,7 @@ public partial class GameManager : MonoBehaviour
     public void SaveAutoSetting(bool isAuto)
     {
         // Save to PlayerPrefs or any other persistent storage
-        int val = isAuto ? 1 : 0;
-        PlayerPrefs.SetInt("auto", val);
+        PlayerPrefs.SetInt("auto", isAuto ? 1 : 0);
         PlayerPrefs.Save();
     }
 
@@ -1157,7 +1155,6 @@ public partial class GameManager : MonoBehaviour
         // Conditionally apply parts of the common reset based on whether it's a full restart
         if (isFullRestart)
         {
-            // Step 1: moving off not in progree to initialize mirrors.
             if(((Difficulty.value > 0 && mode == 1 && isMonitoringActive == true) || movingoff == true))
             {
                 // Mirrors and seat are set up again only when a monitored drive on difficulty
@@ -1386,15 +1383,15 @@ public partial class GameManager : MonoBehaviour
             return;
         }
 
-        // The int overload of Random.Range excludes the maximum, so val is always a valid index; 4
+        // The int overload of Random.Range excludes the maximum, so randomIndex is always a valid index; 4
         // spots give 0 to 3.
-        int val = UnityEngine.Random.Range(0, activePool.Count); // Generate a random number between 0 and activePool.Count - 1
+        int randomIndex = UnityEngine.Random.Range(0, activePool.Count); // Generate a random number between 0 and activePool.Count - 1
 
-        Transform spotKun = activePool[val];       // Get the transform of the randomly selected object
+        Transform destinationSpot = activePool[randomIndex];       // Get the transform of the randomly selected object
 
         // The comparison is on squared values. Example: spots 30 m apart give 900; a 50 m minimum
         // needs squaredMinDistToDestThreshold set to 2500.
-        float sqrDistance = (spotKun.position - currentStartSpot.position).sqrMagnitude;
+        float sqrDistance = (destinationSpot.position - currentStartSpot.position).sqrMagnitude;
 
         // Compare squared distance against our threshold
         distToDest = Mathf.Sqrt(sqrDistance);
@@ -1407,8 +1404,8 @@ public partial class GameManager : MonoBehaviour
         else
         {
             // Update the target transform positions and rotations
-            arriveTrans.position = new Vector3(spotKun.position.x, arriveTrans.position.y, spotKun.position.z);
-            arriveTrans.rotation = spotKun.rotation; // Align rotation to destination spot
+            arriveTrans.position = new Vector3(destinationSpot.position.x, arriveTrans.position.y, destinationSpot.position.z);
+            arriveTrans.rotation = destinationSpot.rotation; // Align rotation to destination spot
         }
     }
 

@@ -85,13 +85,13 @@ public partial class GameManager
         int savedValue = PlayerPrefs.GetInt(ProtocolStorageKey, 0);
 
         // Convert the integer back to a boolean
-        bool isStarting = (savedValue == 1);
+        bool buttonStartOn = (savedValue == 1);
 
         // 2. Update the master GameManager logic boolean
-        buttonStartProtocols = isStarting;
+        buttonStartProtocols = buttonStartOn;
 
         // 3. Update the visual state of the button
-        buttonStartToggler.isOn = isStarting;
+        buttonStartToggler.isOn = buttonStartOn;
     }
     
     /// <summary>
@@ -212,7 +212,7 @@ public partial class GameManager
     }
 
     /// <summary>
-    /// Helper: Sets camera/body/hood to "Misaligned" state for Comfort Mode.
+    /// Sets camera/body/hood to "Misaligned" state for Comfort Mode.
     /// </summary>
     void InitializeSeat()
     {
@@ -412,7 +412,7 @@ public partial class GameManager
     /// </summary>
     IEnumerator ToggleSequence()
     {
-        // Step 1: Activate the parent panel/object
+        // Activate the parent panel/object
 
         if (isSeat == true)
         {
@@ -435,7 +435,7 @@ public partial class GameManager
         // is hidden.
         yield return new WaitForSeconds(0.6f);
 
-        // Step 5: Deactivate everything back to default state
+        // Deactivate everything back to default state
         SeatImgObj.SetActive(false);
         MirrorImgObj.SetActive(false);
         SeatImgObjMark.SetActive(false);
@@ -553,21 +553,21 @@ public partial class GameManager
     {
         if (rpmMonitorToggle != null)
         {
-            // 1. Update the feature variable to match the toggle state
+            // Update the feature variable to match the toggle state
             enableRpmMonitoring = rpmMonitorToggle.isOn;
 
             int valueToSave = enableRpmMonitoring ? 1 : 0;
 
             PlayerPrefs.SetInt("RpmMonitoringPref", valueToSave);
 
-            // 3. Save the PlayerPrefs data to disk immediately
+            // Save the PlayerPrefs data to disk immediately
             PlayerPrefs.Save();
         }
     }
     public void ToggleExperiments()
     {
         Debug.Log("toggled");
-        // 1. Update the feature variable to match the toggle state
+        // Update the feature variable to match the toggle state
         if (experimentsToggle.isOn == true)
         {
             experimentalsOn = true;
@@ -858,8 +858,6 @@ public partial class GameManager
     {
         physicalSteeringWheel = physicalSteeringWheelToggle.isOn;
         int valuePrefToSave = physicalSteeringWheel ? 1 : 0;
-        // Assigns the field to itself and has no effect.
-        physicalSteeringWheel = physicalSteeringWheel;
         PlayerPrefs.SetInt("isAsteeringWheel", valuePrefToSave);
         PlayerPrefs.Save();
     }
@@ -981,8 +979,8 @@ public partial class GameManager
         // above, which is reported as right.
         Vector3 cross = Vector3.Cross(previousDirection, currentNormalized);
 
-        // BUFFER ZONE: Increased to 0.05f. 
-        // If Cross.y is tiny (drift or noise), we return "Straight", preventing the Left signal from failing.
+        // Buffer zone: a tiny cross.y (drift or noise) is not read as a turn, so a slight drift
+        // returns "Straight or Slight Drift" rather than "left" or "right".
         float driftThreshold = 0.05f;
 
         if (cross.y > driftThreshold) return "right";
@@ -991,7 +989,7 @@ public partial class GameManager
         return "Straight or Slight Drift";
     }
 
-    // 1. The Coroutine: Handles the timer
+    // Handles the signal timeout timer
     IEnumerator SignalTimeoutChecker()
     {
         // Wait for the timeout duration
@@ -1116,7 +1114,7 @@ public partial class GameManager
         }
     }
 
-    // --- The Core Fix for Reverse/Park vs Drive/Neutral ---
+    // Sets the automatic shifter slider to Park, Reverse, Neutral or Drive.
     void UpdateAutoShifterVisuals()
     {
         if (autoShifter == null || playerVeh == null) return;
