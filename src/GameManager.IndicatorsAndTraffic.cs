@@ -242,8 +242,6 @@ public partial class GameManager : MonoBehaviour
         }
     }
 
-
-
     public void SetCanStall(bool value)
     {
         canStall = value;
@@ -428,8 +426,6 @@ public partial class GameManager : MonoBehaviour
         ResetObservationState();
     }
 
-
-
     public void  resetCheckBothSidesBools()
     {
         RCC_Singleton<RCC_SceneManager>.Instance.activePlayerCamera.checkLeftOnAutoLook = true;
@@ -534,10 +530,10 @@ public partial class GameManager : MonoBehaviour
     }
 
     /// <summary>
-    /// changedToDirection true means the lane change was to the right. An indicator on the other
+    /// changedToRight true means the lane change was to the right. An indicator on the other
     /// side is misleading, and no indicator at all is a plain miss.
     /// </summary>
-    public void checkLaneChangeIndicator(bool changedToDirection)
+    public void checkLaneChangeIndicator(bool changedToRight)
     {
         if (!indicated)
         {
@@ -548,15 +544,15 @@ public partial class GameManager : MonoBehaviour
         {
             bool rightSignalOn = RCC_Singleton<RCC_SceneManager>.Instance.activePlayerVehicle.indicatorsOn == RCC_CarControllerV3.IndicatorsOn.Right;
             bool leftSignalOn = RCC_Singleton<RCC_SceneManager>.Instance.activePlayerVehicle.indicatorsOn == RCC_CarControllerV3.IndicatorsOn.Left;
-            if (changedToDirection && (leftSignalOn))
+            if (changedToRight && (leftSignalOn))
             {
                 accuseIndicateMislead();
             }
-            else if (!changedToDirection && (rightSignalOn))
+            else if (!changedToRight && (rightSignalOn))
             {
                 accuseIndicateMislead();
             }
-            else if ((changedToDirection && !rightSignalOn) || (!changedToDirection && !leftSignalOn))
+            else if ((changedToRight && !rightSignalOn) || (!changedToRight && !leftSignalOn))
             {
                 accuseIndicate();
 
@@ -608,8 +604,6 @@ public partial class GameManager : MonoBehaviour
 
                 return;
             }
-
-
 
             // Distances are compared squared to avoid a square root. The thresholds must be
             // squared as well, so 30 m becomes 900.
@@ -1239,8 +1233,6 @@ public partial class GameManager : MonoBehaviour
 
             PlayerPrefs.SetInt("automaticclutchy", AutomaticClutchToggle.isOn ? 1 : 0);
             PlayerPrefs.Save();
-
-
 
         }
     }

@@ -646,10 +646,10 @@ public partial class GameManager : MonoBehaviour
 
         // The moving-off warning fires only when a manual with the engine running has the brake
         // released while in neutral.
-        bool refMovingOffProc = !playerVeh.AutomaticGear && !playerVeh.pbrakeon && playerVeh.engineRunning == true
+        bool breaksMovingOffProcedure = !playerVeh.AutomaticGear && !playerVeh.pbrakeon && playerVeh.engineRunning == true
             && playerVeh.direction == 0;
 
-        if (refMovingOffProc)
+        if (breaksMovingOffProcedure)
         {
             showGenNotice("As per the moving off procedure, you need to obtain clutch control before releasing the parking brake!", 3);
         }else if(playerVeh.engineRunning == false)
@@ -1284,10 +1284,10 @@ public partial class GameManager : MonoBehaviour
         // This counts as holding only when the launch input and the Tab key are both down.
         bool holdingHandBrake = RCC_Singleton<RCC_InputManager>.Instance.isLaunchPressed && Keyboard.current != null && Keyboard.current.tabKey.isPressed;
 
-        bool refMovingOffProc = !playerVeh.AutomaticGear && playerVeh.engineRunning == true &&
+        bool breaksMovingOffProcedure = !playerVeh.AutomaticGear && playerVeh.engineRunning == true &&
             playerVeh.direction == 0;
 
-        if (refMovingOffProc)
+        if (breaksMovingOffProcedure)
         {
             showGenNotice("As per the moving off procedure, you need to obtain clutch control before releasing the parking brake", 3);
         }

@@ -200,8 +200,6 @@ public partial class GameManager : MonoBehaviour
             accCountText.gameObject.SetActive(false);
         }
 
-
-
     }
 
     void yardTest()
@@ -265,8 +263,6 @@ public partial class GameManager : MonoBehaviour
 
             showGenNoticeFree("You have " + tempsubValue + " demo minutes left");
         }
-
-
 
     }
 
@@ -408,8 +404,6 @@ public partial class GameManager : MonoBehaviour
                     EventSystem.current.SetSelectedGameObject(_clutchButton.gameObject);
                 }
 
-
-
             }
 
             else
@@ -436,8 +430,6 @@ public partial class GameManager : MonoBehaviour
             {
                 EventSystem.current.SetSelectedGameObject(_arrivedButton.gameObject);
             }
-
-
 
         }
 
@@ -608,8 +600,6 @@ public partial class GameManager : MonoBehaviour
         }
     }
 
-
-
     // Shift RPM marks
     void HandleVehicleShiftRPMMarks()
     {
@@ -727,8 +717,6 @@ public partial class GameManager : MonoBehaviour
             lastStateValue = stateValue;
         }
 
-
-
         fpsCanvas.sortingOrder = 1;
 
     }
@@ -760,8 +748,6 @@ public partial class GameManager : MonoBehaviour
                 {
                     showGenNoticeFree("Great! You may continue on your journey again");
                 }
-
-
 
             }
 
@@ -802,8 +788,6 @@ public partial class GameManager : MonoBehaviour
 
         isResetting = false;
     }
-
-
 
     void EmergencyStop()
     {
@@ -846,8 +830,6 @@ public partial class GameManager : MonoBehaviour
             wheelSpinFailureLogged = false;
         }
     }
-
-
 
     void SpawnOnComingTrafficNow()
     {
@@ -931,8 +913,6 @@ public partial class GameManager : MonoBehaviour
         // Swipe-to-indicate is turned off and locked only when none of tempsub, "not monthlySub"
         // or subscribed hold.
         bool justDashPCframrVersion = tempsub || !monthlySub || subscribed;
-
-
 
         if (!PCcontrols)
         {
