@@ -52,9 +52,9 @@ public partial class GameManager : MonoBehaviour
         if (failedToAutoCancelIndicator) failedToAutoCancelIndicator = false;
 
         // Zeroing the velocity and raising the linear damping keeps the car from drifting or
-        // rolling once the panel is up. MAX_INTERACT_DISTANCE is reused here as the damping value.
+        // rolling once the panel is up.
         playerVeh.rigid.linearVelocity = Vector3.zero;
-        playerVeh.Rigid.linearDamping = MAX_INTERACT_DISTANCE;
+        playerVeh.Rigid.linearDamping = 10f;
         playerVeh.NGear = true;
 
         if (playerVeh.engineRunning) // This check only is needed for test failure while at rest, which engine does not go off by itself

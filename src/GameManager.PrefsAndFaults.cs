@@ -80,18 +80,18 @@ public partial class GameManager : MonoBehaviour
             StallToggle.isOn = canStall;
         }
 
-        int trafficSetting2;
+        int trafficSetting;
         if (PlayerPrefs.HasKey("traf"))
         {
-            trafficSetting2 = PlayerPrefs.GetInt("traf", 0);
+            trafficSetting = PlayerPrefs.GetInt("traf", 0);
         }
         else
         {
             // No preference set, figure out default
             if (!monthlySub)
-                trafficSetting2 = PlayerPrefs.GetInt("traf", 1); // default to enabled
+                trafficSetting = PlayerPrefs.GetInt("traf", 1); // default to enabled
             else
-                trafficSetting2 = PlayerPrefs.GetInt("traf", 0); // default to disabled
+                trafficSetting = PlayerPrefs.GetInt("traf", 0); // default to disabled
         }
 
         // off if reversestraight
@@ -99,17 +99,17 @@ public partial class GameManager : MonoBehaviour
         {
             if (reversestraight)
             {
-                trafficSetting2 = 0;
+                trafficSetting = 0;
             }
             else if (movingoff)
             {
-                trafficSetting2 = 1;
+                trafficSetting = 1;
             }
         }
 
         if (trafficToggle != null)
         {
-            trafficToggle.isOn = (trafficSetting2 == 1); // 1 = on, turn on traffic
+            trafficToggle.isOn = (trafficSetting == 1); // 1 = on, turn on traffic
             toggleTraffic();
         }
 

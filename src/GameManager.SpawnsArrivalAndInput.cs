@@ -311,7 +311,7 @@ public partial class GameManager : MonoBehaviour
 
         // Damping is restored only if it still holds the arrival value, so any other damping set
         // elsewhere is left as it is.
-        if (playerVeh.rigid.linearDamping == MAX_INTERACT_DISTANCE)
+        if (playerVeh.rigid.linearDamping == 10f)
         {
             playerVeh.rigid.linearDamping = 0.01f;
         }
@@ -453,9 +453,9 @@ public partial class GameManager : MonoBehaviour
 
 
         playerVeh.rigid.linearVelocity = Vector3.zero;
-        // Damping is set to MAX_INTERACT_DISTANCE so the car stays pinned after arrival;
+        // Damping is set to 10 so the car stays pinned after arrival;
         // RescueTimeFalse looks for this exact value and only then restores normal damping.
-        playerVeh.rigid.linearDamping = MAX_INTERACT_DISTANCE;
+        playerVeh.rigid.linearDamping = 10f;
 
         // gameEnded set here makes Enter route to ConfirmSelection, blocks the vehicle menu and
         // turns off the shift-up arrow.
